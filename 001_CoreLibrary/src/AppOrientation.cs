@@ -1,0 +1,7 @@
+namespace CoreLibrary {
+    public enum AppOrientation {
+        Auto = 1,
+        OnlyVertically,
+        OnlyHorizontally
+    }
+}

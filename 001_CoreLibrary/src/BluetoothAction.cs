@@ -1,0 +1,6 @@
+namespace CoreLibrary {
+    public enum BluetoothAction {
+        None = -1,
+        Enable = 1
+    }
+}

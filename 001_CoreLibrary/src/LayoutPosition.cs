@@ -1,0 +1,6 @@
+namespace CoreLibrary {
+    public enum LayoutPosition {
+        RightHand = 1,
+        LeftHand
+    }
+}

@@ -1,0 +1,6 @@
+namespace CoreLibrary {
+    public enum NFCAction {
+        None = -1,
+        DeviceFound = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace CoreLibrary {
+    public enum PermissionRequest {
+        All = 0,
+        Storage,
+        BluetoothDevice
+    }
+}

@@ -1,0 +1,6 @@
+namespace CoreLibrary {
+    public enum PlotType {
+        Empty = 1,
+        Filled
+    }
+}

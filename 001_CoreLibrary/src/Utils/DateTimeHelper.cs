@@ -1,0 +1,28 @@
+using System;
+
+
+namespace CoreLibrary.Utils
+{
+    public static class DateTimeHelper
+    {
+        /// <summary>
+        /// Convert timestamp to local datetime
+        /// </summary>
+        public static DateTime TimestampToDatetime(long timestamp)
+        {
+            // Seconds since the Unix epoch in UTC, converted to the device's local time.
+            return DateTimeOffset.FromUnixTimeSeconds(timestamp).DateTime.ToLocalTime();
+        }
+
+        /// <summary>
+        /// Convert datetime to timestamp, datetime must be in local time
+        /// </summary>
+        public static long DatetimeToTimestamp(DateTime datetime)
+        {
+            // ToLocalTime treats Unspecified kind as UTC, so a value with no kind is shifted
+            // before conversion.
+            var dto = new DateTimeOffset(datetime.ToLocalTime());
+            return dto.ToUnixTimeSeconds();
+        }
+    }
+}

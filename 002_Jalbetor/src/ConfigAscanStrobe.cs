@@ -1,0 +1,12 @@
+namespace Jalbetor
+{
+  /// <summary>
+  /// No strobe, or the first or second strobe.
+  /// </summary>
+  public enum ConfigAscanStrobe
+  {
+    None,
+    First,
+    Second,
+  }
+}

@@ -1,0 +1,11 @@
+namespace Jalbetor
+{
+  /// <summary>
+  /// A trace drawn filled or as an outline.
+  /// </summary>
+  public enum ConfigAscanType
+  {
+    Filled,
+    Empty
+  }
+}

@@ -1,0 +1,13 @@
+namespace Jalbetor
+{
+  /// <summary>
+  /// Grid layouts available for a map.
+  /// </summary>
+  public enum ConfigMapGrid
+  {
+    Single,
+    Multi,
+    Horizontal,
+    Vertical,
+  }
+}

@@ -1,0 +1,11 @@
+namespace Jalbetor
+{
+  /// <summary>
+  /// Volume drawn as a MIP or with marching cubes.
+  /// </summary>
+  public enum ConfigVolumeType
+  {
+    MIP,
+    MarchingCubes
+  }
+}

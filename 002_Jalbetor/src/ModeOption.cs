@@ -1,0 +1,14 @@
+namespace Jalbetor
+{
+  /// <summary>
+  /// In Crack mode the B-scan list highlights against the current crack.
+  /// </summary>
+  public enum ModeOption
+  {
+    Ascan,
+    Bscan,
+    Map,
+    Crack,
+    Setup,
+  }
+}

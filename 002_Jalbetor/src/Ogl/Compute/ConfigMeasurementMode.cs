@@ -1,0 +1,11 @@
+namespace Jalbetor.Ogl.Compute
+{
+  /// <summary>
+  /// Array or matrix measurement computation.
+  /// </summary>
+  public enum ConfigMeasurementMode
+  {
+    Array,
+    Matrix,
+  }
+}

@@ -1,0 +1,107 @@
+using Android.Content;
+using CoreLibrary.Utils;
+using Jalbetor.Ogl.Buffers;
+using Jalbetor.Ogl.Compute.Reconstructors;
+using OpenTK;
+using OpenTK.Graphics.ES31;
+using System;
+using System.Collections.Generic;
+using BufferUsage = OpenTK.Graphics.ES31.BufferUsage;
+using MathHelper = CoreLibrary.Utils.MathHelper;
+
+namespace Jalbetor.Ogl.Compute.Stages.Matrix
+{
+    public class SliceStage : Stage
+    {
+        private ShaderProgram _programSlice;
+        private ShaderProgram _programRange;
+
+        private StorageBufferObject _outputBuffer;
+
+        private Vector2 _processingWorkGroupSize;
+        private Vector2 _processingWorkGroupCount;
+
+        public SliceStage(Context context, MatrixReconstructor renderer)
+            : base(context, renderer)
+        {
+        }
+
+        public override void Init()
+        {
+            base.Init();
+
+            var width = SaftConfig.ImageWidth;
+            var height = SaftConfig.ImageHeight;
+
+            _outputBuffer?.Dispose();
+            _outputBuffer = StorageBufferObject.CreateEmpty(width * height * sizeof(float), BufferUsage.DynamicCopy);
+
+            var defines = new Dictionary<string, string> { { "DATA_WIDTH", width.ToString() ?? "" }, { "DATA_LENGTH", (width * height).ToString() ?? "" } };
+
+            var commandSlice = ToShaderDefineCommands(defines);
+            commandSlice += ShaderSource("saft/matrix/slice.comp");
+            _programSlice?.Dispose();
+            _programSlice = ShaderProgram.Create(commandSlice, _processingWorkGroupSize);
+
+            var commandRange = ToShaderDefineCommands(defines);
+            commandRange += "#define RANGE\n";
+            commandRange += ShaderSource("saft/matrix/slice.comp");
+            _programRange?.Dispose();
+            _programRange = ShaderProgram.Create(commandRange, _processingWorkGroupSize);
+        }
+
+        public override void Process(SaftConfig config, params StorageBufferObject[] buffers)
+        {
+            throw new NotSupportedException();
+        }
+
+        public StorageBufferObject ProcessSlice(SaftConfig config, StorageBufferObject inputBuffer, int sliceIndex)
+        {
+            _programSlice.Enable();
+            _programSlice.SetUniform("u_sliceIndex", sliceIndex);
+
+            inputBuffer.EnableBinding(0);
+            _outputBuffer.EnableBinding(1);
+            GL.DispatchCompute((int)_processingWorkGroupCount.X, (int)_processingWorkGroupCount.Y, 1);
+            GL.MemoryBarrier(MemoryBarrierMask.ShaderStorageBarrierBit);
+
+            return _outputBuffer;
+        }
+
+        public StorageBufferObject ProcessRange(SaftConfig config, StorageBufferObject inputBuffer, int startIndex, int endIndex)
+        {
+            _programRange.Enable();
+            _programRange.SetUniform("u_startIndex", startIndex);
+            _programRange.SetUniform("u_endIndex", endIndex);
+
+            inputBuffer.EnableBinding(0);
+            _outputBuffer.EnableBinding(1);
+            GL.DispatchCompute((int)_processingWorkGroupCount.X, (int)_processingWorkGroupCount.Y, 1);
+            GL.MemoryBarrier(MemoryBarrierMask.ShaderStorageBarrierBit);
+
+            return _outputBuffer;
+        }
+
+        public override void Dispose()
+        {
+            _programSlice?.Dispose();
+            _programRange?.Dispose();
+            _outputBuffer?.Dispose();
+        }
+
+        protected override void CalculateLimits()
+        {
+            var width = SaftConfig.ImageWidth;
+            var height = SaftConfig.ImageHeight;
+
+            var dividers1 = MathHelper.FindNumberDividers(width);
+            var dividers2 = MathHelper.FindNumberDividers(height);
+            var size = FindWorkGroupSize2D(dividers1, dividers2, 64, 64);
+
+            _processingWorkGroupSize.X = size.X;
+            _processingWorkGroupSize.Y = size.Y;
+            _processingWorkGroupCount.X = width / size.X;
+            _processingWorkGroupCount.Y = height / size.Y;
+        }
+    }
+}
