@@ -46,7 +46,7 @@ namespace CoreLibrary.Controls
 
                 // Если изменения происходят не из метода загрузки значений в окно настроек, преобразуем
                 // в случае необходимости в мм и сохраняем. Иначе записываем как есть.
-                if (!Collections.Settings.GetBoolean("set_preferences_init"))
+                if (!Settings.GetBoolean("set_preferences_init"))
                     base.Text = MathHelper.FormatMeasureValue(
                         MathHelper.ToMeasureValueRevert(MathHelper.NumberFromString(value, 0.0), AppSettings.Unit), MeasureUnit.Mm);
                 else

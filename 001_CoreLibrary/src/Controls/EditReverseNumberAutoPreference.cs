@@ -53,7 +53,7 @@ namespace CoreLibrary.Controls
 
                 // Если изменения происходят не из метода загрузки значений в окно настроек, преобразуем
                 // в случае необходимости в дюймы и сохраняем. Иначе записываем как есть.
-                if (!Collections.Settings.GetBoolean("set_preferences_init"))
+                if (!Settings.GetBoolean("set_preferences_init"))
                 {
                     var number = MathHelper.NumberFromString(value, 0.0);
                     if (AppSettings.Unit == MeasureUnit.Inch) number = MathHelper.MmToInch(number);

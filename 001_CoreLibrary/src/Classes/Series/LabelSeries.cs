@@ -67,7 +67,7 @@ namespace CoreLibrary.Classes.Series {
                 }
                 var item = GetItem(i);
                 // Get the text to display
-                var st = LabelFormatString.Format(ActualCulture, item, point.X, point.Y, i + 1);
+                var st = StringHelper.Format(ActualCulture, LabelFormatString, item, point.X, point.Y, i + 1);
                 // Render the text
                 rc.DrawClippedText(clippingRect, pt, st, ActualTextColor, ActualFont, ActualFontSize, ActualFontWeight, 0, LabelAlignmentHorizontal, LabelAlignmentVertical);
             }

@@ -55,7 +55,7 @@ namespace CoreLibrary.Classes.Series {
                     isSelected ? SelectedItemFillColor   : ri.Color.GetActualColor(ActualFillColor),
                     isSelected ? SelectedItemStrokeColor : StrokeColor, StrokeThickness);
                 if (LabelFormatString != null) {
-                    var s = LabelFormatString.Format(ActualCulture, GetItem(i), ri.X0, ri.X1, ri.Y0, ri.Y1, ri.Title);
+                    var s = StringHelper.Format(ActualCulture, LabelFormatString, GetItem(i), ri.X0, ri.X1, ri.Y0, ri.Y1, ri.Title);
                     var lp = new ScreenPoint((rb.Left + rb.Right) / 2, (rb.Top + rb.Bottom) / 2);
                     rc.DrawClippedText(rect, lp, s, ActualTextColor, ActualFont, ActualFontSize, ActualFontWeight, 0, HorizontalAlignment.Center, VerticalAlignment.Middle);
                 }
@@ -88,7 +88,7 @@ namespace CoreLibrary.Classes.Series {
                     Position   = screenPoint,
                     Item       = item,
                     Index      = i,
-                    Text       = TrackerFormatString.Format(ActualCulture,
+                    Text       = StringHelper.Format(ActualCulture, TrackerFormatString,
                                                             item, Title,
                                                             XAxis.Title ?? "X",
                                                             XAxis.GetValue(ri.X0),

@@ -1,0 +1,67 @@
+// Stand-in for Android.App.Dialog, AlertDialog and ProgressDialog: shown/dismissed state, nothing on screen.
+using Android.Content;
+
+namespace Android.App
+{
+    /// <summary>A dialog window.</summary>
+    public partial class Dialog : Java.Lang.Object
+    {
+        public Dialog(Context context) => Context = context;
+
+        /// <summary>The context the dialog was made for.</summary>
+        public Context Context { get; }
+
+        /// <summary>Whether the dialog is showing.</summary>
+        public bool IsShowing { get; private set; }
+
+        /// <summary>Whether back cancels it.</summary>
+        public bool Cancelable { get; private set; } = true;
+
+        /// <summary>Whether a touch outside cancels it.</summary>
+        public bool CanceledOnTouchOutside { get; private set; } = true;
+
+        public virtual void Show() => IsShowing = true;
+
+        public virtual void Dismiss() => IsShowing = false;
+
+        public void SetCancelable(bool flag) => Cancelable = flag;
+
+        public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
+    }
+
+    /// <summary>A dialog with a title, a message and buttons.</summary>
+    public partial class AlertDialog : Dialog
+    {
+        public AlertDialog(Context context) : base(context)
+        {
+        }
+    }
+
+    /// <summary>Style of a progress dialog.</summary>
+    public enum ProgressDialogStyle
+    {
+        Spinner = 0,
+        Horizontal = 1
+    }
+
+    /// <summary>A dialog with a progress spinner and a message.</summary>
+    public partial class ProgressDialog : AlertDialog
+    {
+        public ProgressDialog(Context context) : base(context)
+        {
+        }
+
+        /// <summary>Whether the progress has no set amount.</summary>
+        public bool Indeterminate { get; set; }
+
+        /// <summary>The message shown.</summary>
+        public string Message { get; private set; }
+
+        /// <summary>The progress style.</summary>
+        public ProgressDialogStyle ProgressStyle { get; private set; }
+
+        public void SetMessage(string message) => Message = message;
+
+        public void SetProgressStyle(ProgressDialogStyle style) => ProgressStyle = style;
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for Android.Graphics.Drawables.Drawable: something drawable within bounds.
+using Android.Graphics;
+
+namespace Android.Graphics.Drawables
+{
+    /// <summary>Something that can be drawn within bounds.</summary>
+    public abstract partial class Drawable : Java.Lang.Object
+    {
+        /// <summary>Where the drawable is drawn.</summary>
+        public Rect Bounds { get; set; } = new Rect();
+
+        /// <summary>The opacity (a Format value).</summary>
+        public abstract int Opacity { get; }
+
+        public abstract void Draw(Canvas canvas);
+
+        public abstract void SetAlpha(int alpha);
+
+        public abstract void SetColorFilter(ColorFilter colorFilter);
+    }
+}
