@@ -51,5 +51,16 @@ namespace Jalbetor.Tests
             Assert.Contains(CoreLibrary.Resource.Attribute.state_one, button.DrawableState);
             Assert.Contains(Android.Resource.Attribute.StateChecked, button.DrawableState);
         }
+
+        [Fact]
+        public void LocaleIsStoredAndSplitIntoLanguageAndCountry()
+        {
+            var context = LocaleHelper.SetLocale(Application.Context, "pt_BR");
+            Assert.Equal("pt_BR", LocaleHelper.Language);
+            Assert.Equal("BR", context.Resources.Configuration.Locale.Country);
+            Assert.Equal("pt", Java.Util.Locale.Default.Language);
+            LocaleHelper.SetLocale(Application.Context, "en");
+            Assert.Equal("en", Java.Util.Locale.Default.ToString());
+        }
     }
 }
