@@ -7,7 +7,8 @@ namespace Device
     /// A point reflector at (<see cref="X"/>, <see cref="Y"/>, <see cref="Depth"/>) mm below the centre of the
     /// 8x4 array, in a material of <see cref="Velocity"/> m/s. A transmitter→receiver vector holds a surface
     /// (direct) wave and the echo of the point, each a Hann-windowed cosine burst of the operating frequency
-    /// centred on its arrival time. Geometry is the app's: grid index y * 8 + x, pitch 25 mm, centred
+    /// centred on its arrival time. Speed vectors (the array's velocity measurement) hold the surface wave alone,
+    /// at full amplitude. Geometry is the app's: grid index y * 8 + x, pitch 25 mm, centred
     /// (SaftMath.CalculateMatrixSensorCoordinates); the array mode's quadro columns lie on the centre line.
     /// Sampling is 1 MHz (SaftConfig.ADC_FREQUENCY), so sample k is k µs and arrival = path mm * 1000 / velocity + delay.
     /// </summary>
@@ -45,15 +46,19 @@ namespace Device
 
         /// <summary>
         /// Sample <paramref name="sample"/> (µs after the shot) received at <paramref name="rx"/> when
-        /// <paramref name="tx"/> fires a burst of <paramref name="periods"/> periods at <paramref name="frequency"/> kHz.
+        /// <paramref name="tx"/> fires a burst of <paramref name="periods"/> periods at <paramref name="frequency"/> kHz:
+        /// the echo plus the weaker surface wave, or with <paramref name="speed"/> the surface wave alone.
         /// </summary>
-        public static short Sample((float X, float Y) tx, (float X, float Y) rx, int sample, int frequency, float periods)
+        public static short Sample((float X, float Y) tx, (float X, float Y) rx, int sample, int frequency, float periods,
+            bool speed = false)
         {
             var surface = Distance(tx.X, tx.Y, 0, rx.X, rx.Y, 0);
-            var echo = Distance(tx.X, tx.Y, 0, X, Y, Depth) + Distance(X, Y, Depth, rx.X, rx.Y, 0);
-            var value = Burst(sample - Arrival(echo), frequency, periods);
-            if (surface > 0)
-                value += SurfaceWave * Burst(sample - Arrival(surface), frequency, periods);
+            var value = surface > 0 ? Burst(sample - Arrival(surface), frequency, periods) : 0f;
+            if (!speed)
+            {
+                var echo = Distance(tx.X, tx.Y, 0, X, Y, Depth) + Distance(X, Y, Depth, rx.X, rx.Y, 0);
+                value = SurfaceWave * value + Burst(sample - Arrival(echo), frequency, periods);
+            }
             return (short)Math.Round(Amplitude * value);
         }
 
@@ -62,10 +67,10 @@ namespace Device
         /// <paramref name="offset"/> on, <paramref name="stride"/> apart.
         /// </summary>
         public static void Fill(short[] target, int offset, int stride, (float X, float Y) tx, (float X, float Y) rx,
-            int length, int frequency, float periods)
+            int length, int frequency, float periods, bool speed = false)
         {
             for (int k = 0; k < length; k++)
-                target[offset + k * stride] = Sample(tx, rx, k, frequency, periods);
+                target[offset + k * stride] = Sample(tx, rx, k, frequency, periods, speed);
         }
 
         private static float Arrival(float pathMm) => pathMm * 1000f / Velocity + Delay;
