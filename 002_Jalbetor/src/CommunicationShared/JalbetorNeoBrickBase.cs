@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using CommunicationShared.Bricks;
 using CommunicationShared.Constants;
-using CommunicationShared.Utility;
-using LogShared;
 using PortClientShared;
 
 namespace CommunicationShared

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Newtonsoft.Json;
+using CoreLibrary.RALNONO;
 using PortClientShared;
 using Android.Content;
 using Android.OS;
