@@ -52,14 +52,7 @@ namespace Device
         public static short Sample((float X, float Y) tx, (float X, float Y) rx, int sample, int frequency, float periods,
             bool speed = false)
         {
-            var surface = Distance(tx.X, tx.Y, 0, rx.X, rx.Y, 0);
-            var value = surface > 0 ? Burst(sample - Arrival(surface), frequency, periods) : 0f;
-            if (!speed)
-            {
-                var echo = Distance(tx.X, tx.Y, 0, X, Y, Depth) + Distance(X, Y, Depth, rx.X, rx.Y, 0);
-                value = SurfaceWave * value + Burst(sample - Arrival(echo), frequency, periods);
-            }
-            return (short)Math.Round(Amplitude * value);
+            return Value(Arrivals(tx, rx, speed), sample, frequency, periods);
         }
 
         /// <summary>
@@ -69,8 +62,24 @@ namespace Device
         public static void Fill(short[] target, int offset, int stride, (float X, float Y) tx, (float X, float Y) rx,
             int length, int frequency, float periods, bool speed = false)
         {
+            var arrivals = Arrivals(tx, rx, speed);
             for (int k = 0; k < length; k++)
-                target[offset + k * stride] = Sample(tx, rx, k, frequency, periods, speed);
+                target[offset + k * stride] = Value(arrivals, k, frequency, periods);
+        }
+
+        // Arrival (samples) of the surface wave (NaN for tx = rx) and of the echo (NaN for speed vectors).
+        private static (float Surface, float Echo) Arrivals((float X, float Y) tx, (float X, float Y) rx, bool speed)
+        {
+            var surface = Distance(tx.X, tx.Y, 0, rx.X, rx.Y, 0);
+            var echo = Distance(tx.X, tx.Y, 0, X, Y, Depth) + Distance(X, Y, Depth, rx.X, rx.Y, 0);
+            return (surface > 0 ? Arrival(surface) : float.NaN, speed ? float.NaN : Arrival(echo));
+        }
+
+        private static short Value((float Surface, float Echo) arrivals, int sample, int frequency, float periods)
+        {
+            var surface = float.IsNaN(arrivals.Surface) ? 0f : Burst(sample - arrivals.Surface, frequency, periods);
+            var value = float.IsNaN(arrivals.Echo) ? surface : SurfaceWave * surface + Burst(sample - arrivals.Echo, frequency, periods);
+            return (short)Math.Round(Amplitude * value);
         }
 
         private static float Arrival(float pathMm) => pathMm * 1000f / Velocity + Delay;
