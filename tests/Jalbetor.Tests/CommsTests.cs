@@ -186,7 +186,12 @@ namespace Jalbetor.Tests
         {
             Unit = CommsTests.StartUnit(address);
             Slave = slaveAddress == null ? null : CommsTests.StartUnit(slaveAddress);
-            new Thread(Engine.Start) { IsBackground = true }.Start();
+            // As ConnectionManager runs it: a failing loop ends quietly.
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                try { Engine.Start(); }
+                catch (Exception) { }
+            });
             if (connect)
                 Assert.True(Connect(Slave == null ? StartPairCommunicationMessage.New8x4(address)
                     : StartPairCommunicationMessage.New16x4(address, slaveAddress)));
