@@ -32,16 +32,19 @@ namespace Device
         /// <summary>Amplitude of the surface wave relative to the echo.</summary>
         public static float SurfaceWave { get; set; } = 0.25f;
 
-        /// <summary>Position (x, y) in mm of element 0..31 of the 8x4 grid (index y * 8 + x).</summary>
-        public static (float X, float Y) Element(int element)
+        /// <summary>
+        /// Position (x, y) in mm of an element of the grid (index y * columns + x, 4 rows): 8 columns for one 8x4
+        /// unit, 16 for a 16x4 pair (master columns 0..7, slave 8..15).
+        /// </summary>
+        public static (float X, float Y) Element(int element, int columns = 8)
         {
-            return (SensorStep * (element % 8) - 3.5f * SensorStep, SensorStep * (element / 8) - 1.5f * SensorStep);
+            return (Column(element % columns, columns).X, SensorStep * (element / columns) - 1.5f * SensorStep);
         }
 
-        /// <summary>Position (x, 0) in mm of quadro column 0..7 (its four elements fire as one, array mode).</summary>
-        public static (float X, float Y) Column(int column)
+        /// <summary>Position (x, 0) in mm of a quadro column (its four elements fire as one, array mode).</summary>
+        public static (float X, float Y) Column(int column, int columns = 8)
         {
-            return (SensorStep * column - 3.5f * SensorStep, 0f);
+            return (SensorStep * column - (columns - 1) / 2f * SensorStep, 0f);
         }
 
         /// <summary>

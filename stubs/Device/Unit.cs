@@ -254,11 +254,12 @@ namespace Device
         // The frames of one shot in the given measuring state; built once per set of settings.
         private List<byte[]> Frames(int state)
         {
-            var key = $"{state} {VectorLength} {Averaging} {Frequency} {Periods} {SingleTransmitter} {QuadroTransmitter} {_pair1} {_pair2} " +
+            var key = $"{state} {MainState} {VectorLength} {Averaging} {Frequency} {Periods} {SingleTransmitter} {QuadroTransmitter} {_pair1} {_pair2} " +
                       $"{Reflector.Depth} {Reflector.X} {Reflector.Y} {Reflector.Velocity} {Reflector.Delay} {Reflector.SurfaceWave}";
             if (key == _framesKey)
                 return _frames;
             var frames = new List<byte[]>();
+            var shots = Columns - 1;
             switch (state)
             {
                 case 1:
@@ -275,33 +276,33 @@ namespace Device
                     break;
                 case 5:
                 case 6:
-                    // Speed shots -7..-1, then linear shots 0..6: shot s pairs quadro column s with columns s+1..7.
-                    for (int s = 0; s < 7; s++)
-                        frames.Add(state == 5 ? Raw(5, s - 7, Reflector.Column(s), true) : Sorted(6, s - 7, s, true));
-                    for (int s = 0; s < 7; s++)
-                        frames.Add(state == 5 ? Raw(5, s, Reflector.Column(s), false) : Sorted(6, s, s, false));
+                    // Speed shots -shots..-1, then linear shots 0..shots-1: shot s fires quadro column s.
+                    for (int s = 0; s < shots; s++)
+                        frames.Add(state == 5 ? Raw(5, s - shots, Reflector.Column(s, Columns), true) : Sorted(6, s - shots, s, true));
+                    for (int s = 0; s < shots; s++)
+                        frames.Add(state == 5 ? Raw(5, s, Reflector.Column(s, Columns), false) : Sorted(6, s, s, false));
                     break;
                 case 7:
                 case 8:
-                    // Speed shots as in the array mode (raw for 7, sorted for 8), then one raw shot per element.
-                    for (int s = 0; s < 7; s++)
-                        frames.Add(state == 7 ? Raw(7, s - 7, Reflector.Column(s), true) : Sorted(8, s - 7, s, true));
-                    for (int i = 0; i < 32; i++)
-                        frames.Add(Raw(state, i, Reflector.Element(i), false));
+                    // Speed shots as in the array mode (raw for 7, sorted for 8), then one raw shot per element of the grid.
+                    for (int s = 0; s < shots; s++)
+                        frames.Add(state == 7 ? Raw(7, s - shots, Reflector.Column(s, Columns), true) : Sorted(8, s - shots, s, true));
+                    for (int i = 0; i < Columns * 4; i++)
+                        frames.Add(Raw(state, i, Reflector.Element(i, Columns), false));
                     break;
                 case 9:
                     // Frames 0..8 hold noise, frames 9..40 the surface wave of element 0..31 at every element.
                     for (int i = 0; i < 9; i++)
                         frames.Add(Noise(9, i));
                     for (int i = 0; i < 32; i++)
-                        frames.Add(Raw(9, 9 + i, Reflector.Element(i), true));
+                        frames.Add(Raw(9, 9 + i, Element(i), true));
                     break;
                 case 13:
                     frames.Add(Raw(13, 0, Column(QuadroTransmitter), false));
                     break;
                 case 14:
                     for (int i = 0; i < 32; i++)
-                        frames.Add(Raw(14, i, Reflector.Element(i), false));
+                        frames.Add(Raw(14, i, Element(i), false));
                     break;
             }
             _frames = frames;
@@ -309,29 +310,39 @@ namespace Device
             return frames;
         }
 
-        private static (float X, float Y)? Element(int element) => element >= 0 && element < 32 ? Reflector.Element(element) : ((float X, float Y)?)null;
+        // The grid is 8 columns wide, or 16 for a 16x4 pair (MAIN STATE 2 master, 4 slave); the slave's columns are 8..15.
+        private int Columns => MainState == 2 || MainState == 4 ? 16 : 8;
 
-        private static (float X, float Y)? Column(int column) => column >= 0 && column < 8 ? Reflector.Column(column) : ((float X, float Y)?)null;
+        private int FirstColumn => MainState == 4 ? 8 : 0;
 
-        // 32 channels interleaved sample by sample (payload[s * 32 + ch]); channel ch is element ch. No transmitter: silence.
+        // Position of the unit's own element 0..31 (index y * 8 + x) or quadro column 0..7; -1 is none.
+        private (float X, float Y)? Element(int element) =>
+            element >= 0 && element < 32 ? Reflector.Element(element / 8 * Columns + element % 8 + FirstColumn, Columns) : ((float X, float Y)?)null;
+
+        private (float X, float Y)? Column(int column) =>
+            column >= 0 && column < 8 ? Reflector.Column(column + FirstColumn, Columns) : ((float X, float Y)?)null;
+
+        // 32 channels interleaved sample by sample (payload[s * 32 + ch]); channel ch is the unit's element ch. No transmitter: silence.
         private byte[] Raw(int type, int index, (float X, float Y)? tx, bool speed)
         {
             var samples = new short[VectorLength * 32];
             if (tx.HasValue)
             {
                 for (int ch = 0; ch < 32; ch++)
-                    Reflector.Fill(samples, ch, 32, tx.Value, Reflector.Element(ch), VectorLength, Frequency, Periods, speed);
+                    Reflector.Fill(samples, ch, 32, tx.Value, Element(ch).Value, VectorLength, Frequency, Periods, speed);
             }
             return Frame(type, index, VectorLength, 32, samples);
         }
 
-        // Vectors one after another: vector j pairs quadro column s with column s + 1 + j.
+        // Vectors one after another: vector j pairs quadro column s with the j-th of the unit's columns beyond s; a
+        // shot with none of them carries one silent vector.
         private byte[] Sorted(int type, int index, int s, bool speed)
         {
-            var count = 7 - s;
+            var first = Math.Max(s + 1, FirstColumn);
+            var count = Math.Max(FirstColumn + 8 - first, 1);
             var samples = new short[VectorLength * count];
-            for (int j = 0; j < count; j++)
-                Reflector.Fill(samples, j * VectorLength, 1, Reflector.Column(s), Reflector.Column(s + 1 + j), VectorLength, Frequency, Periods, speed);
+            for (int r = first; r < FirstColumn + 8; r++)
+                Reflector.Fill(samples, (r - first) * VectorLength, 1, Reflector.Column(s, Columns), Reflector.Column(r, Columns), VectorLength, Frequency, Periods, speed);
             return Frame(type, index, VectorLength, count, samples);
         }
 

@@ -461,7 +461,7 @@ namespace CommunicationShared
         {
             if (index < 0)
             {
-                ProcessSpeed(index, false);
+                ProcessSpeed(index, true);
                 return;
             }
 

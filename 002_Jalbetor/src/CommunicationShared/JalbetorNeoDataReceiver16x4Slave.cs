@@ -386,7 +386,7 @@ namespace CommunicationShared
 
             if (index < 0)
             {
-                ProcessSpeed(index, false);
+                ProcessSpeed(index, true);
                 return;
             }
 
@@ -464,7 +464,7 @@ namespace CommunicationShared
         {
             if (index < 0)
             {
-                ProcessSpeed(index, false);
+                ProcessSpeed(index, true);
                 return;
             }
 
