@@ -6,7 +6,6 @@ using CoreLibrary.RALNONO;
 using PortClientShared;
 using Android.Content;
 using Android.OS;
-using Android.Media;
 
 namespace CommunicationShared
 {
