@@ -153,16 +153,21 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
-        public void Pair16x4_ConnectsBothUnits_AndMergesTheirAscans()
+        public void Pair16x4_SplitsTheTransmitter_AndMergesBothAscans()
         {
             using (var link = new CommsLink("127.0.3.12", "127.0.3.13"))
             {
+                // Quadro column 10 of the 16-column pair is the slave's column 2.
+                link.Engine.PushMessage(new SetQuadro16x4TransmitterMessage(10));
                 var data = CommsLink.Await<short[]>(h => link.Engine.AscanAnalysisFullDataReceivedEvent += h,
-                    () => link.Engine.PushMessage(new SetMeasuringStateMessage(DeviceMeasurementStates.ASCAN_SINGLE)));
+                    () => link.Engine.PushMessage(new SetMeasuringStateMessage(DeviceMeasurementStates.ASCAN_QUADRO)));
 
                 Assert.Equal((2, 4), (link.Unit.MainState, link.Slave.MainState));
+                Assert.Equal((-1, 2), (link.Unit.QuadroTransmitter, link.Slave.QuadroTransmitter));
                 Assert.Equal(64 * 4096, data.Length);
-                Assert.Contains(data.Take(8 * 4096), x => x != 0);
+                // Eight-vector groups alternate master, slave; only the slave fired.
+                Assert.All(data.Take(8 * 4096), x => Assert.Equal(0, x));
+                Assert.Contains(data.Skip(8 * 4096).Take(8 * 4096), x => x != 0);
             }
         }
 
