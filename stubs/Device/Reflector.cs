@@ -8,7 +8,7 @@ namespace Device
     /// 8x4 array, in a material of <see cref="Velocity"/> m/s. A transmitter→receiver vector holds a surface
     /// (direct) wave and the echo of the point, each a Hann-windowed cosine burst of the operating frequency
     /// centred on its arrival time. Speed vectors (the array's velocity measurement) hold the surface wave alone,
-    /// at full amplitude. Geometry is the app's: grid index y * 8 + x, pitch 25 mm, centred
+    /// at full amplitude. Geometry is the app's: grid index y * columns + x, pitch 25 mm, centred
     /// (SaftMath.CalculateMatrixSensorCoordinates); the array mode's quadro columns lie on the centre line.
     /// Sampling is 1 MHz (SaftConfig.ADC_FREQUENCY), so sample k is k µs and arrival = path mm * 1000 / velocity + delay.
     /// </summary>
