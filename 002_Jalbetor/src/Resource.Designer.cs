@@ -8,71 +8,89 @@ namespace Jalbetor
 		public partial class Attribute
 		{
 			
-			public const int allow_number_pad = 2130903040;
+			public const int allow_number_pad = 2130837504;
 			
-			public const int custom_pad_name = 2130903041;
+			public const int @checked = 2130837505;
 			
-			public const int cw_entries = 2130903042;
+			public const int custom_pad_name = 2130837506;
 			
-			public const int decimals = 2130903043;
+			public const int cw_entries = 2130837507;
 			
-			public const int defaultBackground = 2130903044;
+			public const int decimals = 2130837508;
 			
-			public const int hintText = 2130903045;
+			public const int defaultBackground = 2130837509;
 			
-			public const int icon1 = 2130903046;
+			public const int enabled = 2130837510;
 			
-			public const int icon2 = 2130903047;
+			public const int entries = 2130837511;
 			
-			public const int icon3 = 2130903048;
+			public const int hintText = 2130837512;
 			
-			public const int listKeys = 2130903049;
+			public const int icon1 = 2130837513;
 			
-			public const int listValues = 2130903050;
+			public const int icon2 = 2130837514;
 			
-			public const int maxval = 2130903051;
+			public const int icon3 = 2130837515;
 			
-			public const int minval = 2130903052;
+			public const int listKeys = 2130837516;
 			
-			public const int selectedKey = 2130903053;
+			public const int listValues = 2130837517;
 			
-			public const int sound = 2130903054;
+			public const int maxval = 2130837518;
 			
-			public const int step = 2130903055;
+			public const int minval = 2130837519;
 			
-			public const int sw_checked = 2130903056;
+			public const int selectedKey = 2130837520;
 			
-			public const int tb_decimals = 2130903057;
+			public const int sound = 2130837521;
 			
-			public const int tb_title = 2130903058;
+			public const int src = 2130837522;
 			
-			public const int tb_unit = 2130903059;
+			public const int step = 2130837523;
 			
-			public const int tb_value = 2130903060;
+			public const int sw_checked = 2130837524;
 			
-			public const int tcl_allow_uncheck = 2130903061;
+			public const int tb_decimals = 2130837525;
 			
-			public const int tcl_checked = 2130903062;
+			public const int tb_title = 2130837526;
 			
-			public const int tl_divider = 2130903063;
+			public const int tb_unit = 2130837527;
 			
-			public const int tl_orientation = 2130903064;
+			public const int tb_value = 2130837528;
 			
-			public const int tl_showDivider = 2130903065;
+			public const int tcl_allow_uncheck = 2130837529;
 			
-			public const int toggle = 2130903066;
+			public const int tcl_checked = 2130837530;
 			
-			public const int type_variant = 2130903067;
+			public const int text = 2130837531;
 			
-			public const int value = 2130903068;
+			public const int textColor = 2130837532;
 			
-			public const int vibrate = 2130903069;
+			public const int textSize = 2130837533;
 			
-			public const int w_disabled_hint = 2130903070;
+			public const int textStyle = 2130837534;
 			
-			public const int w_highlight_title = 2130903071;
+			public const int title = 2130837535;
 			
-			public const int w_hint = 2130903072;
+			public const int tl_divider = 2130837536;
+			
+			public const int tl_orientation = 2130837537;
+			
+			public const int tl_showDivider = 2130837538;
+			
+			public const int toggle = 2130837539;
+			
+			public const int type_variant = 2130837540;
+			
+			public const int value = 2130837541;
+			
+			public const int vibrate = 2130837542;
+			
+			public const int w_disabled_hint = 2130837543;
+			
+			public const int w_highlight_title = 2130837544;
+			
+			public const int w_hint = 2130837545;
 		}
 		
 		public partial class Color
@@ -3503,19 +3521,19 @@ namespace Jalbetor
 		{
 			
 			public static int[] Widget = new int[] {
-					16843233,
-					2130903070,
-					2130903071,
-					2130903072};
+					2130837535,
+					2130837543,
+					2130837544,
+					2130837545};
 			
 			public static int[] TextWidget = new int[] {
-					16843087};
+					2130837531};
 			
 			public static int[] CollectionWidget = new int[] {
-					2130903042,
-					2130903049,
-					2130903050,
-					2130903053};
+					2130837507,
+					2130837516,
+					2130837517,
+					2130837520};
 			
 			public const int CollectionWidget_cw_entries = 0;
 			
@@ -3526,13 +3544,13 @@ namespace Jalbetor
 			public const int CollectionWidget_selectedKey = 3;
 			
 			public static int[] NumericWidget = new int[] {
-					2130903040,
-					2130903041,
-					2130903043,
-					2130903051,
-					2130903052,
-					2130903055,
-					2130903068};
+					2130837504,
+					2130837506,
+					2130837508,
+					2130837518,
+					2130837519,
+					2130837523,
+					2130837541};
 			
 			public const int NumericWidget_allow_number_pad = 0;
 			
@@ -3549,15 +3567,15 @@ namespace Jalbetor
 			public const int NumericWidget_value = 6;
 			
 			public static int[] SwitcherWidget = new int[] {
-					2130903056};
+					2130837524};
 			
 			public const int SwitcherWidget_sw_checked = 0;
 			
 			public static int[] TopBarItem = new int[] {
-					2130903057,
-					2130903058,
-					2130903059,
-					2130903060};
+					2130837525,
+					2130837526,
+					2130837527,
+					2130837528};
 			
 			public const int TopBarItem_tb_decimals = 0;
 			
@@ -3568,37 +3586,37 @@ namespace Jalbetor
 			public const int TopBarItem_tb_value = 3;
 			
 			public static int[] Button = new int[] {
-					16842766,
-					16843014,
-					2130903044,
-					2130903045,
-					2130903054,
-					2130903069};
+					2130837510,
+					2130837505,
+					2130837509,
+					2130837512,
+					2130837521,
+					2130837542};
 			
 			public static int[] SingleIconButton = new int[] {
-					16842901,
-					16842903,
-					16842904,
-					16843033,
-					16843087,
-					2130903067};
+					2130837533,
+					2130837534,
+					2130837532,
+					2130837522,
+					2130837531,
+					2130837540};
 			
 			public static int[] MultiIconButton = new int[] {
-					16842930,
-					2130903046,
-					2130903047,
-					2130903048};
+					2130837511,
+					2130837513,
+					2130837514,
+					2130837515};
 			
 			public static int[] KeyboardButton = new int[] {
-					16843014,
-					2130903054,
-					2130903066,
-					2130903069};
+					2130837505,
+					2130837521,
+					2130837539,
+					2130837542};
 			
 			public static int[] TabsLayout = new int[] {
-					2130903063,
-					2130903064,
-					2130903065};
+					2130837536,
+					2130837537,
+					2130837538};
 			
 			public const int TabsLayout_tl_divider = 0;
 			
@@ -3607,8 +3625,8 @@ namespace Jalbetor
 			public const int TabsLayout_tl_showDivider = 2;
 			
 			public static int[] TabsCheckableLayout = new int[] {
-					2130903061,
-					2130903062};
+					2130837529,
+					2130837530};
 			
 			public const int TabsCheckableLayout_tcl_allow_uncheck = 0;
 			
