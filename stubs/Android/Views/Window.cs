@@ -1,4 +1,4 @@
-// Stand-in for Android.Views.Window: flags and the decor view (the screen-sized root of an activity's views).
+// Stand-in for Android.Views.Window: flags, features and the decor view (the screen-sized root of an activity's views).
 using Android.Content;
 using Android.Widget;
 
@@ -8,15 +8,21 @@ namespace Android.Views
     [System.Flags]
     public enum WindowManagerFlags
     {
+        NotFocusable = 0x8,
         KeepScreenOn = 0x80,
-        Fullscreen = 0x400,
-        NotFocusable = 0x8
+        Fullscreen = 0x400
+    }
+
+    /// <summary>Window features.</summary>
+    public enum WindowFeatures
+    {
+        NoTitle = 1
     }
 
     /// <summary>An activity's window.</summary>
     public partial class Window : Java.Lang.Object
     {
-        private View _decorView;
+        private ViewGroup _decorView;
 
         public Window(Context context) => Context = context;
 
@@ -27,12 +33,38 @@ namespace Android.Views
         public WindowManagerFlags Flags { get; private set; }
 
         /// <summary>The root view, as large as the window.</summary>
-        public View DecorView => _decorView ?? (_decorView = new FrameLayout(Context)
+        public View DecorView => Decor;
+
+        private ViewGroup Decor => _decorView ?? (_decorView = new FrameLayout(Context)
         {
             LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
         });
 
         public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
 
+        public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
+
+        /// <summary>Sets the flags under the mask.</summary>
+        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
+
+        /// <summary>Asks for a window feature; true when taken.</summary>
+        public bool RequestFeature(WindowFeatures featureId) => true;
+
+        /// <summary>Replaces the content with the inflated layout (filling the window).</summary>
+        public void SetContentView(int layoutResID)
+        {
+            Decor.RemoveAllViews();
+            LayoutInflater.From(Context).Inflate(layoutResID, Decor, true);
+        }
+
+        /// <summary>Replaces the content with a view (filling the window).</summary>
+        public void SetContentView(View view)
+        {
+            Decor.RemoveAllViews();
+            Decor.AddView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+        }
+
+        /// <summary>A view of the window by id.</summary>
+        public View FindViewById(int id) => Decor.FindViewById(id);
     }
 }

@@ -28,5 +28,23 @@ namespace Android.Widget
         protected FrameLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
+
+        internal override ViewGroup.LayoutParams CreateLayoutParams(int width, int height) => new LayoutParams(width, height);
+
+        /// <summary>Layout params with a gravity.</summary>
+        public new partial class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+
+            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) => Gravity = gravity;
+
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source)
+            {
+            }
+
+            public GravityFlags Gravity { get; set; } = (GravityFlags) (-1);
+        }
     }
 }
