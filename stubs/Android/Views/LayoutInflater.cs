@@ -278,6 +278,9 @@ namespace Android.Content
     {
         /// <summary>The name of the layout inflater service.</summary>
         public const string LayoutInflaterService = "layout_inflater";
+
+        /// <summary>The name of the window service.</summary>
+        public const string WindowService = "window";
     }
 }
 

@@ -117,6 +117,12 @@ namespace Android.Views
             }
         }
 
+        /// <summary>Sideways shift from the laid-out place (px).</summary>
+        public float TranslationX { get; set; }
+
+        /// <summary>Vertical shift from the laid-out place (px).</summary>
+        public float TranslationY { get; set; }
+
         /// <summary>Opacity, 0 to 1.</summary>
         public float Alpha { get; set; } = 1f;
 

@@ -29,6 +29,9 @@ namespace Android.Widget
         {
         }
 
+        /// <summary>Whether taking the focus shows the soft keyboard (there is none here).</summary>
+        public bool ShowSoftInputOnFocus { get; set; } = true;
+
         /// <summary>The cursor position (0 after the text is set).</summary>
         public int SelectionStart { get; private set; }
 

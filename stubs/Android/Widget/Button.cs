@@ -1,0 +1,47 @@
+// Stand-in for Android.Widget.Button, CheckBox and ScrollView: a clickable text view, a checkable one, and a scrolling frame.
+using System;
+using Android.Content;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    /// <summary>A text view that acts as a button (clickable).</summary>
+    public partial class Button : TextView
+    {
+        public Button(Context context) : base(context) => Clickable = true;
+
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) => Clickable = true;
+
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) => Clickable = true;
+
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) => Clickable = true;
+
+        protected Button(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) => Clickable = true;
+    }
+
+    /// <summary>A frame whose one child can be taller than the frame; nothing scrolls on screen.</summary>
+    public partial class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context) : base(context)
+        {
+        }
+
+        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        protected ScrollView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        /// <summary>The vertical scroll offset.</summary>
+        public int ScrollY { get; private set; }
+
+        public void ScrollTo(int x, int y) => ScrollY = y;
+    }
+}
