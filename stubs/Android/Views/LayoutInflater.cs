@@ -24,9 +24,15 @@ namespace Android.Views
         /// <summary>The context views are made with.</summary>
         public Context Context { get; }
 
-        /// <summary>The inflater of a context.</summary>
-        public static LayoutInflater From(Context context) =>
-            context.GetSystemService(Context.LayoutInflaterService) as LayoutInflater ?? new LayoutInflater(context);
+        /// <summary>The inflater of a context (the service's, made for this context so that views get it).</summary>
+        public static LayoutInflater From(Context context)
+        {
+            var inflater = context.GetSystemService(Context.LayoutInflaterService) as LayoutInflater ?? new LayoutInflater(context);
+            return inflater.Context == context ? inflater : inflater.CloneInContext(context);
+        }
+
+        /// <summary>An inflater like this one for another context.</summary>
+        public virtual LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext);
 
         [ModuleInitializer]
         internal static void Register() => AppHost.SystemServices[Context.LayoutInflaterService] = c => new LayoutInflater(c);

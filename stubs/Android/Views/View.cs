@@ -43,7 +43,8 @@ namespace Android.Views
         private const long LongPressTimeout = 500;
 
         private int _left, _top, _right, _bottom;
-        private bool _laidOut;
+        private bool _laidOut, _hasLayout;
+        private ViewGroup.LayoutParams _layoutParams;
         private bool _pressed;
         private bool _longClickable;
         private ViewStates _visibility;
@@ -101,7 +102,12 @@ namespace Android.Views
         public virtual ViewStates Visibility
         {
             get => _visibility;
-            set => _visibility = value;
+            set
+            {
+                if (_visibility == value) return;
+                _visibility = value;
+                RequestLayout();
+            }
         }
 
         /// <summary>Whether this view and all its parents are visible.</summary>
@@ -133,7 +139,15 @@ namespace Android.Views
         public virtual bool Activated { get; set; }
 
         /// <summary>How the parent sizes this view.</summary>
-        public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
+        public virtual ViewGroup.LayoutParams LayoutParameters
+        {
+            get => _layoutParams;
+            set
+            {
+                _layoutParams = value;
+                RequestLayout();
+            }
+        }
 
         /// <summary>Width in pixels: as laid out, else the fixed size, the parent's (or window's) for match_parent, 0 for wrap_content.</summary>
         public int Width => _laidOut ? _right - _left : Size(LayoutParameters?.Width, true);
@@ -160,13 +174,14 @@ namespace Android.Views
 
         public void SetMinimumWidth(int minWidth) => MinimumWidth = minWidth;
 
-        public int Left => _left;
+        /// <summary>The left edge in the parent: as laid out, else where the parent places it.</summary>
+        public int Left => _laidOut ? _left : (Parent as ViewGroup)?.ChildOffset(this, true) ?? 0;
 
-        public int Top => _top;
+        public int Top => _laidOut ? _top : (Parent as ViewGroup)?.ChildOffset(this, false) ?? 0;
 
-        public int Right => _laidOut ? _right : _left + Width;
+        public int Right => _laidOut ? _right : Left + Width;
 
-        public int Bottom => _laidOut ? _bottom : _top + Height;
+        public int Bottom => _laidOut ? _bottom : Top + Height;
 
         /// <summary>Raised when Layout moves or resizes the view.</summary>
         public event EventHandler<LayoutChangeEventArgs> LayoutChange;
@@ -174,21 +189,60 @@ namespace Android.Views
         /// <summary>Places the view (relative to its parent).</summary>
         public void Layout(int l, int t, int r, int b)
         {
-            var old = (_left, _top, _right, _bottom, _laidOut);
+            var old = (_left, _top, _right, _bottom, _hasLayout);
             _left = l;
             _top = t;
             _right = r;
             _bottom = b;
-            _laidOut = true;
-            if (!old._laidOut || old != (l, t, r, b, true))
+            _laidOut = _hasLayout = true;
+            if (old != (l, t, r, b, true))
             {
                 LayoutChange?.Invoke(this, new LayoutChangeEventArgs(l, t, r, b, old._left, old._top, old._right, old._bottom));
             }
         }
 
-        /// <summary>Asks the tree to lay out again; the sizes here follow the layout params at once.</summary>
+        /// <summary>Asks for a layout pass of the window this view is in (queued on the main thread); views in no window are not laid out.</summary>
         public virtual void RequestLayout()
         {
+            var root = RootView;
+            if (!root.IsWindowRoot || root._layoutQueued) return;
+            root._layoutQueued = true;
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                root._layoutQueued = false;
+                root.ClearLayout();
+                root.Place();
+            });
+        }
+
+        /// <summary>Whether this view is the root of a window (its decor view).</summary>
+        internal bool IsWindowRoot { get; set; }
+
+        private bool _layoutQueued;
+
+        /// <summary>Forgets the laid-out bounds of this view and its subtree, so that sizes and places follow the layout params again.</summary>
+        private void ClearLayout()
+        {
+            _laidOut = false;
+            if (this is ViewGroup group)
+            {
+                for (var i = 0; i < group.ChildCount; i++) group.GetChildAt(i).ClearLayout();
+            }
+        }
+
+        /// <summary>Lays out this view where its parent places it with its size, then its visible children.</summary>
+        private void Place()
+        {
+            int l = Left, t = Top, w = Width, h = Height;
+            Layout(l, t, l + w, t + h);
+            if (this is ViewGroup group)
+            {
+                for (var i = 0; i < group.ChildCount; i++)
+                {
+                    var child = group.GetChildAt(i);
+                    if (child.Visibility != ViewStates.Gone) child.Place();
+                }
+            }
         }
 
         /// <summary>The width found by the last Measure.</summary>
@@ -220,8 +274,8 @@ namespace Android.Views
             int x = 0, y = 0;
             for (var view = this; view != null; view = view.Parent as View)
             {
-                x += view._left;
-                y += view._top;
+                x += view.Left;
+                y += view.Top;
             }
             location[0] = x;
             location[1] = y;

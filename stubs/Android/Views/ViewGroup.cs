@@ -53,8 +53,8 @@ namespace Android.Views
         public virtual void AddView(View child, int index, LayoutParams @params)
         {
             if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
-            child.LayoutParameters = @params;
             child.Parent = this;
+            child.LayoutParameters = @params;
             _children.Insert(index < 0 ? _children.Count : index, child);
         }
 
@@ -81,6 +81,7 @@ namespace Android.Views
 
         private void Detach(View child)
         {
+            RequestLayout();
             child.Parent = null;
             if (_touchTarget == child) _touchTarget = null;
         }
@@ -90,6 +91,25 @@ namespace Android.Views
 
         /// <summary>Layout params of this group's kind for a child read from a layout (the inflater fills them in).</summary>
         internal virtual LayoutParams CreateLayoutParams(int width, int height) => new MarginLayoutParams(width, height);
+
+        /// <summary>Where this group places a child that was not laid out (its left edge, or top edge), after its margin.</summary>
+        internal virtual int ChildOffset(View child, bool left) =>
+            child.LayoutParameters is MarginLayoutParams m ? (left ? m.LeftMargin : m.TopMargin) : 0;
+
+        /// <summary>The offset of a child stacked after the visible children before it (with their margins) along one axis.</summary>
+        internal int StackOffset(View child, bool left)
+        {
+            var offset = 0;
+            for (var i = 0; i < ChildCount; i++)
+            {
+                var other = GetChildAt(i);
+                if (other == child) break;
+                if (other.Visibility == ViewStates.Gone) continue;
+                var m = other.LayoutParameters as MarginLayoutParams;
+                offset += (left ? other.Width : other.Height) + (m == null ? 0 : left ? m.LeftMargin + m.RightMargin : m.TopMargin + m.BottomMargin);
+            }
+            return offset;
+        }
 
         /// <summary>The size this group gives a child along one axis, or null for the child's own rule.</summary>
         internal virtual int? ChildSize(View child, bool width) => null;

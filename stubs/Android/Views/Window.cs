@@ -37,6 +37,7 @@ namespace Android.Views
 
         private ViewGroup Decor => _decorView ?? (_decorView = new FrameLayout(Context)
         {
+            IsWindowRoot = true,
             LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
         });
 

@@ -195,13 +195,10 @@ namespace Android.Widget
             for (var i = 0; i < ChildCount; i++) old.Add(GetChildAt(i));
             RemoveAllViews();
             var count = _adapter?.Count ?? 0;
-            var top = 0;
             for (var i = 0; i < count; i++)
             {
                 var row = _adapter.GetView(i, i < old.Count ? old[i] : null, this);
                 AddView(row, row.LayoutParameters ?? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent));
-                row.Layout(0, top, row.Width, top + row.Height);
-                top += row.Height;
             }
             UpdateChecked();
         }
@@ -214,6 +211,9 @@ namespace Android.Widget
                 GetChildAt(i).Activated = _checked.Contains(i);
             }
         }
+
+        /// <summary>Rows are stacked top to bottom.</summary>
+        internal override int ChildOffset(View child, bool left) => base.ChildOffset(child, left) + (left ? 0 : StackOffset(child, false));
 
         /// <summary>A tap on a row clicks the item; a held one long-clicks it first.</summary>
         public override bool OnTouchEvent(MotionEvent e)

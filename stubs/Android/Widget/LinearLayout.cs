@@ -98,6 +98,10 @@ namespace Android.Widget
             return Math.Max(0, width ? lp.Width : lp.Height) + (int) (room * lp.Weight / total);
         }
 
+        /// <summary>Along the orientation a child comes after the visible children before it.</summary>
+        internal override int ChildOffset(View child, bool left) =>
+            base.ChildOffset(child, left) + (left == (Orientation == Orientation.Horizontal) ? StackOffset(child, left) : 0);
+
         /// <summary>Layout params with a weight and a gravity.</summary>
         public new partial class LayoutParams : MarginLayoutParams
         {

@@ -40,7 +40,7 @@ namespace Android.Support.V7.Widget
         public virtual void SetLayoutManager(LayoutManager layout)
         {
             _layoutManager = layout;
-            LayoutItems();
+            RequestLayout();
         }
 
         public Adapter GetAdapter() => _adapter;
@@ -100,7 +100,6 @@ namespace Android.Support.V7.Widget
                 if (i >= _holders.Count || _holders[i].ItemViewType != _adapter.GetItemViewType(i)) AddHolder(i, false);
                 Bind(i);
             }
-            LayoutItems();
         }
 
         internal void ItemRangeChanged(int start, int count)
@@ -112,14 +111,12 @@ namespace Android.Support.V7.Widget
         {
             for (var i = start; i < start + count; i++) AddHolder(i, true);
             Renumber();
-            LayoutItems();
         }
 
         internal void ItemRangeRemoved(int start, int count)
         {
             for (var i = start + count - 1; i >= start; i--) RemoveHolder(i);
             Renumber();
-            LayoutItems();
         }
 
         internal void ItemMoved(int from, int to)
@@ -130,7 +127,6 @@ namespace Android.Support.V7.Widget
             RemoveView(holder.ItemView);
             AddView(holder.ItemView, to, holder.ItemView.LayoutParameters);
             Renumber();
-            LayoutItems();
         }
 
         private void AddHolder(int position, bool bind)
@@ -163,20 +159,11 @@ namespace Android.Support.V7.Widget
             for (var i = 0; i < _holders.Count; i++) _holders[i].AdapterPosition = _holders[i].LayoutPosition = i;
         }
 
-        /// <summary>Stacks the item views one after another (down, or across for a horizontal linear layout manager).</summary>
-        private void LayoutItems()
+        /// <summary>Item views are stacked one after another: down, or across for a horizontal linear layout manager.</summary>
+        internal override int ChildOffset(Android.Views.View child, bool left)
         {
             var across = (_layoutManager as LinearLayoutManager)?.Orientation == LinearLayoutManager.Horizontal;
-            var offset = 0;
-            foreach (var holder in _holders)
-            {
-                var view = holder.ItemView;
-                if (view.Visibility == ViewStates.Gone) continue;
-                int w = view.Width, h = view.Height;
-                if (across) view.Layout(offset, 0, offset + w, h);
-                else view.Layout(0, offset, w, offset + h);
-                offset += across ? w : h;
-            }
+            return base.ChildOffset(child, left) + (left == across ? StackOffset(child, left) : 0);
         }
 
         internal override ViewGroup.LayoutParams CreateLayoutParams(int width, int height) => new LayoutParams(width, height);
