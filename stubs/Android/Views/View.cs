@@ -376,11 +376,30 @@ namespace Android.Views
         /// <summary>The focused view in this subtree, or null.</summary>
         public virtual View FindFocus() => IsFocused ? this : null;
 
-        /// <summary>Raised by PerformClick.</summary>
-        public event EventHandler Click;
+        private EventHandler _click;
+        private EventHandler<LongClickEventArgs> _longClick;
 
-        /// <summary>Raised by PerformLongClick.</summary>
-        public event EventHandler<LongClickEventArgs> LongClick;
+        /// <summary>Raised by PerformClick; a handler makes the view clickable.</summary>
+        public event EventHandler Click
+        {
+            add
+            {
+                Clickable = true;
+                _click += value;
+            }
+            remove => _click -= value;
+        }
+
+        /// <summary>Raised by PerformLongClick; a handler makes the view long-clickable.</summary>
+        public event EventHandler<LongClickEventArgs> LongClick
+        {
+            add
+            {
+                LongClickable = true;
+                _longClick += value;
+            }
+            remove => _longClick -= value;
+        }
 
         /// <summary>Raised by DispatchTouchEvent before the view's own handling.</summary>
         public event EventHandler<TouchEventArgs> Touch;
@@ -388,7 +407,7 @@ namespace Android.Views
         /// <summary>Raises Click; true if a handler was there.</summary>
         public virtual bool PerformClick()
         {
-            var handler = Click;
+            var handler = _click;
             handler?.Invoke(this, EventArgs.Empty);
             return handler != null;
         }
@@ -399,7 +418,7 @@ namespace Android.Views
         /// <summary>Raises LongClick; true if a handler took it.</summary>
         public virtual bool PerformLongClick()
         {
-            var handler = LongClick;
+            var handler = _longClick;
             if (handler == null) return false;
             var args = new LongClickEventArgs(true);
             handler(this, args);

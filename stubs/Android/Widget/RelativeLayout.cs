@@ -68,6 +68,66 @@ namespace Android.Widget
 
         internal override ViewGroup.LayoutParams CreateLayoutParams(int width, int height) => new LayoutParams(width, height);
 
+        /// <summary>A child's edges along one axis from its rules (parent edges and siblings, with margins), each null when no rule sets it.</summary>
+        private (int? Start, int? End) Edges(View child, bool horizontal)
+        {
+            if (!(child.LayoutParameters is LayoutParams lp)) return (null, null);
+            int? start = null, end = null;
+            var size = horizontal ? Width : Height;
+            int startMargin = horizontal ? lp.LeftMargin : lp.TopMargin, endMargin = horizontal ? lp.RightMargin : lp.BottomMargin;
+            View Sibling(LayoutRules rule)
+            {
+                var id = lp.GetRule(rule);
+                if (id == 0 || id == True) return null;
+                for (var i = 0; i < ChildCount; i++)
+                {
+                    if (GetChildAt(i).Id == id && GetChildAt(i) != child) return GetChildAt(i);
+                }
+                return null;
+            }
+            var after = Sibling(horizontal ? LayoutRules.RightOf : LayoutRules.Below);
+            var before = Sibling(horizontal ? LayoutRules.LeftOf : LayoutRules.Above);
+            var alignStart = Sibling(horizontal ? LayoutRules.AlignLeft : LayoutRules.AlignTop);
+            var alignEnd = Sibling(horizontal ? LayoutRules.AlignRight : LayoutRules.AlignBottom);
+            if (after != null) start = (horizontal ? after.Right : after.Bottom) + startMargin;
+            if (alignStart != null) start = (horizontal ? alignStart.Left : alignStart.Top) + startMargin;
+            if (lp.GetRule(horizontal ? LayoutRules.AlignParentLeft : LayoutRules.AlignParentTop) == True) start = startMargin;
+            if (before != null) end = (horizontal ? before.Left : before.Top) - endMargin;
+            if (alignEnd != null) end = (horizontal ? alignEnd.Right : alignEnd.Bottom) - endMargin;
+            if (lp.GetRule(horizontal ? LayoutRules.AlignParentRight : LayoutRules.AlignParentBottom) == True) end = size - endMargin;
+            return (start, end);
+        }
+
+        /// <summary>A child bounded on both sides by rules, or match_parent, takes the room between its edges.</summary>
+        internal override int? ChildSize(View child, bool width)
+        {
+            var (start, end) = Edges(child, width);
+            var lp = child.LayoutParameters as LayoutParams;
+            var matchParent = lp != null && (width ? lp.Width : lp.Height) == ViewGroup.LayoutParams.MatchParent;
+            if (start == null || end == null)
+            {
+                if (!matchParent || start == null && end == null) return null;
+                start = start ?? (width ? lp.LeftMargin : lp.TopMargin);
+                end = end ?? (width ? Width - lp.RightMargin : Height - lp.BottomMargin);
+            }
+            return Math.Max(0, end.Value - start.Value);
+        }
+
+        /// <summary>A child sits at its start edge, else its end edge less its size, else centred or at its margin.</summary>
+        internal override int ChildOffset(View child, bool left)
+        {
+            var (start, end) = Edges(child, left);
+            if (start != null) return start.Value;
+            var size = left ? child.Width : child.Height;
+            if (end != null) return end.Value - size;
+            if (child.LayoutParameters is LayoutParams lp
+                && (lp.GetRule(LayoutRules.CenterInParent) == True || lp.GetRule(left ? LayoutRules.CenterHorizontal : LayoutRules.CenterVertical) == True))
+            {
+                return ((left ? Width : Height) - size) / 2;
+            }
+            return base.ChildOffset(child, left);
+        }
+
         /// <summary>Layout params with placing rules: each verb holds a sibling id, True (-1) or 0 for none.</summary>
         public new partial class LayoutParams : MarginLayoutParams
         {
