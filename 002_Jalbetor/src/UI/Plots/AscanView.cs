@@ -514,7 +514,7 @@ namespace Jalbetor.UI.Plots
 
             // Outside Full representation labels show the absolute gate level, as the gates are
             // drawn.
-            if (this.Config.Representation != ConfigAscanRepresentation.Full)
+            if (this.Config.Representation != ConfigAscanRepresentation.Normal)
             {
                 amp1 = Math.Abs(this.Strobe1.Y);
                 amp2 = Math.Abs(this.Strobe2.Y);
@@ -709,7 +709,7 @@ namespace Jalbetor.UI.Plots
             float grabX = vis.Width() / 10;
 
             // Check hit on strobe no.1
-            float strobeYValue = this.Config.Representation != ConfigAscanRepresentation.Full ? Math.Abs(this.Strobe1.Y) : this.Strobe1.Y;
+            float strobeYValue = this.Config.Representation != ConfigAscanRepresentation.Normal ? Math.Abs(this.Strobe1.Y) : this.Strobe1.Y;
             // The grab zone is a tenth of the visible height and width around the gate line, so it
             // widens as the user zooms out.
             if (yCenter >= strobeYValue - grabY && yCenter <= strobeYValue + grabY && xCenter >= this.Strobe1.X0 - grabX && xCenter <= this.Strobe1.X1 + grabX)
@@ -719,7 +719,7 @@ namespace Jalbetor.UI.Plots
             }
 
             // Check hit on strobe no.2
-            strobeYValue = this.Config.Representation != ConfigAscanRepresentation.Full ? Math.Abs(this.Strobe2.Y) : this.Strobe2.Y;
+            strobeYValue = this.Config.Representation != ConfigAscanRepresentation.Normal ? Math.Abs(this.Strobe2.Y) : this.Strobe2.Y;
             if (yCenter >= strobeYValue - grabY && yCenter <= strobeYValue + grabY && xCenter >= this.Strobe2.X0 - grabX && xCenter <= this.Strobe2.X1 + grabX)
             {
                 //Strobe hit!
@@ -739,7 +739,7 @@ namespace Jalbetor.UI.Plots
         {
             // Outside Full representation the sign is dropped before the delta is applied, so a
             // dragged gate becomes positive.
-            float amplitude = this.Config.Representation != ConfigAscanRepresentation.Full ? Math.Abs(strobe.Y) : strobe.Y;
+            float amplitude = this.Config.Representation != ConfigAscanRepresentation.Normal ? Math.Abs(strobe.Y) : strobe.Y;
             strobe.Y = amplitude + deltaY;
 
             Rect max = this.MaxArea;
@@ -872,14 +872,14 @@ namespace Jalbetor.UI.Plots
             int x0 = (int)strobe.X0, x1 = (int)strobe.X1;
             // Outside Full representation the gate level and the samples are both taken as
             // absolute values, so detection works on the rectified signal.
-            float threshold = Jalbetor.Utils.MathHelper.PercentToRawAmplitude(representation == ConfigAscanRepresentation.Full ? strobe.Y : Math.Abs(strobe.Y));
+            float threshold = Jalbetor.Utils.MathHelper.PercentToRawAmplitude(representation == ConfigAscanRepresentation.Normal ? strobe.Y : Math.Abs(strobe.Y));
             int x = -1; float y = 0;
 
             // Scans samples X0 up to but not including X1; Data has 4096 entries, so X0 below 0 or
             // X1 above 4096 would index outside the buffer.
             for (int ix = x0; ix < x1; ix++)
             {
-                short iy = representation == ConfigAscanRepresentation.Full ? this.Data[ix] : Math.Abs(this.Data[ix]);
+                short iy = representation == ConfigAscanRepresentation.Normal ? this.Data[ix] : Math.Abs(this.Data[ix]);
 
                 // A negative threshold looks for the first sample at or below it, a positive one
                 // for the first at or above it; zero matches any non-negative sample.
@@ -916,12 +916,12 @@ namespace Jalbetor.UI.Plots
             int x0 = (int)strobe.X0, x1 = (int)strobe.X1;
             // Same threshold rule as the front detector, so both algorithms compare against one
             // level per gate.
-            float threshold = Jalbetor.Utils.MathHelper.PercentToRawAmplitude(representation == ConfigAscanRepresentation.Full ? strobe.Y : Math.Abs(strobe.Y));
+            float threshold = Jalbetor.Utils.MathHelper.PercentToRawAmplitude(representation == ConfigAscanRepresentation.Normal ? strobe.Y : Math.Abs(strobe.Y));
             int x = -1; float y = 0;
 
             for (int ix = x0; ix < x1; ix++)
             {
-                short iy = representation == ConfigAscanRepresentation.Full ? this.Data[ix] : Math.Abs(this.Data[ix]);
+                short iy = representation == ConfigAscanRepresentation.Normal ? this.Data[ix] : Math.Abs(this.Data[ix]);
 
                 // Peak keeps the most extreme sample past the threshold; y starts at 0, so a
                 // negative peak must also be at or below 0 and a positive one at or above 0. Ties

@@ -20,10 +20,12 @@ using MikePhil.Charting.Formatter;
 using MikePhil.Charting.Interfaces.Datasets;
 using MikePhil.Charting.Util;
 using XamarinControls;
-using Utils = MikePhil.Charting.Util.Utils;
 
 namespace Jalbetor.UI.Plots
 {
+    // Inside the namespace, so that it is found before the namespace Jalbetor.Utils.
+    using Utils = MikePhil.Charting.Util.Utils;
+
     public class MapView : RelativeLayout
     {
         #region Internal Classes

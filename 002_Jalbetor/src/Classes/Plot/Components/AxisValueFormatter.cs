@@ -32,7 +32,7 @@ namespace Jalbetor.Classes.Plot.Components
         /// Inch values get one decimal and the other units none; this is read again on every call,
         /// so a change of unit applies without a new formatter.
         /// </summary>
-        public override int DecimalDigits => CoreLibrary.AppSettings.Unit == CoreLibrary.MeasureUnit.inch ? 1 : 0;
+        public override int DecimalDigits => CoreLibrary.AppSettings.Unit == CoreLibrary.MeasureUnit.Inch ? 1 : 0;
 
         public override string GetFormattedValue(float value, AxisBase axis)
         {

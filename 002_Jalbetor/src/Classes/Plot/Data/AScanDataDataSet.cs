@@ -149,7 +149,7 @@ namespace Jalbetor.Classes.Plot.Data
                 // In autodetection mode the trace is rectified (absolute value), so negative
                 // half-waves plot above the baseline. The amplitude percentage is then scaled by
                 // the software gain.
-                yPos = ((config.Representation == AscanRepresentation.Autodetection) ? Math.Abs(view.Data[index]) : view.Data[index]).RawAmplitudeToPercent() * gain;
+                yPos = Jalbetor.Utils.MathHelper.RawAmplitudeToPercent((config.Representation == ConfigAscanRepresentation.Abs) ? Math.Abs(view.Data[index]) : view.Data[index]) * gain;
             }
         }
 

@@ -77,8 +77,8 @@ namespace Jalbetor.Classes.Plot.Data
 
             // The gate level is rectified in autodetection mode so it lines up with the rectified
             // trace.
-            MPPointD start = trans.GetPixelForValues(_strobe.X0, (config.Representation == AscanRepresentation.Autodetection) ? Math.Abs(_strobe.Y) : _strobe.Y);
-            MPPointD end = trans.GetPixelForValues(_strobe.X1, (config.Representation == AscanRepresentation.Autodetection) ? Math.Abs(_strobe.Y) : _strobe.Y);
+            MPPointD start = trans.GetPixelForValues(_strobe.X0, (config.Representation == ConfigAscanRepresentation.Abs) ? Math.Abs(_strobe.Y) : _strobe.Y);
+            MPPointD end = trans.GetPixelForValues(_strobe.X1, (config.Representation == ConfigAscanRepresentation.Abs) ? Math.Abs(_strobe.Y) : _strobe.Y);
 
             pathBuffer.MoveTo((float)start.X, (float)start.Y);
             pathBuffer.LineTo((float)end.X, (float)end.Y);
@@ -116,7 +116,7 @@ namespace Jalbetor.Classes.Plot.Data
             // computed but not used for the line.
             if (_strobe.Amplitude != null)
             {
-                MPPointD ptA = trans.GetPixelForValues(_strobe.Amplitude.X, (config.Representation == AscanRepresentation.Autodetection) ? Math.Abs(_strobe.Amplitude.Value) : _strobe.Amplitude.Value);
+                MPPointD ptA = trans.GetPixelForValues(_strobe.Amplitude.X, (config.Representation == ConfigAscanRepresentation.Abs) ? Math.Abs(_strobe.Amplitude.Value) : _strobe.Amplitude.Value);
                 pathBuffer.Reset();
                 pathBuffer.MoveTo((float)ptA.X, rc.Top);
                 pathBuffer.LineTo((float)ptA.X, rc.Bottom);

@@ -66,7 +66,7 @@ namespace Jalbetor.Classes.Plot.Data
             RectF rc = view.Plot.ContentRect;
             // The cursor is stored in units, so it is converted to the view's measure unit before
             // being mapped to pixels.
-            MPPointD center = trans.GetPixelForValues((float)view.CursorXUnit.ToMeasureValue(unit), (float)view.CursorYUnit.ToMeasureValue(unit));
+            MPPointD center = trans.GetPixelForValues((float)CoreLibrary.Utils.MathHelper.ToMeasureValue(view.CursorXUnit, unit), (float)CoreLibrary.Utils.MathHelper.ToMeasureValue(view.CursorYUnit, unit));
             float x = (float)center.X;
             float y = (float)center.Y;
 
@@ -111,17 +111,17 @@ namespace Jalbetor.Classes.Plot.Data
                     // Same looking gap regardless of going x or y up/down and line length
                     float extra = _areaCrossGap * 0.5f;
 
-                    MPPointD p1 = trans.GetPixelForValues((float)((double)selectedArea.Left).ToMeasureValue(unit), (float)((double)selectedArea.Top).ToMeasureValue(unit));
+                    MPPointD p1 = trans.GetPixelForValues((float)CoreLibrary.Utils.MathHelper.ToMeasureValue(((double)selectedArea.Left), unit), (float)CoreLibrary.Utils.MathHelper.ToMeasureValue(((double)selectedArea.Top), unit));
                     float rx1 = (float)p1.X;
                     float ry1 = (float)p1.Y;
 
-                    MPPointD p2 = trans.GetPixelForValues((float)((double)selectedArea.Right).ToMeasureValue(unit), (float)((double)selectedArea.Bottom).ToMeasureValue(unit));
+                    MPPointD p2 = trans.GetPixelForValues((float)CoreLibrary.Utils.MathHelper.ToMeasureValue(((double)selectedArea.Right), unit), (float)CoreLibrary.Utils.MathHelper.ToMeasureValue(((double)selectedArea.Bottom), unit));
                     float rx2 = (float)p2.X;
                     float ry2 = (float)p2.Y;
 
                     // The cross marks the actual cursor position, which can lie anywhere inside
                     // the selected area.
-                    MPPointD pX = trans.GetPixelForValues((float)view.RealCursorXUnit.ToMeasureValue(unit), (float)view.RealCursorYUnit.ToMeasureValue(unit));
+                    MPPointD pX = trans.GetPixelForValues((float)CoreLibrary.Utils.MathHelper.ToMeasureValue(view.RealCursorXUnit, unit), (float)CoreLibrary.Utils.MathHelper.ToMeasureValue(view.RealCursorYUnit, unit));
 
                     float px = (float)pX.X;
                     float py = (float)pX.Y;
