@@ -39,7 +39,14 @@ namespace MikePhil.Charting.Charts
         /// <summary>
         /// The area the data is drawn in.
         /// </summary>
-        public RectF ContentRect => MViewPortHandler.ContentRect;
+        public RectF ContentRect
+        {
+            get
+            {
+                UpdateChartSize();
+                return MViewPortHandler.ContentRect;
+            }
+        }
 
         /// <summary>
         /// Extra space around the content in pixels; set in dp.
