@@ -93,16 +93,6 @@ namespace MikePhil.Charting.Charts
             return true;
         }
 
-        protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
-        {
-            base.OnSizeChanged(w, h, oldw, oldh);
-            UpdateChartSize();
-        }
-
-        protected override void OnLayout(bool changed, int l, int t, int r, int b)
-        {
-        }
-
         protected virtual void DrawDescription(Canvas c)
         {
             if (Description.Enabled && !string.IsNullOrEmpty(Description.Text))
