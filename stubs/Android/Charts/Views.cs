@@ -1,4 +1,4 @@
-// Stand-in for the Android.Views and Android.Content.Res members the chart views use.
+// Stand-in for the Android.Views and Android.Content.Res members the charts use: touch interception and the system resources.
 namespace Android.Views
 {
     public partial interface IViewParent
@@ -16,22 +16,6 @@ namespace Android.Views
         {
             DisallowIntercept = disallowIntercept;
             Parent?.RequestDisallowInterceptTouchEvent(disallowIntercept);
-        }
-    }
-
-    public partial class View
-    {
-        public int PaddingLeft { get; private set; }
-        public int PaddingTop { get; private set; }
-        public int PaddingRight { get; private set; }
-        public int PaddingBottom { get; private set; }
-
-        public virtual void SetPadding(int left, int top, int right, int bottom)
-        {
-            PaddingLeft = left;
-            PaddingTop = top;
-            PaddingRight = right;
-            PaddingBottom = bottom;
         }
     }
 }

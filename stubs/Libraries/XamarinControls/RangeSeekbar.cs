@@ -68,8 +68,7 @@ namespace XamarinControls
         /// </summary>
         private double ValueAt(float x)
         {
-            var width = Width - PaddingLeft - PaddingRight;
-            var fraction = width <= 0 ? 0 : Math.Max(0, Math.Min(1, (x - PaddingLeft) / width));
+            var fraction = Width <= 0 ? 0 : Math.Max(0, Math.Min(1, x / Width));
             return Math.Round(_min + fraction * (_max - _min));
         }
 
