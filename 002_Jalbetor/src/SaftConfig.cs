@@ -1,11 +1,13 @@
 using Android.Graphics;
 using CoreLibrary.Utils;
+using Jalbetor.Ogl.Compute;
 using Jalbetor.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 
 namespace Jalbetor
 {
@@ -23,6 +25,7 @@ namespace Jalbetor
         /// 8 x 4 grid, sensor index y * 8 + x.
         /// </summary>
         public const int SENSOR_COUNT = SENSOR_COUNT_X * SENSOR_COUNT_Y;    // 32
+        public const int MATRIX_SENSOR_COUNT = SENSOR_COUNT;
 
         public const float SENSOR_STEP = 25f;
 

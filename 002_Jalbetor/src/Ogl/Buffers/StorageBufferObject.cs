@@ -114,6 +114,8 @@ namespace Jalbetor.Ogl.Buffers
             GL.BindBufferBase(BufferRangeTarget.ShaderStorageBuffer, index, 0);
         }
 
+        public static StorageBufferObject CreateEmpty(int size) => CreateEmpty(size, BufferUsage.DynamicCopy);
+
         public static StorageBufferObject CreateEmpty(int size, BufferUsage usage)
         {
             var result = new StorageBufferObject(size);

@@ -12,6 +12,12 @@ namespace Jalbetor.Ogl.Compute.Stages
     public abstract class Stage : ComputeObject
     {
         protected readonly Reconstructor Reconstructor;
+
+        // Sizes under the names the matrix and measure stages read.
+        protected const int m_length = SaftConfig.VECTOR_LENGTH;
+        protected const int s_length = SaftConfig.MATRIX_VECTOR_COUNT;
+        protected const int SAFT_ARRAY_LENGTH = SaftConfig.VECTOR_LENGTH;
+        protected const int SAFT_SENSOR_COUNT = SaftConfig.SENSOR_COUNT_X;
         
         public abstract void Process(SaftConfig config, params StorageBufferObject[] buffers);
         protected abstract void CalculateLimits();

@@ -5,6 +5,7 @@ using Jalbetor.Ogl.Buffers;
 using Jalbetor.Ogl.Compute.Reconstructors;
 using OpenTK;
 using OpenTK.Graphics.ES31;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 
 namespace Jalbetor.Ogl.Compute.Stages.Array;
 
@@ -25,7 +26,7 @@ public class FiltrationStage : Stage
         base.Init();
 
         _gptfBuffer?.Dispose();
-        _gptfBuffer = StorageBufferObject.CreateEmpty(sizeof(float) * 128);
+        _gptfBuffer = StorageBufferObject.CreateEmpty(sizeof(float) * SaftConfig.FILTER_LENGTH * 2);
 
         _pefBuffer?.Dispose();
         // The pulse-echo curve depends only on the sample count. It is uploaded once here and not

@@ -6,6 +6,7 @@ using Jalbetor.Ogl.Compute.Reconstructors;
 using Jalbetor.Ogl.Textures;
 using OpenTK;
 using OpenTK.Graphics.ES31;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 
 namespace Jalbetor.Ogl.Compute.Stages.Array
 {

@@ -62,7 +62,7 @@ namespace Jalbetor.Ogl.Compute.Stages.Array
 				return;
 
 			// Smoothing skipped
-			if (config.Smoothing == Smoothing.None)
+			if (config.Smoothing == ConfigFilter2D.Off)
 				return;
 
 			int size = config.KernelSize;

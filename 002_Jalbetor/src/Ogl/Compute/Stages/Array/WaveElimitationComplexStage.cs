@@ -8,6 +8,7 @@ using Jalbetor.Ogl.Compute.Reconstructors;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.ES31;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 
 namespace Jalbetor.Ogl.Compute.Stages.Array;
 
