@@ -60,8 +60,10 @@ namespace OpenTK.Graphics.ES31
     [Flags]
     public enum MemoryBarrierMask
     {
+        VertexAttribArrayBarrierBit = 0x1,
         TextureFetchBarrierBit = 0x8,
         ShaderImageAccessBarrierBit = 0x20,
+        CommandBarrierBit = 0x40,
         TextureUpdateBarrierBit = 0x100,
         BufferUpdateBarrierBit = 0x200,
         ShaderStorageBarrierBit = 0x2000,

@@ -1,4 +1,4 @@
-using OpenTK.Graphics.ES30;
+using OpenTK.Graphics.ES31;
 
 namespace Jalbetor.Ogl.Models
 {

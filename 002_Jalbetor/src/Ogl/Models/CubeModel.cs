@@ -1,7 +1,7 @@
 using System;
 using OpenTK;
-using OpenTK.Graphics.ES30;
-using Buffer = OpenTK.Graphics.ES30.BufferTarget;
+using OpenTK.Graphics.ES31;
+using Buffer = OpenTK.Graphics.ES31.BufferTarget;
 using Vector3 = OpenTK.Vector3;
 
 namespace Jalbetor.Ogl.Models

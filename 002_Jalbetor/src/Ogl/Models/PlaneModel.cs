@@ -1,7 +1,7 @@
 using Jalbetor.Utils;
 
 using OpenTK;
-using OpenTK.Graphics.ES30;
+using OpenTK.Graphics.ES31;
 
 using System;
 

@@ -3,7 +3,7 @@ using Android.Content;
 using Jalbetor.Ogl.Cameras;
 using Jalbetor.Ogl.Models;
 using OpenTK;
-using OpenTK.Graphics.ES30;
+using OpenTK.Graphics.ES31;
 
 namespace Jalbetor.Ogl.Renders
 {

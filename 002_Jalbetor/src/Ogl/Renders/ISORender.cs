@@ -2,7 +2,7 @@ using System.Drawing;
 using Android.Content;
 using Jalbetor.Ogl.Cameras;
 using Jalbetor.Ogl.Compute;
-using OpenTK.Graphics.ES30;
+using OpenTK.Graphics.ES31;
 
 namespace Jalbetor.Ogl.Renders
 {

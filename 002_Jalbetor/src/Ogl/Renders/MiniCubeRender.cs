@@ -4,7 +4,7 @@ using Jalbetor.Ogl.Models;
 using Jalbetor.Ogl.Textures;
 using OpenTK;
 using OpenTK.Graphics;
-using OpenTK.Graphics.ES30;
+using OpenTK.Graphics.ES31;
 
 namespace Jalbetor.Ogl.Renders
 {
