@@ -39,6 +39,8 @@ namespace Jalbetor.Ogl.Buffers
             }
         }
 
+        public void EnableBinding() => EnableBinding(0);
+
         public void EnableBinding(int index)
         {
             if (index < 0) { return; }

@@ -31,6 +31,11 @@ namespace Jalbetor.Ogl.Cameras
             Far = 1.0f;
         }
 
+        /// <summary>
+        /// Near and far keep the defaults of the parameterless constructor.
+        /// </summary>
+        public OrthographicCamera(float left, float right, float top, float bottom) : this(left, right, top, bottom, 0.1f, 1.0f) { }
+
         public OrthographicCamera(float left, float right, float top, float bottom, float near, float far) : this()
         {
             Left = left;
