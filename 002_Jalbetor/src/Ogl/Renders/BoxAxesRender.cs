@@ -13,6 +13,8 @@ using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.ES31;
 using Math = System.Math;
+using AppSettings = Jalbetor.Utils.AppSettings;
+using MathHelper = Jalbetor.Utils.MathHelper;
 
 namespace Jalbetor.Ogl.Renders
 {
@@ -188,13 +190,13 @@ namespace Jalbetor.Ogl.Renders
                 // units, so DirIndex picks the matching box axis.
                 Vector3 value3 = config.PxToMm(new Vector3(coord.X, coord.Z, coord.Y));
                 value3 = new Vector3((int)value3.X, (int)value3.Z, (int)value3.Y);
-                float value = value3.VectorComponentByIndex(model.DirIndex);
+                float value = MathHelper.VectorComponentByIndex(value3, model.DirIndex);
 
-                float visibility = _boxSize.VectorComponentByIndex(model.DirIndex) / sum;
+                float visibility = MathHelper.VectorComponentByIndex(_boxSize, model.DirIndex) / sum;
                 // A zero-length axis never gets labels; a short axis keeps only its end labels.
                 if (visibility > 0 && (visibility > VISIBILITY_THRESHOLD || model.Index <= 0 || model.Index >= 2))
                 {
-                    model.Text = value.FormatMeasureValueAuto(unit);
+                    model.Text = MathHelper.FormatMeasureValueAuto(value, unit);
                     model.Texture.UpdateFromText(model.Text);
                     // Keeps the texture's aspect ratio at height p.
                     model.Model.SetSize(p * model.Texture.Width / model.Texture.Height, p);

@@ -7,6 +7,7 @@ using Jalbetor.Ogl.Buffers;
 using Jalbetor.Ogl.Compute.Reconstructors;
 using OpenTK;
 using OpenTK.Graphics.ES31;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 
 namespace Jalbetor.Ogl.Compute.Stages.Array
 {
