@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Newtonsoft.Json;
+using CoreLibrary.RALNONO;
 using PortClientShared;
 using Android.Content;
 using Android.OS;
-using Android.Media;
 
 namespace CommunicationShared
 {

@@ -39,6 +39,8 @@ namespace Jalbetor.Ogl.Buffers
             }
         }
 
+        public void EnableBinding() => EnableBinding(0);
+
         public void EnableBinding(int index)
         {
             if (index < 0) { return; }
@@ -113,6 +115,8 @@ namespace Jalbetor.Ogl.Buffers
             if (index < 0) { return; }
             GL.BindBufferBase(BufferRangeTarget.ShaderStorageBuffer, index, 0);
         }
+
+        public static StorageBufferObject CreateEmpty(int size) => CreateEmpty(size, BufferUsage.DynamicCopy);
 
         public static StorageBufferObject CreateEmpty(int size, BufferUsage usage)
         {
