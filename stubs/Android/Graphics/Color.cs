@@ -12,6 +12,10 @@ namespace Android.Graphics
             B = (byte) argb;
         }
 
+        public Color(int r, int g, int b) : this(r, g, b, 255)
+        {
+        }
+
         public Color(int r, int g, int b, int a)
         {
             R = (byte) r;

@@ -25,6 +25,8 @@ namespace Android.Graphics
 
         public void GetValues(float[] values) => System.Array.Copy(_v, values, 9);
 
+        public void SetValues(float[] values) => System.Array.Copy(values, _v, 9);
+
         public void SetScale(float sx, float sy)
         {
             Reset();

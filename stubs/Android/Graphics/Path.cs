@@ -32,6 +32,20 @@ namespace Android.Graphics
             Figures[Figures.Count - 1].Points.Add(new PointF(x, y));
         }
 
+        /// <summary>Maps every point by the matrix.</summary>
+        public void Transform(Matrix matrix)
+        {
+            foreach (var (points, _) in Figures)
+            {
+                foreach (var p in points)
+                {
+                    var xy = new[] { p.X, p.Y };
+                    matrix.MapPoints(xy);
+                    p.Set(xy[0], xy[1]);
+                }
+            }
+        }
+
         public void Close()
         {
             if (Figures.Count == 0) return;
