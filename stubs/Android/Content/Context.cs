@@ -1,7 +1,10 @@
-// Stand-in for Android.Content.Context and ContextWrapper: resources, services, preferences and activity start of the host.
+// Stand-in for Android.Content.Context and ContextWrapper: resources, services, broadcasts, preferences and activity start of the host.
 using System;
+using System.Collections.Generic;
 using Android.App;
+using Android.Content.PM;
 using Android.Content.Res;
+using Android.Graphics.Drawables;
 
 namespace Android.Content
 {
@@ -9,6 +12,13 @@ namespace Android.Content
     public abstract partial class Context : Java.Lang.Object
     {
         public const string VibratorService = "vibrator";
+        public const string ActivityService = "activity";
+        public const string AudioService = "audio";
+        public const string DownloadService = "download";
+        public const string LocationService = "location";
+
+        /// <summary>Registered receivers and their filters, in order of registration.</summary>
+        private static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
 
         private Resources.Theme _theme;
 
@@ -38,6 +48,21 @@ namespace Android.Content
         /// <summary>A text resource.</summary>
         public string GetText(int resId) => Resources.GetText(resId);
 
+        /// <summary>A colour resource as an ARGB int.</summary>
+        public int GetColor(int id) => Resources.GetColor(id, Theme);
+
+        /// <summary>A drawable resource.</summary>
+        public Drawable GetDrawable(int id) => Resources.GetDrawable(id, Theme);
+
+        /// <summary>The app's assets (Assets/ in the output folder).</summary>
+        public virtual AssetManager Assets => Resources.Assets;
+
+        /// <summary>The package manager: this app only.</summary>
+        public virtual PackageManager PackageManager => PackageManager.App;
+
+        /// <summary>Opens content by URI (files and this app's FileProvider URIs).</summary>
+        public virtual ContentResolver ContentResolver => ContentResolver.App;
+
         /// <summary>A system service by name, or null.</summary>
         public virtual Java.Lang.Object GetSystemService(string name) =>
             AppHost.SystemServices.TryGetValue(name, out var make) ? make(this) : null;
@@ -46,9 +71,40 @@ namespace Android.Content
         public virtual Context CreateConfigurationContext(Configuration overrideConfiguration) =>
             new ContextWrapper(this, new Resources(overrideConfiguration));
 
-        /// <summary>Registers a receiver; returns the last sticky intent of the filter (the battery state), else null.</summary>
-        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) =>
-            filter.HasAction(Intent.ActionBatteryChanged) ? Intent.BatteryState() : null;
+        /// <summary>Registers a receiver for broadcasts; returns the last sticky intent of the filter (the battery state), else null.</summary>
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            if (receiver != null)
+            {
+                lock (Receivers) Receivers.Add((receiver, filter));
+            }
+            return filter.HasAction(Intent.ActionBatteryChanged) ? Intent.BatteryState() : null;
+        }
+
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (Receivers)
+            {
+                if (Receivers.RemoveAll(r => r.Receiver == receiver) == 0) throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+            }
+        }
+
+        /// <summary>Delivers the intent on the main thread to each receiver whose filter has its action.</summary>
+        public virtual void SendBroadcast(Intent intent)
+        {
+            var context = ApplicationContext ?? this;
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+            {
+                (BroadcastReceiver Receiver, IntentFilter Filter)[] targets;
+                lock (Receivers) targets = Receivers.FindAll(r => r.Filter.HasAction(intent.Action)).ToArray();
+                foreach (var target in targets)
+                {
+                    bool registered;
+                    lock (Receivers) registered = Receivers.Contains(target);
+                    if (registered) target.Receiver.OnReceive(context, intent);
+                }
+            });
+        }
 
         /// <summary>Starts an activity (see Activity for the lifecycle).</summary>
         public virtual void StartActivity(Intent intent) => Activity.Start(intent, null, -1);

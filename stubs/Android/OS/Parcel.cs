@@ -44,6 +44,22 @@ namespace Android.OS
 
         public int ReadInt() => (int) _values[_position++];
 
+        public void WriteFloat(float val) => _values.Add(val);
+
+        public float ReadFloat() => (float) _values[_position++];
+
+        public void WriteDouble(double val) => _values.Add(val);
+
+        public double ReadDouble() => (double) _values[_position++];
+
+        public void WriteString(string val) => _values.Add(val);
+
+        public string ReadString() => (string) _values[_position++];
+
+        public void WriteFloatArray(float[] val) => _values.Add(val == null ? null : (float[]) val.Clone());
+
+        public float[] CreateFloatArray() => (float[]) _values[_position++];
+
         public void WriteValue(Java.Lang.Object v) => _values.Add(v);
 
         public Java.Lang.Object ReadValue(Java.Lang.ClassLoader loader) => (Java.Lang.Object) _values[_position++];

@@ -30,5 +30,9 @@ namespace Android.OS
         public void Vibrate(VibrationEffect vibe)
         {
         }
+
+        public void Cancel()
+        {
+        }
     }
 }

@@ -1,9 +1,9 @@
-// Stand-in for Java.Lang.Thread: one object per running thread, so threads compare by reference.
+// Stand-in for Java.Lang.Thread: one object per running thread, so threads compare by reference; subclasses run Run() on a new thread.
 using System.Threading;
 
 namespace Java.Lang
 {
-    /// <summary>A thread of the host.</summary>
+    /// <summary>A thread.</summary>
     public partial class Thread : Object
     {
         private static readonly ThreadLocal<Thread> Current = new ThreadLocal<Thread>(() => new Thread(System.Threading.Thread.CurrentThread));
@@ -12,10 +12,29 @@ namespace Java.Lang
 
         private Thread(System.Threading.Thread thread) => _thread = thread;
 
-        /// <summary>The thread that runs the caller.</summary>
+        /// <summary>A thread that runs Run() once started.</summary>
+        protected Thread(string name)
+        {
+            _thread = new System.Threading.Thread(() =>
+            {
+                Current.Value = this;
+                Run();
+            }) { Name = name, IsBackground = true };
+        }
+
         public static Thread CurrentThread() => Current.Value;
 
-        /// <summary>The thread's name.</summary>
         public string Name => _thread.Name;
+
+        public bool IsAlive => _thread.IsAlive;
+
+        public virtual void Start() => _thread.Start();
+
+        /// <summary>What the thread does.</summary>
+        public virtual void Run()
+        {
+        }
+
+        public void Join() => _thread.Join();
     }
 }
