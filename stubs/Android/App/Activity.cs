@@ -95,6 +95,22 @@ namespace Android.App
         public virtual void StartActivityForResult(Intent intent, int requestCode) => Start(intent, this, requestCode);
 
         /// <summary>Sets the result given back to the caller.</summary>
+        /// <summary>The inflater for this activity's layouts.</summary>
+        public LayoutInflater LayoutInflater => LayoutInflater.From(this);
+
+        /// <summary>Transitions are not shown here.</summary>
+        public virtual void OverridePendingTransition(int enterAnim, int exitAnim)
+        {
+        }
+
+        /// <summary>Finishes this activity and every one below it.</summary>
+        public virtual void FinishAffinity()
+        {
+            var index = Stack.IndexOf(this);
+            for (var i = index; i >= 0; i--) Stack[i].Finish();
+            if (index < 0) Finish();
+        }
+
         public void SetResult(Result resultCode, Intent data = null)
         {
             _resultCode = resultCode;

@@ -1,15 +1,27 @@
 // Stand-in for Android.App.Dialog, AlertDialog and ProgressDialog: shown/dismissed state, nothing on screen.
 using Android.Content;
+using Android.Views;
 
 namespace Android.App
 {
     /// <summary>A dialog window.</summary>
     public partial class Dialog : Java.Lang.Object
     {
+        private Window _window;
+
         public Dialog(Context context) => Context = context;
+
+        public Dialog(Context context, int themeResId) : this(context) => ThemeResId = themeResId;
 
         /// <summary>The context the dialog was made for.</summary>
         public Context Context { get; }
+
+        internal int ThemeResId { get; }
+
+        /// <summary>The dialog's window (its content views).</summary>
+        public Window Window => _window ?? (_window = new Window(Context));
+
+        public void SetContentView(View view) => Window.SetContentView(view);
 
         /// <summary>Whether the dialog is showing.</summary>
         public bool IsShowing { get; private set; }

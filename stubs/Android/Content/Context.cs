@@ -48,6 +48,12 @@ namespace Android.Content
         /// <summary>A text resource.</summary>
         public string GetText(int resId) => Resources.GetText(resId);
 
+        /// <summary>The theme resource set for this context (0: the default).</summary>
+        internal int ThemeResId { get; private set; }
+
+        /// <summary>Sets the theme resource (styles are not applied here).</summary>
+        public virtual void SetTheme(int resid) => ThemeResId = resid;
+
         /// <summary>A colour resource as an ARGB int.</summary>
         public int GetColor(int id) => Resources.GetColor(id, Theme);
 

@@ -15,9 +15,12 @@ namespace Android.Content.Res
         public int GetColor(int id, Theme theme) => GetColor(id);
 
         /// <summary>A dimension resource in pixels (dp and sp at the display's density).</summary>
-        public float GetDimension(int id)
+        public float GetDimension(int id) => ParseDimension((string) Value(id, "dimen"));
+
+        /// <summary>A dimension text such as "12dp" in pixels.</summary>
+        internal float ParseDimension(string text)
         {
-            var text = ((string) Value(id, "dimen")).Trim();
+            text = text.Trim();
             var unit = text.TrimStart('-', '.', '0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
             var number = float.Parse(text.Substring(0, text.Length - unit.Length), CultureInfo.InvariantCulture);
             switch (unit)

@@ -106,16 +106,19 @@ namespace Android.Content.Res
             {
                 var names = new string[attrs.Length];
                 var values = new string[attrs.Length];
+                var raw = new string[attrs.Length];
                 for (var i = 0; i < attrs.Length; i++)
                 {
                     names[i] = ResourceTable.GetName(attrs[i]).Name;
                     for (var j = 0; set != null && j < set.AttributeCount; j++)
                     {
                         var attrName = set.GetAttributeName(j);
-                        if (attrName.Substring(attrName.IndexOf(':') + 1) == names[i]) values[i] = _resources.Resolve(set.GetAttributeValue(j));
+                        if (attrName.Substring(attrName.IndexOf(':') + 1) != names[i]) continue;
+                        raw[i] = set.GetAttributeValue(j);
+                        values[i] = _resources.Resolve(raw[i]);
                     }
                 }
-                return new TypedArray(names, values);
+                return new TypedArray(names, values, raw, _resources);
             }
         }
     }

@@ -9,11 +9,49 @@ namespace Android.Content.Res
     {
         private readonly string[] _names;
         private readonly string[] _values;
+        private readonly string[] _raw;
+        private readonly Resources _resources;
 
-        internal TypedArray(string[] names, string[] values)
+        internal TypedArray(string[] names, string[] values, string[] raw, Resources resources)
         {
             _names = names;
             _values = values;
+            _raw = raw;
+            _resources = resources;
+        }
+
+        public string GetString(int index) => _values[index];
+
+        public string GetText(int index) => _values[index];
+
+        /// <summary>The strings of the array resource the attribute names ("@array/x"), or null.</summary>
+        public string[] GetTextArray(int index)
+        {
+            var id = GetResourceId(index, 0);
+            return id == 0 ? null : _resources.GetStringArray(id);
+        }
+
+        /// <summary>The id of the resource the attribute names ("@type/name"), else defValue.</summary>
+        public int GetResourceId(int index, int defValue)
+        {
+            var raw = _raw[index];
+            if (raw == null || !raw.StartsWith("@") || !raw.Contains("/")) return defValue;
+            var key = raw.Substring(1).Replace("+", "");
+            var slash = key.IndexOf('/');
+            var id = ResourceTable.GetId(key.Substring(0, slash), key.Substring(slash + 1));
+            return id != 0 ? id : defValue;
+        }
+
+        /// <summary>A colour ("#..." or a colour resource) as an ARGB int, else defValue.</summary>
+        public int GetColor(int index, int defValue) =>
+            _values[index] == null ? defValue : Android.Graphics.Color.ParseColor(_values[index]).ToArgb();
+
+        /// <summary>A dimension ("12dp", "4px", a dimension resource) in whole pixels, else defValue.</summary>
+        public int GetDimensionPixelSize(int index, int defValue)
+        {
+            var id = GetResourceId(index, 0);
+            if (id != 0) return _resources.GetDimensionPixelSize(id);
+            return _values[index] == null ? defValue : (int) System.Math.Round(_resources.ParseDimension(_values[index]));
         }
 
         /// <summary>Whether the attribute at this index was given.</summary>

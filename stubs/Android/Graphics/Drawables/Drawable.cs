@@ -9,6 +9,9 @@ namespace Android.Graphics.Drawables
         /// <summary>Where the drawable is drawn.</summary>
         public Rect Bounds { get; set; } = new Rect();
 
+        /// <summary>The tint colour (ARGB) set through DrawableCompat, or null.</summary>
+        internal int? Tint { get; set; }
+
         /// <summary>The opacity (a Format value).</summary>
         public abstract int Opacity { get; }
 

@@ -25,6 +25,9 @@ namespace Java.Lang
         public Class Class => new Class(GetType());
 
         /// <summary>Releases the object.</summary>
+        /// <summary>The object as the given type (a plain cast here), or null.</summary>
+        public TResult JavaCast<TResult>() where TResult : class => this as TResult;
+
         public void Dispose()
         {
             Dispose(true);

@@ -1,13 +1,17 @@
-// Stand-in for Android.Support.V4.Content.ContextCompat: permission checks (all permissions are granted).
+// Stand-in for Android.Support.V4.Content.ContextCompat: permission checks (all permissions are granted) and resource colours and drawables.
 using Android.Content;
 using Android.Content.PM;
+using Android.Graphics.Drawables;
 
 namespace Android.Support.V4.Content
 {
-    /// <summary>Context helpers.</summary>
     public partial class ContextCompat : Java.Lang.Object
     {
-        /// <summary>Whether the app holds a permission: granted.</summary>
         public static Permission CheckSelfPermission(Context context, string permission) => Permission.Granted;
+
+        /// <summary>A colour resource as an ARGB int.</summary>
+        public static int GetColor(Context context, int id) => context.GetColor(id);
+
+        public static Drawable GetDrawable(Context context, int id) => context.GetDrawable(id);
     }
 }
