@@ -1,6 +1,7 @@
 // Stand-in for Java.Net.InetAddress: an IP address; names other than localhost are not looked up, and only loopback is ever reached.
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
 
 namespace Java.Net
 {
@@ -23,17 +24,29 @@ namespace Java.Net
             throw new UnknownHostException("Unable to resolve host \"" + host + "\"");
         }
 
-        /// <summary>Whether an echo request to a loopback address is answered in time; other addresses are never tried.</summary>
+        /// <summary>Whether a loopback address answers in time: an ICMP echo, else (no ping allowed) a TCP probe of the echo port,
+        /// where a refusal also shows the host is up. Other addresses are never tried.</summary>
         public bool IsReachable(int timeout)
         {
             if (!IsLoopback) return false;
+            timeout = System.Math.Max(1, timeout);
             try
             {
-                using (var ping = new Ping()) return ping.Send(_address, System.Math.Max(1, timeout)).Status == IPStatus.Success;
+                using (var ping = new Ping()) return ping.Send(_address, timeout).Status == IPStatus.Success;
             }
             catch (PingException)
             {
-                return false;
+                using (var socket = new Socket(_address.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
+                {
+                    try
+                    {
+                        return socket.ConnectAsync(_address, 7).Wait(timeout);
+                    }
+                    catch (System.AggregateException e) when (e.InnerException is SocketException se)
+                    {
+                        return se.SocketErrorCode == SocketError.ConnectionRefused;
+                    }
+                }
             }
         }
 
