@@ -11,14 +11,8 @@ namespace Android.App
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register() => AppHost.SystemServices[Android.Content.Context.ActivityService] = c => new ActivityManager();
 
-        /// <summary>Fills in the machine's total and available memory in bytes.</summary>
-        public void GetMemoryInfo(MemoryInfo outInfo)
-        {
-            outInfo.TotalMem = MemInfo("MemTotal") ?? GC.GetGCMemoryInfo().TotalAvailableMemoryBytes;
-            outInfo.AvailMem = MemInfo("MemAvailable") ?? outInfo.TotalMem;
-            outInfo.Threshold = outInfo.TotalMem / 20;
-            outInfo.LowMemory = outInfo.AvailMem <= outInfo.Threshold;
-        }
+        /// <summary>Fills in the machine's total memory in bytes.</summary>
+        public void GetMemoryInfo(MemoryInfo outInfo) => outInfo.TotalMem = MemInfo("MemTotal") ?? GC.GetGCMemoryInfo().TotalAvailableMemoryBytes;
 
         /// <summary>A /proc/meminfo entry in bytes, or null.</summary>
         private static long? MemInfo(string key)
@@ -34,9 +28,6 @@ namespace Android.App
         public partial class MemoryInfo : Java.Lang.Object
         {
             public long TotalMem;
-            public long AvailMem;
-            public long Threshold;
-            public bool LowMemory;
         }
     }
 }

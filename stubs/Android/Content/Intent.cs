@@ -121,10 +121,6 @@ namespace Android.Content
 
         public long GetLongExtra(string name, long defaultValue) => Extras.TryGetValue(name, out var v) && v is long l ? l : defaultValue;
 
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
-
-        public string GetStringExtra(string name) => Extras.TryGetValue(name, out var v) ? v as string : null;
-
         private Intent Put(string name, object value)
         {
             Extras[name] = value;

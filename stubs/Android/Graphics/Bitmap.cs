@@ -165,8 +165,6 @@ namespace Android.Graphics
         public sealed partial class Config : Java.Lang.Object
         {
             public static readonly Config Argb8888 = new Config();
-            public static readonly Config Rgb565 = new Config();
-            public static readonly Config Alpha8 = new Config();
 
             private Config()
             {

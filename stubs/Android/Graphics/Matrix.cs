@@ -47,23 +47,6 @@ namespace Android.Graphics
 
         public bool PostScale(float sx, float sy, float px, float py) => PostConcat(new[] { sx, 0, px - sx * px, 0, sy, py - sy * py, 0, 0, 1f });
 
-        public bool PostConcat(Matrix other) => PostConcat(other._v);
-
-        public bool Invert(Matrix inverse)
-        {
-            var a = _v;
-            var det = a[0] * (a[4] * a[8] - a[5] * a[7]) - a[1] * (a[3] * a[8] - a[5] * a[6]) + a[2] * (a[3] * a[7] - a[4] * a[6]);
-            if (det == 0) return false;
-            var r = new[]
-            {
-                (a[4] * a[8] - a[5] * a[7]) / det, (a[2] * a[7] - a[1] * a[8]) / det, (a[1] * a[5] - a[2] * a[4]) / det,
-                (a[5] * a[6] - a[3] * a[8]) / det, (a[0] * a[8] - a[2] * a[6]) / det, (a[2] * a[3] - a[0] * a[5]) / det,
-                (a[3] * a[7] - a[4] * a[6]) / det, (a[1] * a[6] - a[0] * a[7]) / det, (a[0] * a[4] - a[1] * a[3]) / det
-            };
-            if (inverse != null) System.Array.Copy(r, inverse._v, 9);
-            return true;
-        }
-
         /// <summary>Maps x,y pairs in place.</summary>
         public void MapPoints(float[] pts)
         {

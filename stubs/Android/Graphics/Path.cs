@@ -13,16 +13,7 @@ namespace Android.Graphics
         {
         }
 
-        public Path(Path src)
-        {
-            foreach (var f in src.Figures) Figures.Add((new List<PointF>(f.Points), f.Closed));
-        }
-
-        public bool IsEmpty => Figures.Count == 0;
-
         public void Reset() => Figures.Clear();
-
-        public void Rewind() => Figures.Clear();
 
         public void MoveTo(float x, float y) => Figures.Add((new List<PointF> { new PointF(x, y) }, false));
 
@@ -41,7 +32,8 @@ namespace Android.Graphics
                 {
                     var xy = new[] { p.X, p.Y };
                     matrix.MapPoints(xy);
-                    p.Set(xy[0], xy[1]);
+                    p.X = xy[0];
+                    p.Y = xy[1];
                 }
             }
         }

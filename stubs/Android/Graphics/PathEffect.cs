@@ -30,10 +30,6 @@ namespace Android.Graphics
         /// <summary>Blending modes.</summary>
         public sealed partial class Mode : Java.Lang.Object
         {
-            public static readonly Mode Clear = new Mode();
-            public static readonly Mode SrcOver = new Mode();
-            public static readonly Mode SrcIn = new Mode();
-            public static readonly Mode Multiply = new Mode();
             public static readonly Mode Screen = new Mode();
 
             private Mode()

@@ -23,10 +23,6 @@ namespace Android.Graphics
 
         public float Height() => Bottom - Top;
 
-        public float CenterX() => (Left + Right) / 2f;
-
-        public float CenterY() => (Top + Bottom) / 2f;
-
         public bool IsEmpty => Left >= Right || Top >= Bottom;
 
         public void Set(float left, float top, float right, float bottom)
@@ -42,9 +38,6 @@ namespace Android.Graphics
         /// <summary>Moves the edges inwards by dx and dy (outwards when negative).</summary>
         public void Inset(float dx, float dy) => Set(Left + dx, Top + dy, Right - dx, Bottom - dy);
 
-        public bool Contains(float x, float y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
-
-        public override string ToString() => $"RectF({Left}, {Top}, {Right}, {Bottom})";
     }
 
     /// <summary>A point with float coordinates.</summary>
@@ -62,12 +55,6 @@ namespace Android.Graphics
             X = x;
             Y = y;
         }
-
-        public void Set(float x, float y)
-        {
-            X = x;
-            Y = y;
-        }
     }
 
     /// <summary>A point with integer coordinates.</summary>
@@ -81,12 +68,6 @@ namespace Android.Graphics
         }
 
         public Point(int x, int y)
-        {
-            X = x;
-            Y = y;
-        }
-
-        public void Set(int x, int y)
         {
             X = x;
             Y = y;

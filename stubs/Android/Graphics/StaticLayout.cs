@@ -57,17 +57,10 @@ namespace Android.Text
 
         public int Width { get; }
 
-        public int LineCount => _lines.Count;
-
-        /// <summary>The height of all lines.</summary>
-        public int Height => (int) System.Math.Ceiling(LineHeight * _lines.Count);
-
         /// <summary>Font ascent and descent of the sans-serif face, as parts of the text size.</summary>
         private const float Ascent = 0.93f, Descent = 0.24f;
 
         private float LineHeight => _paint.TextSize * (Ascent + Descent) * _spacingMult + _spacingAdd;
-
-        public string GetLineText(int line) => _lines[line];
 
         /// <summary>Draws each line with its top at the line's offset from y 0.</summary>
         public void Draw(Canvas canvas)

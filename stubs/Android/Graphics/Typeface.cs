@@ -21,8 +21,6 @@ namespace Android.Graphics
 
         public bool IsBold => Style == TypefaceStyle.Bold || Style == TypefaceStyle.BoldItalic;
 
-        public bool IsItalic => Style == TypefaceStyle.Italic || Style == TypefaceStyle.BoldItalic;
-
         public static Typeface DefaultFromStyle(TypefaceStyle style) =>
             style == TypefaceStyle.Normal ? Default : style == TypefaceStyle.Bold ? DefaultBold : new Typeface(style);
     }

@@ -4,8 +4,6 @@ namespace Android.OS
     /// <summary>Where shared storage lives.</summary>
     public partial class Environment : Java.Lang.Object
     {
-        public const string MediaMounted = "mounted";
-
         /// <summary>The data folder's "storage" subfolder (created when asked for).</summary>
         public static Java.IO.File ExternalStorageDirectory
         {
@@ -16,7 +14,5 @@ namespace Android.OS
                 return new Java.IO.File(dir);
             }
         }
-
-        public static string ExternalStorageState => MediaMounted;
     }
 }

@@ -60,12 +60,5 @@ namespace Android.OS
             looper?.Quit();
             return looper != null;
         }
-
-        public bool QuitSafely()
-        {
-            var looper = Looper;
-            looper?.QuitSafely();
-            return looper != null;
-        }
     }
 }

@@ -35,7 +35,6 @@ namespace Android.Content.PM
             {
                 PackageName = packageName,
                 VersionName = (string) root?.Attribute(android + "versionName") ?? "1.0",
-                VersionCode = int.TryParse((string) root?.Attribute(android + "versionCode"), out var code) ? code : 1,
                 Signatures = flags.HasFlag(PackageInfoFlags.Signatures) ? new List<Signature>() : null
             };
         }
@@ -60,7 +59,6 @@ namespace Android.Content.PM
     {
         public string PackageName;
         public string VersionName;
-        public int VersionCode;
         public IList<Signature> Signatures;
     }
 

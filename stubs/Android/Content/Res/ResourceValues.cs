@@ -49,8 +49,6 @@ namespace Android.Content.Res
             return size != 0 ? size : px == 0 ? 0 : px > 0 ? 1 : -1;
         }
 
-        public int GetInteger(int id) => int.Parse((string) Value(id, "integer"), CultureInfo.InvariantCulture);
-
         /// <summary>The file of a raw resource (Resources/raw/name.*).</summary>
         public Stream OpenRawResource(int id)
         {
@@ -88,12 +86,6 @@ namespace Android.Content.Res
             var path = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets", fileName);
             if (!File.Exists(path)) throw new Java.IO.FileNotFoundException(fileName);
             return File.OpenRead(path);
-        }
-
-        public string[] List(string path)
-        {
-            var dir = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets", path);
-            return Directory.Exists(dir) ? Array.ConvertAll(Directory.GetFileSystemEntries(dir), System.IO.Path.GetFileName) : Array.Empty<string>();
         }
     }
 

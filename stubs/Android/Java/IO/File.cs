@@ -8,21 +8,15 @@ namespace Java.IO
     {
         public File(string pathname) => Path = pathname;
 
-        public File(File parent, string child) => Path = System.IO.Path.Combine(parent.Path, child);
-
         public string Path { get; }
 
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-
-        public string Name => System.IO.Path.GetFileName(Path);
 
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
         /// <summary>Milliseconds since 1970 of the last write, 0 when missing.</summary>
         public long LastModified() =>
             Exists() ? new DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(Path)).ToUnixTimeMilliseconds() : 0;
-
-        public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
 
         public override string ToString() => Path;
     }
@@ -33,8 +27,6 @@ namespace Java.IO
         internal FileDescriptor(string path) => Path = path;
 
         internal string Path { get; }
-
-        public bool Valid() => Path != null && System.IO.File.Exists(Path);
     }
 
     public partial class IOException : Java.Lang.Exception

@@ -34,7 +34,5 @@ namespace Java.Lang
         public virtual void Run()
         {
         }
-
-        public void Join() => _thread.Join();
     }
 }

@@ -32,8 +32,6 @@ namespace Java.Net
 
         public string Host => _uri.Host;
 
-        public string Protocol => _uri.Scheme;
-
         internal Uri Uri => _uri;
 
         /// <summary>A connection to the address (nothing is sent until a response is asked for).</summary>
@@ -74,8 +72,6 @@ namespace Java.Net
 
         public HttpStatus ResponseCode => (HttpStatus) (int) Response().StatusCode;
 
-        public string ResponseMessage => Response().ReasonPhrase;
-
         public override Stream InputStream
         {
             get
@@ -93,8 +89,6 @@ namespace Java.Net
         }
 
         public int GetHeaderFieldInt(string name, int @default) => int.TryParse(GetHeaderField(name), out var v) ? v : @default;
-
-        public void Disconnect() => _response?.Dispose();
 
         /// <summary>Sends the request once and keeps the response.</summary>
         private HttpResponseMessage Response()

@@ -10,7 +10,5 @@ namespace Java.Lang.Ref
 
         /// <summary>The object, or null once it is collected or cleared.</summary>
         public Object Get() => _ref.TryGetTarget(out var target) ? target : null;
-
-        public void Clear() => _ref.SetTarget(null);
     }
 }

@@ -43,8 +43,6 @@ namespace Android.Support.V4.App
             FragmentManager?.BeginTransaction().Remove(this).Commit();
         }
 
-        public virtual void DismissAllowingStateLoss() => Dismiss();
-
         public override void OnStart()
         {
             base.OnStart();
@@ -57,18 +55,16 @@ namespace Android.Support.V4.App
             Dialog?.Dismiss();
         }
 
-        /// <summary>Android's order: attach, create, dialog, view, then the view goes into the dialog, start (shows it), resume.</summary>
+        /// <summary>Android's order: create, dialog, view, then the view goes into the dialog, start (shows it), resume.</summary>
         internal override void Create(FragmentManager manager, string tag)
         {
             FragmentManager = manager;
             Tag = tag;
-            OnAttach(manager.Host);
             OnCreate(null);
             Dialog = OnCreateDialog(null);
             CreateView();
             if (View != null) Dialog?.SetContentView(View);
             Dialog?.SetCancelable(Cancelable);
-            OnActivityCreated(null);
             OnStart();
             OnResume();
         }

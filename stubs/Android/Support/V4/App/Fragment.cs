@@ -39,10 +39,6 @@ namespace Android.Support.V4.App
 
         public string GetText(int resId) => Resources.GetText(resId);
 
-        public virtual void OnAttach(Context context)
-        {
-        }
-
         public virtual void OnCreate(Bundle savedInstanceState)
         {
         }
@@ -50,10 +46,6 @@ namespace Android.Support.V4.App
         public virtual Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 
         public virtual void OnViewCreated(Android.Views.View view, Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnActivityCreated(Bundle savedInstanceState)
         {
         }
 
@@ -73,27 +65,17 @@ namespace Android.Support.V4.App
         {
         }
 
-        public virtual void OnDestroyView()
-        {
-        }
-
         public virtual void OnDestroy()
         {
         }
 
-        public virtual void OnDetach()
-        {
-        }
-
-        /// <summary>Runs the lifecycle from attach to resumed (the view first, for dialogs).</summary>
+        /// <summary>Runs the lifecycle from created to resumed.</summary>
         internal virtual void Create(FragmentManager manager, string tag)
         {
             FragmentManager = manager;
             Tag = tag;
-            OnAttach(manager.Host);
             OnCreate(null);
             CreateView();
-            OnActivityCreated(null);
             OnStart();
             OnResume();
         }
@@ -104,15 +86,13 @@ namespace Android.Support.V4.App
             if (View != null) OnViewCreated(View, null);
         }
 
-        /// <summary>Runs the lifecycle from resumed to detached.</summary>
+        /// <summary>Runs the lifecycle from resumed to destroyed.</summary>
         internal virtual void Destroy()
         {
             OnPause();
             OnStop();
-            if (View != null) OnDestroyView();
             View = null;
             OnDestroy();
-            OnDetach();
             FragmentManager = null;
         }
     }

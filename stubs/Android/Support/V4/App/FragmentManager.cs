@@ -14,8 +14,6 @@ namespace Android.Support.V4.App
 
         internal FragmentActivity Host { get; }
 
-        public IList<Fragment> Fragments => _fragments.AsReadOnly();
-
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
         /// <summary>The added fragment with the tag, or null.</summary>
@@ -64,8 +62,6 @@ namespace Android.Support.V4.App
             else new Handler(Looper.MainLooper).Post(Run);
             return -1;
         }
-
-        public int CommitAllowingStateLoss() => Commit();
 
         private void Run()
         {
