@@ -14,6 +14,7 @@ using Jalbetor.UI.Pages;
 using Jalbetor.UI.Sidebars;
 using Jalbetor.Utils;
 using AppSettings = Jalbetor.Utils.AppSettings;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 
 namespace Jalbetor 
 {

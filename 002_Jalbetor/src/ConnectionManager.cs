@@ -167,7 +167,7 @@ namespace Jalbetor
             
             // Firmware below the required version is refused. The master/slave selection is
             // cleared, and the policy dialog inflated in the constructor is shown.
-            if (License.CompareVersion("2.43.0", master.FirmwareVersion))
+            if (Utils.License.CompareVersion("2.43.0", master.FirmwareVersion))
             {
                 var config = MainApplication.ConfigConnection;
                 config.Master = null;
@@ -421,9 +421,9 @@ namespace Jalbetor
                             });
                         }
 
-                        // A custom grid, or no shot direction, advances the cursor at once with no
+                        // A multi grid, or no shot direction, advances the cursor at once with no
                         // pause.
-                        if (map.Config.GridType == ConfigMapGridType.Custom || map.Config.ShotDirection == ConfigMapDirection.None)
+                        if (map.Config.GridType == ConfigMapGrid.Multi || map.Config.ShotDirection == ConfigMapDirection.None)
                         {
                             ChangeActiveState();
                         }
@@ -618,11 +618,11 @@ namespace Jalbetor
             // Combinations not listed send 0.
             switch (AppSettings.Mode)
             {
-                case ModeOption.Bscan:
+                case ModeOption.Ascan:
                 {
                     switch (measurementMode)
                     {
-                        case ConfigMeasurementMode.Normal:
+                        case ConfigMeasurementMode.Array:
                             param = 2;
                             break;
                         case ConfigMeasurementMode.Matrix:
@@ -632,9 +632,9 @@ namespace Jalbetor
 
                     break;
                 }
+                case ModeOption.Bscan:
                 case ModeOption.Crack:
                 case ModeOption.Map:
-                case ModeOption.Volume:
                 {
                     switch (measurementMode)
                     {
@@ -1044,7 +1044,7 @@ namespace Jalbetor
                             ? 7 * (4 * processing + 16)
                             : 7 * (32 * processing + 16);
                         packet = masterReceive +
-                                 (config.MeasurementMode == ConfigMeasurementMode.Normal ? masterTransmit : 32 * (32 * processing + 16));
+                                 (config.MeasurementMode == ConfigMeasurementMode.Array ? masterTransmit : 32 * (32 * processing + 16));
                     }
                         break;
                     case ConfigConnectionType.Horizontal:
@@ -1270,7 +1270,7 @@ namespace Jalbetor
             }
         }
 
-        internal class MapIdleHandler : Java.Lang.Object, MessageQueue.IIdleHandler
+        internal class MapIdleHandler : Java.Lang.Object, Android.OS.MessageQueue.IIdleHandler
         {
             private readonly MainActivity _activity;
 

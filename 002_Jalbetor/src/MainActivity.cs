@@ -218,7 +218,7 @@ namespace Jalbetor
                             var hasInternet = License.IsAvailable("https://google.com");
                             RunOnUiThread(() =>
                             {
-                                _licenseDialog.SetError(License.GetErrorMessage(this, hasInternet ? License.ErrorCode.LicenseServerDown : License.ErrorCode.NoInternetConnection));
+                                _licenseDialog.SetError(License.GetErrorMessage(this, hasInternet ? License.ErrorCode.ServerUnavailable : License.ErrorCode.NoInternet));
                             });
                         }
                     });
@@ -705,7 +705,7 @@ namespace Jalbetor
 
                 //Hardcoded calcs since it's more user-friendly(imo)
 
-                if (MainApplication.ConfigConnection.Type == ConfigConnection.ConnectionType.WiFi)
+                if (MainApplication.ConfigConnection.Type == ConfigConnectionType.Single)
                 {
                     switch (posClicked)
                     {
@@ -729,7 +729,7 @@ namespace Jalbetor
                 }
                 else
                 {
-                    // Without WiFi, only the A-scan and Setup columns respond.
+                    // Without a single unit, only the A-scan and Setup columns respond.
                     switch (posClicked)
                     {
                         case 3:

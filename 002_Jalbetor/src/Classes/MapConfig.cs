@@ -6,6 +6,8 @@ using Newtonsoft.Json.Linq;
 using CoreLibrary.Utils;
 using Jalbetor.Ogl.Compute;
 using Jalbetor.Utils;
+using MathHelper = CoreLibrary.Utils.MathHelper;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace Jalbetor.Classes
 {

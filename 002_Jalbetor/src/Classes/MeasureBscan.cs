@@ -4,13 +4,13 @@ using System.Linq;
 using Jalbetor.Ogl.Compute;
 using System.IO;
 using Jalbetor.Utils;
-using Jalbetor.ViewModel;
 using CoreLibrary.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Vector3 = OpenTK.Vector3;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 
 namespace Jalbetor.Classes
 {
@@ -176,7 +176,7 @@ namespace Jalbetor.Classes
     /// Always starts from a default state. Returns false with Name cleared when the folder is
     /// missing, and false when the config or either signal file is missing.
     /// </summary>
-    public bool Load(string name)
+    public bool Load(string name = null)
     {
       MakeDefault();
       if (String.IsNullOrEmpty(name))
@@ -414,8 +414,8 @@ namespace Jalbetor.Classes
       set
       {
         _ascanMode = value;
-        AscanView = _ascanMode == ConfigAscanEnum.Off ? ConfigAscanView.Off : ConfigAscanView.On;
-        AscanType = _ascanMode == ConfigAscanEnum.Filled ? ConfigAscanType.Filled : ConfigAscanType.Line;
+        AscanView = _ascanMode == ConfigAscanEnum.Off ? ConfigAscanView.Off : ConfigAscanView.StaticBoth;
+        AscanType = _ascanMode == ConfigAscanEnum.Filled ? ConfigAscanType.Filled : ConfigAscanType.Empty;
       }
     }
 
@@ -469,13 +469,13 @@ namespace Jalbetor.Classes
         );
     }
 
-    public double MmToPx(double mm, bool yAxis)
+    public double MmToPx(double mm, bool yAxis = false)
     {
       GetConvertParams(yAxis, out double resolution, out double offset);
       return (int)(Math.Max((mm - offset) * resolution, 0)) + 1;
     }
 
-    public double PxToMm(double px, bool yAxis)
+    public double PxToMm(double px, bool yAxis = false)
     {
       GetConvertParams(yAxis, out double resolution, out double offset);
       return offset + Math.Max(px - 1, 0) / resolution;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using CoreLibrary.Com;
 using CoreLibrary.Utils;
 using Jalbetor.Ogl.Compute;
 using Jalbetor.Utils;
@@ -835,7 +834,7 @@ namespace Jalbetor.Classes
 		/// </summary>
 		/// <param name="name">Имя карты</param>
 		/// <returns>True - если карта загружена</returns>
-		public bool Load(string name)
+		public bool Load(string name = null)
 		{
 			// State is cleared first, so a failed load leaves a default, empty map.
 			MakeDefault();
@@ -880,7 +879,7 @@ namespace Jalbetor.Classes
 		///  Загрузить карту двигателя с очисткой старого состояния
 		/// </summary>
 		/// <param name="name">Имя карты</param>
-		public void LoadWithClear(string name)
+		public void LoadWithClear(string name = null)
 		{
 			if (Items.Count > 0)
 			{

@@ -14,6 +14,7 @@ using Jalbetor.UI.Sidebars;
 using Jalbetor.Utils;
 
 using AView = Android.Views.View;
+using AppSettings = Jalbetor.Utils.AppSettings;
 
 namespace Jalbetor.UI
 {

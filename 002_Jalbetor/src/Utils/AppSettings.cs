@@ -41,6 +41,8 @@ namespace Jalbetor.Utils
 		protected const string SET_LICENSE_TYPE = "set_license_type";
 		protected const string SET_LICENSE_DATE = "set_license_date";
 
+		protected const string SET_DEVICE_SCAN_PREFIX = "set_device_scan_prefix";
+
 		public static bool HasAtLeast8Gb { get; set; }
 
 		public static BscanConfig ReconstructionConfig
@@ -86,7 +88,7 @@ namespace Jalbetor.Utils
 		{
 			get
 			{
-				return (ModeOption)Settings.GetInteger(SET_MODE, (int)ModeOption.Normal);
+				return (ModeOption)Settings.GetInteger(SET_MODE, (int)ModeOption.Bscan);
 			}
 
 			set
@@ -99,7 +101,7 @@ namespace Jalbetor.Utils
 		{
 			get
 			{
-				return (ConfigLayout)Settings.GetInteger(SET_LAYOUT, (int)ConfigLayout.Portrait);
+				return (ConfigLayout)Settings.GetInteger(SET_LAYOUT, (int)ConfigLayout.RightHanded);
 			}
 
 			set
@@ -303,11 +305,27 @@ namespace Jalbetor.Utils
 			}
 		}
 
+		/// <summary>
+		/// Start of the addresses that the device scan probes, up to the last number.
+		/// </summary>
+		public static string DeviceScanPrefix
+		{
+			get
+			{
+				return Settings.GetString(SET_DEVICE_SCAN_PREFIX, "192.168.43.");
+			}
+
+			set
+			{
+				Settings.SetString(SET_DEVICE_SCAN_PREFIX, value);
+			}
+		}
+
 		public static bool CheckAllPermissions(Activity context)
 		{
 			string[] permissions = new string[1] { Android.Manifest.Permission.WriteExternalStorage };
 
-			return Permissions.CheckAndRequestMultiplePermissions(context, permissions, PermissionRequest.Required, context.GetText(Resource.String.utils_help_external_app));
+			return Permissions.CheckAndRequestMultiplePermissions(context, permissions, PermissionRequest.All, context.GetText(Resource.String.utils_help_external_app));
 		}
 
 		public static string GetCurrentVersion(Context context)

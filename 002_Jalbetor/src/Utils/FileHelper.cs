@@ -4,6 +4,7 @@ using Java.IO;
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using Path = System.IO.Path;
 
 namespace Jalbetor.Utils
 {

@@ -68,7 +68,7 @@ namespace Jalbetor.Utils
 			return (int)((val / 1000000F) * frequency);
 		}
 
-		public static string FormatMeasureValueAuto(double value, MeasureUnit unit = MeasureUnit.MM)
+		public static string FormatMeasureValueAuto(double value, MeasureUnit unit = MeasureUnit.Mm)
 		{
 			switch (unit)
 			{
@@ -79,7 +79,7 @@ namespace Jalbetor.Utils
 			}
 		}
 
-		public static string FormatMeasureValue(double value, MeasureUnit unit = MeasureUnit.MM)
+		public static string FormatMeasureValue(double value, MeasureUnit unit = MeasureUnit.Mm)
 		{
 			switch (unit)
 			{
@@ -90,7 +90,7 @@ namespace Jalbetor.Utils
 			}
 		}
 
-		public static double ToMeasureVelocityValue(double value, MeasureUnit unit = MeasureUnit.MM)
+		public static double ToMeasureVelocityValue(double value, MeasureUnit unit = MeasureUnit.Mm)
 		{
 			switch (unit)
 			{
@@ -101,7 +101,7 @@ namespace Jalbetor.Utils
 			return value;
 		}
 
-		public static double ToMeasureVelocityValueRevert(double value, MeasureUnit unit = MeasureUnit.MM)
+		public static double ToMeasureVelocityValueRevert(double value, MeasureUnit unit = MeasureUnit.Mm)
 		{
 			switch (unit)
 			{

@@ -274,7 +274,7 @@ namespace Jalbetor.UI.Controls {
                 return this;
             }
 
-            public Builder SetNegativeButton(string title, Action<Alert> action) {
+            public Builder SetNegativeButton(string title, Action<Alert> action = null) {
                 _negativeText = title;
                 _negativeAction = action;
                 return this;

@@ -255,13 +255,13 @@ namespace Jalbetor.UI.Controls
 
 			if (config.Master != null)
 			{
-				if (info.ErrorMasterLeft != BatteryParser.BatteryError.None)
+				if (info.ErrorMasterLeft != BatteryParser.ErrorEnum.None)
 				{
 					_errorsContainer.AddView(new BatteryErrorItem(Context, config.Master.Serial, info.ErrorMasterLeft, BatteryParser.PositionEnum.Left));
 					hasErrors = true;
 				}
 				
-				if (info.ErrorMasterRight != BatteryParser.BatteryError.None)
+				if (info.ErrorMasterRight != BatteryParser.ErrorEnum.None)
 				{
 					_errorsContainer.AddView(new BatteryErrorItem(Context, config.Master.Serial, info.ErrorMasterRight, BatteryParser.PositionEnum.Right));
 					hasErrors = true;
@@ -274,13 +274,13 @@ namespace Jalbetor.UI.Controls
 				if (config.Type == ConfigConnectionType.Horizontal
 					|| config.Type == ConfigConnectionType.Horizontal)
 				{
-					if (info.ErrorSlaveLeft != BatteryParser.BatteryError.None)
+					if (info.ErrorSlaveLeft != BatteryParser.ErrorEnum.None)
 					{
 						_errorsContainer.AddView(new BatteryErrorItem(Context, config.Slave.Serial, info.ErrorSlaveLeft, BatteryParser.PositionEnum.Left));
 						hasErrors = true;
 					}
 
-					if (info.ErrorSlaveRight != BatteryParser.BatteryError.None)
+					if (info.ErrorSlaveRight != BatteryParser.ErrorEnum.None)
 					{
 						_errorsContainer.AddView(new BatteryErrorItem(Context, config.Slave.Serial, info.ErrorSlaveRight, BatteryParser.PositionEnum.Right));
 						hasErrors = true;

@@ -22,7 +22,7 @@ namespace Jalbetor.UI.Controls
 
 		private void InitLayout()
 		{
-			var view = Inflate(Context, Resource.Layout.keyboard_number, null);
+			var view = View.Inflate(Context, Resource.Layout.keyboard_number, null);
 			_field = view.FindViewById<EditText>(Resource.Id.field);
 			// Typing goes through the popup's own keys, so the system soft keyboard is suppressed.
 			_field.ShowSoftInputOnFocus = false;
@@ -64,7 +64,7 @@ namespace Jalbetor.UI.Controls
 			var content = ((MainActivity)Context).PageContent;
 
 			// Нужно для правильных размеров попапа
-			Popup.ContentView.Measure(MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+			Popup.ContentView.Measure(View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 
 			Popup.ShowAsDropDown(content, content.Width - Popup.ContentView.MeasuredWidth, (content.Height - Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
 

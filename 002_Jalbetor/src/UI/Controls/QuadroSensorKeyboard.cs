@@ -25,7 +25,7 @@ namespace Jalbetor.UI.Controls
 
 		private void InitLayout()
 		{
-			var view = Inflate(Context, Resource.Layout.keyboard_quadro_sensor, null);
+			var view = View.Inflate(Context, Resource.Layout.keyboard_quadro_sensor, null);
 			_buttons.Add(view.FindViewById<ViewGroup>(Resource.Id.btnTxt1));
 			_buttons.Add(view.FindViewById<ViewGroup>(Resource.Id.btnTxt2));
 			_buttons.Add(view.FindViewById<ViewGroup>(Resource.Id.btnTxt3));
@@ -45,7 +45,7 @@ namespace Jalbetor.UI.Controls
 			var content = ((MainActivity)Context).PageContent;
 
 			// Нужно для правильных размеров попапа
-			Popup.ContentView.Measure(MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+			Popup.ContentView.Measure(View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 
 			for (var i = 0; i < 8; i++)
 			{

@@ -325,6 +325,14 @@ namespace Jalbetor.UI.Controls
 		}
 
 		/// <summary>
+		/// Shows the text under an empty title, keeping the picture that was shown last.
+		/// </summary>
+		public override void Show(string text = "")
+		{
+			Show(null, "", text);
+		}
+
+		/// <summary>
 		/// Centres the popup over the page content, fills both fields, and loads the picture at
 		/// preview and full size. The cursor is placed at the end of each field and focus goes to
 		/// the title.
@@ -352,11 +360,14 @@ namespace Jalbetor.UI.Controls
 			// The preview is 400 wide with the aspect ratio preserved. For example, 1600×1200
 			// gives 400 * 1200 / 1600 = 300. The multiplication comes before the division so
 			// integer division does not truncate the ratio to 0.
-			int height = 400 * image.Height / image.Width;
+			if (image != null)
+			{
+				int height = 400 * image.Height / image.Width;
 			
-			_pictureView.SetImageBitmap(Bitmap.CreateScaledBitmap(image, 400, height, false));
-			// The fullscreen view gets its own bitmap, separate from the scaled preview.
-			_pictureFullView.SetImageBitmap(Bitmap.CreateBitmap(image));
+				_pictureView.SetImageBitmap(Bitmap.CreateScaledBitmap(image, 400, height, false));
+				// The fullscreen view gets its own bitmap, separate from the scaled preview.
+				_pictureFullView.SetImageBitmap(Bitmap.CreateBitmap(image));
+			}
 			
 			// Requesting focus fires the focus handler, which makes the title the target field
 			// before any key is pressed.

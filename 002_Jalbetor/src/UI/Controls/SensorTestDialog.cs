@@ -87,7 +87,7 @@ namespace Jalbetor.UI.Controls {
         /// </summary>
         public void UpdateSensor(int index, bool status, int amplitude, float probability) {
             var sensor = (SensorItem) _sensorsGrid.GetChildAt(index);
-            sensor.SetStatus(status ? SensorItem.Status.On : SensorItem.Status.Off);
+            sensor.SetStatus(status ? SensorItem.Status.Success : SensorItem.Status.Error);
             sensor.SetAmplitudeAndProbability(amplitude, probability);
         }
 

@@ -25,7 +25,7 @@ namespace Jalbetor.UI.Controls
 
 		private void InitLayout()
 		{
-			var view = Inflate(Context, Resource.Layout.keyboard_single_sensor, null);
+			var view = View.Inflate(Context, Resource.Layout.keyboard_single_sensor, null);
 			_buttons.Add(view.FindViewById<SensorKeyboardButton>(Resource.Id.btnTxt1));
 			_buttons.Add(view.FindViewById<SensorKeyboardButton>(Resource.Id.btnTxt2));
 			_buttons.Add(view.FindViewById<SensorKeyboardButton>(Resource.Id.btnTxt3));
@@ -69,7 +69,7 @@ namespace Jalbetor.UI.Controls
 			var content = ((MainActivity)Context).PageContent;
 
 			// Нужно для правильных размеров попапа
-			Popup.ContentView.Measure(MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+			Popup.ContentView.Measure(View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 
 			// Disables the button whose 1-based position equals the current value, so the same
 			// sensor cannot be picked again. An empty or unmatched text leaves all buttons

@@ -252,7 +252,7 @@ namespace Jalbetor.UI.Pages
 					_xBarItem.UnitLabel = _zBarItem.UnitLabel = Context.GetText(Resource.String.dimen_distance_inch);
 					break;
 				
-				case MeasureUnit.Metric:
+				case MeasureUnit.Mm:
 					_velocityBarItem.UnitLabel = Context.GetText(Resource.String.dimen_velocity_metric);
 					_xBarItem.Decimals = _zBarItem.Decimals = 0;
 					_xBarItem.UnitLabel = _zBarItem.UnitLabel = Context.GetText(Resource.String.dimen_distance_metric);
@@ -539,7 +539,7 @@ namespace Jalbetor.UI.Pages
 			_currentMapShot = item;
 			UpdateVelocityText();
 
-			if (MainApplication.CurrentMap.Config.GridType != ConfigMapGrid.Generator)
+			if (MainApplication.CurrentMap.Config.GridType != ConfigMapGrid.Single)
 				return;
 			if (Owner.CurrentItem != PageContentType.Bscan)
 				return;
@@ -668,10 +668,10 @@ namespace Jalbetor.UI.Pages
 		private void UpdateCursorsText()
 		{
 			var unit = AppSettings.Unit;
-			_xBarItem.Value = _plot.RealCursorXUnit.ToMeasureValue(unit);
+			_xBarItem.Value = Utils.MathHelper.ToMeasureValue(_plot.RealCursorXUnit, unit);
 			_xBarItem.RefreshValue();
 
-			_zBarItem.Value = _plot.RealCursorYUnit.ToMeasureValue(unit);
+			_zBarItem.Value = Utils.MathHelper.ToMeasureValue(_plot.RealCursorYUnit, unit);
 			_zBarItem.RefreshValue();
 		}
 
@@ -694,7 +694,7 @@ namespace Jalbetor.UI.Pages
 				case ModeOption.Crack:
 					var measure = mode == ModeOption.Crack ? MainApplication.CurrentCrack : MainApplication.CurrentBscan;
 					_velocityBarItem.Value = 
-						(measure.Config.UseMeasuredValues ? measure.Velocity : measure.Config.MaterialSpeed).ToMeasureVelocityValue(unit);
+						Utils.MathHelper.ToMeasureVelocityValue(measure.Config.UseMeasuredValues ? measure.Velocity : measure.Config.MaterialSpeed, unit);
 					break;
 
 				case ModeOption.Map:
@@ -702,7 +702,7 @@ namespace Jalbetor.UI.Pages
 					var item = _currentMapShot;
 					if (item != null)
 					{
-						_velocityBarItem.Value = (map.Config.UseMeasuredValues ? item.Velocity : map.Config.MaterialSpeed).ToMeasureVelocityValue(unit);
+						_velocityBarItem.Value = Utils.MathHelper.ToMeasureVelocityValue(map.Config.UseMeasuredValues ? item.Velocity : map.Config.MaterialSpeed, unit);
 					}
 					break;
 			}

@@ -269,12 +269,13 @@ namespace Jalbetor.UI.Pages {
             ev.Reset();
 
             var config = MainApplication.ConfigConnection;
+            var prefix = AppSettings.DeviceScanPrefix;
 
             // Probes hosts .2 through .255 of the hotspot subnet in parallel, each with a 100 ms
             // reachability timeout; .0, .1 and .255 are the network, gateway and broadcast on a
             // typical /24, but .255 is still probed.
             Parallel.For(2, 256, i => {
-                var ip = $"192.168.43.{i}";
+                var ip = $"{prefix}{i}";
                 var address = InetAddress.GetByName(ip);
 
                 if (!address.IsReachable(100))

@@ -56,18 +56,18 @@ namespace Jalbetor.UI.Pages
             _topBarView = new LinearLayout(Context) {Orientation = Orientation.Horizontal, ShowDividers = ShowDividers.Middle};
             _topBarView.SetDividerDrawable(Context.GetDrawable(Resource.Drawable.divider_top));
 
-            _xBarItem = new TopBarItem(Context) {LayoutParameters = new LayoutParams(0, -1) {Weight = 1}, TitleLabel = Context.GetText(Resource.String.lblX), UnitLabel = "mm", ShowLabelOnZero = true, ZeroLabel = "----"};
+            _xBarItem = new TopBarItem(Context) {LayoutParameters = new LinearLayout.LayoutParams(0, -1) {Weight = 1}, TitleLabel = Context.GetText(Resource.String.lblX), UnitLabel = "mm", ShowLabelOnZero = true, ZeroLabel = "----"};
             _xBarItem.SetValue(0, 0);
-            _yBarItem = new TopBarItem(Context) {LayoutParameters = new LayoutParams(0, -1) {Weight = 1}, TitleLabel = Context.GetText(Resource.String.lblY), UnitLabel = "mm", ShowLabelOnZero = true, ZeroLabel = "----"};
+            _yBarItem = new TopBarItem(Context) {LayoutParameters = new LinearLayout.LayoutParams(0, -1) {Weight = 1}, TitleLabel = Context.GetText(Resource.String.lblY), UnitLabel = "mm", ShowLabelOnZero = true, ZeroLabel = "----"};
             _yBarItem.SetValue(0, 0);
-            _zBarItem = new TopBarItem(Context) {LayoutParameters = new LayoutParams(0, -1) {Weight = 1}, TitleLabel = Context.GetText(Resource.String.lblZ), UnitLabel = "mm", ShowLabelOnZero = true, ZeroLabel = "----"};
+            _zBarItem = new TopBarItem(Context) {LayoutParameters = new LinearLayout.LayoutParams(0, -1) {Weight = 1}, TitleLabel = Context.GetText(Resource.String.lblZ), UnitLabel = "mm", ShowLabelOnZero = true, ZeroLabel = "----"};
             _zBarItem.SetValue(0, 0);
 
-            _xStepBarItem = new TopBarItem(Context) {LayoutParameters = new LayoutParams(0, -1) {Weight = 1}, TitleLabel = "∆ " + Context.GetText(Resource.String.lblX), ShowLabelOnZero = true, ZeroLabel = "----"};
+            _xStepBarItem = new TopBarItem(Context) {LayoutParameters = new LinearLayout.LayoutParams(0, -1) {Weight = 1}, TitleLabel = "∆ " + Context.GetText(Resource.String.lblX), ShowLabelOnZero = true, ZeroLabel = "----"};
             _xStepBarItem.SetValue(0, 2);
-            _yStepBarItem = new TopBarItem(Context) {LayoutParameters = new LayoutParams(0, -1) {Weight = 1}, TitleLabel = "∆ " + Context.GetText(Resource.String.lblY), ShowLabelOnZero = true, ZeroLabel = "----"};
+            _yStepBarItem = new TopBarItem(Context) {LayoutParameters = new LinearLayout.LayoutParams(0, -1) {Weight = 1}, TitleLabel = "∆ " + Context.GetText(Resource.String.lblY), ShowLabelOnZero = true, ZeroLabel = "----"};
             _yStepBarItem.SetValue(0, 2);
-            _zStepBarItem = new TopBarItem(Context) {LayoutParameters = new LayoutParams(0, -1) {Weight = 1}, TitleLabel = "∆ " + Context.GetText(Resource.String.lblZ), ShowLabelOnZero = true, ZeroLabel = "----"};
+            _zStepBarItem = new TopBarItem(Context) {LayoutParameters = new LinearLayout.LayoutParams(0, -1) {Weight = 1}, TitleLabel = "∆ " + Context.GetText(Resource.String.lblZ), ShowLabelOnZero = true, ZeroLabel = "----"};
             _zStepBarItem.SetValue(0, 2);
 
             _topBarView.AddView(_xBarItem);
@@ -151,21 +151,21 @@ namespace Jalbetor.UI.Pages
         #region Units
 
         /// <summary>
-        /// Centimetres show one decimal for sizes and three for steps. Millimetres show none for
+        /// Inches show one decimal for sizes and three for steps. Millimetres show none for
         /// sizes and two for steps. Any other unit keeps the previous format.
         /// </summary>
         public override void OnMeasureUnitChanged(MeasureUnit unit)
         {
-            if (unit == MeasureUnit.Centimeter)
+            if (unit == MeasureUnit.Inch)
             {
                 _xBarItem.Decimals = _yBarItem.Decimals = 
                     _zBarItem.Decimals = 1;
                 _xStepBarItem.Decimals = _yStepBarItem.Decimals =
                     _zStepBarItem.Decimals = 3;
                 _xBarItem.UnitLabel = _yBarItem.UnitLabel =
-                    _zBarItem.UnitLabel = Context.GetText(Resource.String.unit_cm);
+                    _zBarItem.UnitLabel = Context.GetText(Resource.String.dimen_distance_inch);
             }
-            else if (unit == MeasureUnit.Millimeter)
+            else if (unit == MeasureUnit.Mm)
             {
                 _xBarItem.Decimals = _yBarItem.Decimals =
                     _zBarItem.Decimals = 0;
@@ -872,7 +872,7 @@ namespace Jalbetor.UI.Pages
             // Unhooked while the range is rebuilt, so that the seekbar's own reset does not report
             // back to ConfigManager.OnRangeChanged.
             _seekbar.ValueChanged -= SeekbarOnValueChanged;
-            _seekbar.EnsureSeekbar(ConfigProjectionView.Volume);
+            GuiHelper.EnsureSeekbar(_seekbar, ConfigProjectionView.Volume);
             _seekbar.ValueChanged += SeekbarOnValueChanged;
         }
 

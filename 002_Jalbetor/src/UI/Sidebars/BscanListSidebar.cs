@@ -17,7 +17,6 @@ using Java.Text;
 using Android.App;
 using Android.Views.InputMethods;
 using Android.Views.Animations;
-using Jalbetor.UI.Dialogs;
 
 namespace Jalbetor.UI.Sidebars
 {
@@ -217,9 +216,9 @@ namespace Jalbetor.UI.Sidebars
                             if (success)
                                 context.ConfigManager.OnEnableOffline();
                             // After a successful load the indicator is hidden here only in
-                            // realtime measurement mode; otherwise it stays up after
+                            // Array measurement mode; otherwise it stays up after
                             // OnEnableOffline.
-                            if (!success || bscan.Config.MeasurementMode == MeasurementMode.Realtime)
+                            if (!success || bscan.Config.MeasurementMode == Ogl.Compute.ConfigMeasurementMode.Array)
                                 context.HideLoading();
                         });
                     });
@@ -235,7 +234,7 @@ namespace Jalbetor.UI.Sidebars
                     {
                         if (success)
                             context.ConfigManager.OnEnableOffline();
-                        if (!success || bscan.Config.MeasurementMode == MeasurementMode.Realtime)
+                        if (!success || bscan.Config.MeasurementMode == Ogl.Compute.ConfigMeasurementMode.Array)
                             context.HideLoading();
                     });
                 });

@@ -138,7 +138,7 @@ namespace Jalbetor.UI.Sidebars
             var strSmall = Context.GetText(Resource.String.unit_mms);
             var strBig = Context.GetText(Resource.String.unit_mms_enlarged);
             // Millimetre labels are the default, and only Inches swaps them.
-            if (unit == CoreLibrary.MeasureUnit.Inches)
+            if (unit == CoreLibrary.MeasureUnit.Inch)
             {
                 strSmall = Context.GetText(Resource.String.unit_inch);
                 strBig = Context.GetText(Resource.String.unit_inch_enlarged);
@@ -156,8 +156,8 @@ namespace Jalbetor.UI.Sidebars
             // Inches show one decimal and a 0.2 step, while millimetres use whole numbers and a
             // step of 5. Minimum and maximum are rounded to the same precision so the bounds line
             // up with the displayed values.
-            var decs = unit == CoreLibrary.MeasureUnit.Inches ? 1 : 0;
-            _mapStepXWidget.Step = _mapStepYWidget.Step = unit == CoreLibrary.MeasureUnit.Inches ? 0.2 : 5;
+            var decs = unit == CoreLibrary.MeasureUnit.Inch ? 1 : 0;
+            _mapStepXWidget.Step = _mapStepYWidget.Step = unit == CoreLibrary.MeasureUnit.Inch ? 0.2 : 5;
             _mapStepXWidget.Decimals = _mapStepYWidget.Decimals = decs;
             // The step range is 5 to 500 in the base unit, converted and then rounded. The minimum
             // and maximum are set before SetUnitDependentWidgets assigns the value.
@@ -387,9 +387,9 @@ namespace Jalbetor.UI.Sidebars
                 _mapSizeXWidget.Visibility = _mapSizeYWidget.Visibility = ViewStates.Gone;
                 if (curMode == ModeOption.Crack)
                 {
-                    // Crack mode forces Simple measurement and locks the selector. Callers run
+                    // Crack mode forces Matrix measurement and locks the selector. Callers run
                     // this with the listeners detached, so the forced key is not sent as an edit.
-                    _measurementModeWidget.SelectedKey = ((int) ConfigMeasurementMode.Simple).ToString();
+                    _measurementModeWidget.SelectedKey = ((int) ConfigMeasurementMode.Matrix).ToString();
                     _measurementModeWidget.Enabled = false;
                     _surfaceCompensationWidget.Visibility = ViewStates.Gone;
                 }
@@ -411,7 +411,7 @@ namespace Jalbetor.UI.Sidebars
             MapConfig mapConfig = MainApplication.CurrentMap.Config;
             // Step values are rounded to the same decimals the widget uses, so the displayed value
             // matches the widget's step grid.
-            int decimals = unit == CoreLibrary.MeasureUnit.Inches ? 1 : 0;
+            int decimals = unit == CoreLibrary.MeasureUnit.Inch ? 1 : 0;
             _mapStepXWidget.Value = Math.Round(
                 CoreLibrary.Utils.MathHelper.ToMeasureValue(mapConfig.StepX, unit), decimals);
             _mapStepYWidget.Value = Math.Round(

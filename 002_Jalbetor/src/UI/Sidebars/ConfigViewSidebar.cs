@@ -2,15 +2,14 @@ using Android.Content;
 using Android.Util;
 using Android.Views;
 using CoreLibrary;
-using CoreLibrary.Midl;
 using CoreLibrary.Utils;
 using Jalbetor.Classes;
 using Jalbetor.Ogl.Compute;
-using Jalbetor.Public;
 using Jalbetor.UI.Controls;
 using Jalbetor.Utils;
 using System;
 using System.Collections.Generic;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 
 namespace Jalbetor.UI.Sidebars
 {
@@ -522,8 +521,8 @@ namespace Jalbetor.UI.Sidebars
             for (int i = 0; i < zoomRanges.Length; i++)
             {
                 dic.Add(i.ToString(), 
-                    MathHelper.ToMeasureValue(zoomRanges[i], unit)
-                    .FormatNumber(precision));
+                    MathHelper.FormatNumber(MathHelper.ToMeasureValue(zoomRanges[i], unit),
+                    precision));
             }
             return dic;
         }
@@ -554,8 +553,8 @@ namespace Jalbetor.UI.Sidebars
                 for (var i = -pan; i <= pan; ++i)
                 {
                     dic.Add(i.ToString(),
-                        MathHelper.ToMeasureValue(i * intv, unit)
-                        .FormatNumber(precision));
+                        MathHelper.FormatNumber(MathHelper.ToMeasureValue(i * intv, unit),
+                        precision));
                 }
 
                 return dic;

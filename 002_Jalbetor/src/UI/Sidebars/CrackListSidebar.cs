@@ -311,9 +311,9 @@ namespace Jalbetor.UI.Sidebars
                             context.ConfigManager.OnEnableOffline();
                         }
 
-                        // The loading overlay is hidden here only on failure or in mode C;
+                        // The loading overlay is hidden here only on failure or in Array mode;
                         // otherwise it stays up until something else hides it.
-                        if (!success || bscan.Config.MeasurementMode == MeasurementModeOption.C)
+                        if (!success || bscan.Config.MeasurementMode == Ogl.Compute.ConfigMeasurementMode.Array)
                         {
                             context.HideLoading();
                         }

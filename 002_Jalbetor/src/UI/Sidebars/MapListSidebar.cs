@@ -18,7 +18,6 @@ using Java.Text;
 using Android.App;
 using Android.Views.InputMethods;
 using Android.Views.Animations;
-using Jalbetor.UI.Dialogs;
 
 namespace Jalbetor.UI.Sidebars
 {

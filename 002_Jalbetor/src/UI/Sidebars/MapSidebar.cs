@@ -367,7 +367,7 @@ namespace Jalbetor.UI.Sidebars
             // pan cursor to right
             _map.PanCursors_Auto(1, 0, type);
             // area type changed (check direction)
-            if (type == MapActionType.Area && conf.GridType != ConfigMapGrid.Arbitrary)
+            if (type == MapActionType.Area && conf.GridType != ConfigMapGrid.Multi)
                 Activity.ConfigManager.OnMapAreaChanged();
         }
         
@@ -383,7 +383,7 @@ namespace Jalbetor.UI.Sidebars
             // pan cursor to left
             _map.PanCursors_Auto(-1, 0, type); 
             // area type changed (check direction)
-            if (type == MapActionType.Area && conf.GridType != ConfigMapGrid.Arbitrary)
+            if (type == MapActionType.Area && conf.GridType != ConfigMapGrid.Multi)
                 Activity.ConfigManager.OnMapAreaChanged();
         }
         
@@ -399,7 +399,7 @@ namespace Jalbetor.UI.Sidebars
             // pan cursor to up
             _map.PanCursors_Auto(0, -1, type);
             // area type changed (check direction)
-            if (type == MapActionType.Area && conf.GridType != ConfigMapGrid.Arbitrary)
+            if (type == MapActionType.Area && conf.GridType != ConfigMapGrid.Multi)
                 Activity.ConfigManager.OnMapAreaChanged();
         }
         
@@ -415,7 +415,7 @@ namespace Jalbetor.UI.Sidebars
             // pan cursor to down
             _map.PanCursors_Auto(0, 1, type);
             // area type changed (check direction)
-            if (type == MapActionType.Area && conf.GridType != ConfigMapGrid.Arbitrary)
+            if (type == MapActionType.Area && conf.GridType != ConfigMapGrid.Multi)
                 Activity.ConfigManager.OnMapAreaChanged();
         }
         #endregion

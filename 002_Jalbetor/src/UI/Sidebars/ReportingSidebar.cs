@@ -17,7 +17,6 @@ using Android.Widget;
 using CoreLibrary;
 using CoreLibrary.Utils;
 using Java.IO;
-using Jalbetor.Activities;
 using Jalbetor.Adapters;
 using Jalbetor.Classes;
 using Jalbetor.UI.Controls;
@@ -320,7 +319,7 @@ namespace Jalbetor.UI.Sidebars
             Java.IO.File file = new Java.IO.File(reportDocument);
             Android.Net.Uri fileUri = FileProvider.GetUriForFile(
                 Context,
-                Application.Context.PackageName + ".provider",
+                Android.App.Application.Context.PackageName + ".provider",
                 file
             );
             Intent intent = new Intent();
