@@ -373,6 +373,9 @@ namespace Android.Views
             FocusChange?.Invoke(this, new FocusChangeEventArgs(false));
         }
 
+        /// <summary>Whether this view or one below it has the focus.</summary>
+        public bool HasFocus => FindFocus() != null;
+
         /// <summary>The focused view in this subtree, or null.</summary>
         public virtual View FindFocus() => IsFocused ? this : null;
 

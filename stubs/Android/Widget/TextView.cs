@@ -104,6 +104,20 @@ namespace Android.Widget
             }
         }
 
+        /// <summary>The typeface of the text.</summary>
+        public Typeface Typeface { get; set; }
+
+        /// <summary>The typeface style asked for with the typeface.</summary>
+        internal TypefaceStyle TypefaceStyle { get; private set; }
+
+        public void SetTypeface(Typeface tf) => Typeface = tf;
+
+        public void SetTypeface(Typeface tf, TypefaceStyle style)
+        {
+            Typeface = tf;
+            TypefaceStyle = style;
+        }
+
         /// <summary>How the text sits in the view.</summary>
         public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
 
