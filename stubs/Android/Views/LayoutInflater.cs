@@ -229,8 +229,13 @@ namespace Android.Views
             return id != 0 ? id : throw new Resources.NotFoundException("No id resource named " + name);
         }
 
-        /// <summary>A text, "@string/x" followed.</summary>
-        public static string Text(Context context, string value) => context.Resources.Resolve(value);
+        /// <summary>A text: "@string/x" read as a string resource, other text as it is.</summary>
+        public static string Text(Context context, string value)
+        {
+            if (!value.StartsWith("@string/")) return value;
+            var id = ResourceTable.GetId("string", value.Substring("@string/".Length));
+            return id != 0 ? context.Resources.GetString(id) : value;
+        }
 
         /// <summary>match_parent, wrap_content, or a dimension (px, dp, sp, pt, in, mm; "@dimen/x" followed) in pixels.</summary>
         public static int Size(Context context, string value)
