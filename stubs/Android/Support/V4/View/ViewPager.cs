@@ -14,6 +14,7 @@ namespace Android.Support.V4.View
         private PagerAdapter _adapter;
         private int _offscreenPageLimit = 1;
 
+
         public ViewPager(Context context) : base(context)
         {
         }
@@ -91,6 +92,52 @@ namespace Android.Support.V4.View
                 if (!_pages.ContainsKey(i)) _pages[i] = _adapter.InstantiateItem(this, i);
             }
         }
+
+        /// <summary>Pages sit side by side, the current one at the left edge.</summary>
+        internal override int ChildOffset(Android.Views.View child, bool left)
+        {
+            if (!left || _adapter == null) return base.ChildOffset(child, left);
+            foreach (var page in _pages)
+            {
+                if (_adapter.IsViewFromObject(child, page.Value)) return (page.Key - CurrentItem) * Width;
+            }
+            return base.ChildOffset(child, left);
+        }
+
+        /// <summary>A sideways drag past the touch slop is taken from the pages.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
+        {
+            if (ev.ActionMasked == MotionEventActions.Down)
+            {
+                _downX = ev.GetX();
+                _downY = ev.GetY();
+                return false;
+            }
+            var dx = Math.Abs(ev.GetX() - _downX);
+            return ev.ActionMasked == MotionEventActions.Move && dx > TouchSlop && dx > Math.Abs(ev.GetY() - _downY);
+        }
+
+        /// <summary>A drag of a third of the width to the left or right pages forward or back.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (_adapter == null || _adapter.Count == 0) return false;
+            switch (e.ActionMasked)
+            {
+                case MotionEventActions.Down:
+                    _downX = e.GetX();
+                    _downY = e.GetY();
+                    break;
+                case MotionEventActions.Up:
+                    var dx = e.GetX() - _downX;
+                    if (dx <= -Width / 3f) SetCurrentItem(CurrentItem + 1, true);
+                    else if (dx >= Width / 3f) SetCurrentItem(CurrentItem - 1, true);
+                    break;
+            }
+            return true;
+        }
+
+        private const float TouchSlop = 16f;
+        private float _downX, _downY;
 
         /// <summary>Left/right arrow keys page; true if the page changed.</summary>
         public virtual bool ExecuteKeyEvent(KeyEvent @event)

@@ -1,4 +1,4 @@
-// Stand-in for Android.Support.V7.Widget.Helper.ItemTouchHelper: swiping an item of a RecyclerView sideways, through the callback's flags, threshold and calls.
+// Stand-in for Android.Support.V7.Widget.Helper.ItemTouchHelper: swiping an item of a RecyclerView sideways, or dragging it after a long press, through the callback's flags, threshold and calls.
 using Android.Graphics;
 using Android.Views;
 
@@ -10,13 +10,15 @@ namespace Android.Support.V7.Widget.Helper
         public const int Up = 1, Down = 2, Left = 4, Right = 8, Start = 16, End = 32;
         public const int ActionStateIdle = 0, ActionStateSwipe = 1, ActionStateDrag = 2;
 
-        /// <summary>Sideways movement (px) before a touch becomes a swipe.</summary>
+        /// <summary>Movement (px) before a touch becomes a swipe or drag, and how long (ms) a touch is held before it drags.</summary>
         private const float TouchSlop = 16f;
+        private const long LongPressTimeout = 500;
 
         private readonly Callback _callback;
         private RecyclerView _recycler;
         private RecyclerView.ViewHolder _touched, _selected;
-        private float _downX, _downY, _dx;
+        private float _downX, _downY, _dx, _lastY;
+        private int _actionState;
 
         public ItemTouchHelper(Callback callback) => _callback = callback;
 
@@ -35,7 +37,7 @@ namespace Android.Support.V7.Widget.Helper
             _recycler.TouchHelper = this;
         }
 
-        /// <summary>Follows a touch on the list; true while it swipes an item.</summary>
+        /// <summary>Follows a touch on the list; true while it swipes or drags an item.</summary>
         internal bool OnTouch(RecyclerView list, MotionEvent e)
         {
             switch (e.ActionMasked)
@@ -50,15 +52,30 @@ namespace Android.Support.V7.Widget.Helper
                 case MotionEventActions.Move:
                     if (_touched == null) return false;
                     var dx = e.GetX() - _downX;
+                    var dy = e.GetY() - _downY;
                     if (_selected == null)
                     {
-                        if (System.Math.Abs(dx) < TouchSlop || System.Math.Abs(dx) < System.Math.Abs(e.GetY() - _downY)) return false;
-                        if (!_callback.IsItemViewSwipeEnabled) return false;
-                        var swipe = SwipeFlags(list, _touched);
-                        if ((swipe & (dx < 0 ? Left : Right)) == 0) return false;
-                        _selected = _touched;
-                        _callback.OnSelectedChanged(_selected, ActionStateSwipe);
-                        list.DispatchToItems(e.WithAction(MotionEventActions.Cancel));
+                        if (e.EventTime - e.DownTime >= LongPressTimeout && _callback.IsLongPressDragEnabled
+                            && DragFlags(list, _touched) != 0 && System.Math.Abs(dy) >= TouchSlop)
+                        {
+                            Select(list, _touched, ActionStateDrag, e);
+                        }
+                        else
+                        {
+                            if (System.Math.Abs(dx) < TouchSlop || System.Math.Abs(dx) < System.Math.Abs(dy) || !_callback.IsItemViewSwipeEnabled) return false;
+                            if ((SwipeFlags(list, _touched) & (dx < 0 ? Left : Right)) == 0) return false;
+                            Select(list, _touched, ActionStateSwipe, e);
+                        }
+                    }
+                    if (_actionState == ActionStateDrag)
+                    {
+                        var under = list.FindChildViewUnder(e.GetX(), e.GetY());
+                        var target = under == null ? null : list.GetChildViewHolder(under);
+                        var direction = e.GetY() < _lastY ? Up : Down;
+                        if (target != null && target != _selected && (DragFlags(list, _selected) & direction) != 0) _callback.OnMove(list, _selected, target);
+                        _lastY = e.GetY();
+                        _callback.OnChildDraw(new Canvas(), list, _selected, 0, dy, ActionStateDrag, true);
+                        return true;
                     }
                     _dx = dx;
                     _callback.OnChildDraw(new Canvas(), list, _selected, _dx, 0, ActionStateSwipe, true);
@@ -69,9 +86,10 @@ namespace Android.Support.V7.Widget.Helper
                     if (_selected == null) return false;
                     var holder = _selected;
                     _selected = null;
-                    var swiped = e.ActionMasked == MotionEventActions.Up
+                    var swiped = _actionState == ActionStateSwipe && e.ActionMasked == MotionEventActions.Up
                         && System.Math.Abs(_dx) >= _callback.GetSwipeThreshold(holder) * list.Width
                         && (SwipeFlags(list, holder) & (_dx < 0 ? Left : Right)) != 0;
+                    _actionState = ActionStateIdle;
                     _callback.OnSelectedChanged(null, ActionStateIdle);
                     _callback.ClearView(list, holder);
                     if (swiped) _callback.OnSwiped(holder, _dx < 0 ? Left : Right);
@@ -79,6 +97,18 @@ namespace Android.Support.V7.Widget.Helper
             }
             return false;
         }
+
+        /// <summary>Starts swiping or dragging an item; the item views lose the touch.</summary>
+        private void Select(RecyclerView list, RecyclerView.ViewHolder holder, int actionState, MotionEvent e)
+        {
+            _selected = holder;
+            _actionState = actionState;
+            _lastY = e.GetY();
+            _callback.OnSelectedChanged(_selected, actionState);
+            list.DispatchToItems(e.WithAction(MotionEventActions.Cancel));
+        }
+
+        private int DragFlags(RecyclerView list, RecyclerView.ViewHolder holder) => (_callback.GetMovementFlags(list, holder) >> 16) & 0xff;
 
         private int SwipeFlags(RecyclerView list, RecyclerView.ViewHolder holder) => (_callback.GetMovementFlags(list, holder) >> 8) & 0xff;
 
