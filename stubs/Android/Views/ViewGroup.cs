@@ -117,13 +117,17 @@ namespace Android.Views
         /// <summary>Whether this group takes a touch away from its children.</summary>
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
 
-        /// <summary>Hands a touch to the topmost visible child under the point (Down picks it; the rest of the gesture follows it), else handles it itself.</summary>
+        /// <summary>
+        /// Hands a touch to the topmost visible child under the point (Down picks it; the rest of the gesture follows it, unless this group
+        /// intercepts it and the child has not asked it not to), else handles it itself.
+        /// </summary>
         public override bool DispatchTouchEvent(MotionEvent e)
         {
             var action = e.ActionMasked;
             if (action == MotionEventActions.Down)
             {
                 _touchTarget = null;
+                if (DisallowIntercept) RequestDisallowInterceptTouchEvent(false);
                 if (!OnInterceptTouchEvent(e))
                 {
                     for (var i = _children.Count - 1; i >= 0; i--)
@@ -143,7 +147,7 @@ namespace Android.Views
             else if (_touchTarget != null)
             {
                 var target = _touchTarget;
-                if (OnInterceptTouchEvent(e))
+                if (!DisallowIntercept && OnInterceptTouchEvent(e))
                 {
                     _touchTarget = null;
                     target.DispatchTouchEvent(e.WithAction(MotionEventActions.Cancel));
