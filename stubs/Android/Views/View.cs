@@ -149,7 +149,7 @@ namespace Android.Views
             }
         }
 
-        /// <summary>Width in pixels: as laid out, else the fixed size, the parent's (or window's) for match_parent, 0 for wrap_content.</summary>
+        /// <summary>Width in pixels: as laid out, else the fixed size, the parent's (or window's) less padding and margins for match_parent, 0 for wrap_content.</summary>
         public int Width => _laidOut ? _right - _left : Size(LayoutParameters?.Width, true);
 
         /// <summary>Height in pixels, as Width.</summary>
@@ -160,8 +160,12 @@ namespace Android.Views
             if (Parent is ViewGroup group && group.ChildSize(this, width) is int given) return given;
             if (size >= 0) return size.Value;
             if (size != ViewGroup.LayoutParams.MatchParent) return width ? MinimumWidth : MinimumHeight;
-            if (Parent is View parent) return width ? parent.Width : parent.Height;
-            return width ? AppHost.WindowWidth : AppHost.WindowHeight;
+            if (!(Parent is View parent)) return width ? AppHost.WindowWidth : AppHost.WindowHeight;
+            var m = LayoutParameters as ViewGroup.MarginLayoutParams;
+            var room = width
+                ? parent.Width - parent.PaddingLeft - parent.PaddingRight - (m == null ? 0 : m.LeftMargin + m.RightMargin)
+                : parent.Height - parent.PaddingTop - parent.PaddingBottom - (m == null ? 0 : m.TopMargin + m.BottomMargin);
+            return Math.Max(0, room);
         }
 
         /// <summary>The smallest height the view takes.</summary>
