@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget.Button, CheckBox and ScrollView: a clickable text view, a checkable one, and a scrolling frame.
+// Stand-in for Android.Widget.Button and ScrollView: a clickable text view, and a frame whose child may be taller than it.
 using System;
 using Android.Content;
 using Android.Util;
@@ -20,7 +20,7 @@ namespace Android.Widget
         protected Button(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) => Clickable = true;
     }
 
-    /// <summary>A frame whose one child can be taller than the frame; nothing scrolls on screen.</summary>
+    /// <summary>A frame whose one child can be taller than the frame; only the scroll offset is kept.</summary>
     public partial class ScrollView : FrameLayout
     {
         public ScrollView(Context context) : base(context)
