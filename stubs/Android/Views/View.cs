@@ -363,7 +363,7 @@ namespace Android.Views
         public bool RequestFocus()
         {
             if (IsFocused) return true;
-            if (Visibility != ViewStates.Visible || !Enabled) return false;
+            if (!Focusable || Visibility != ViewStates.Visible || !Enabled) return false;
             RootView.FindFocus()?.ClearFocus();
             IsFocused = true;
             FocusChange?.Invoke(this, new FocusChangeEventArgs(true));
@@ -448,7 +448,10 @@ namespace Android.Views
             return OnTouchEvent(e);
         }
 
-        /// <summary>A clickable, enabled view is pressed on Down and clicked on Up (long-clicked when held LongPressTimeout); returns whether it took the touch.</summary>
+        /// <summary>
+        /// A clickable, enabled view is pressed on Down and clicked on Up (long-clicked when held LongPressTimeout; a view focusable in
+        /// touch mode takes the focus instead when it has not got it); returns whether it took the touch.
+        /// </summary>
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             if (!Clickable && !LongClickable) return false;
@@ -462,6 +465,7 @@ namespace Android.Views
                     var wasPressed = _pressed;
                     SetPressed(false);
                     if (!wasPressed) break;
+                    if (FocusableInTouchMode && !IsFocused && RequestFocus()) break;
                     if (LongClickable && e.EventTime - e.DownTime >= LongPressTimeout && PerformLongClick()) break;
                     if (Clickable) PerformClick();
                     break;

@@ -9,25 +9,18 @@ namespace Android.Widget
     /// <summary>an editable text field with a cursor.</summary>
     public partial class EditText : TextView
     {
-        public EditText(Context context) : base(context)
-        {
-        }
+        public EditText(Context context) : base(context) => MakeEditable();
 
-        public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) => MakeEditable();
 
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) => MakeEditable();
 
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-        {
-        }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) => MakeEditable();
 
-        protected EditText(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
+        protected EditText(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) => MakeEditable();
+
+        /// <summary>A text field takes touches and the focus.</summary>
+        private void MakeEditable() => Clickable = Focusable = FocusableInTouchMode = true;
 
         /// <summary>Whether taking the focus shows the soft keyboard (there is none here).</summary>
         public bool ShowSoftInputOnFocus { get; set; } = true;
