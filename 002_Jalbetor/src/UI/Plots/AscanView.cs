@@ -14,7 +14,6 @@ using Jalbetor.Classes.Plot;
 using Jalbetor.Classes.Plot.Components;
 using Jalbetor.Classes.Plot.Data;
 using Jalbetor.Classes.Plot.Renderer;
-using Jalbetor.UI.Plots.Events;
 using MikePhil.Charting.Charts;
 using MikePhil.Charting.Components;
 using MikePhil.Charting.Data;

@@ -1,5 +1,4 @@
 using System;
-using Android.Animation;
 using Android.Graphics;
 using Java.Lang.Ref;
 using CoreLibrary;
