@@ -6,6 +6,7 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Widget;
+using Path = System.IO.Path;
 
 namespace Java.Lang
 {

@@ -356,3 +356,46 @@ namespace Android.Graphics.Drawables
         }
     }
 }
+
+namespace Android.Views
+{
+    public partial interface IViewParent
+    {
+        /// <summary>Asks the parents not to take the current touch away.</summary>
+        void RequestDisallowInterceptTouchEvent(bool disallowIntercept);
+    }
+
+    public partial class View
+    {
+        /// <summary>Called when the view's size changed.</summary>
+        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
+        {
+        }
+
+        /// <summary>Called when the view was placed.</summary>
+        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+        }
+    }
+
+    public abstract partial class ViewGroup
+    {
+        /// <summary>Whether a child asked not to have its touch taken away.</summary>
+        public bool DisallowIntercept { get; private set; }
+
+        public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
+        {
+            DisallowIntercept = disallowIntercept;
+            Parent?.RequestDisallowInterceptTouchEvent(disallowIntercept);
+        }
+    }
+}
+
+namespace Android.Content.Res
+{
+    public partial class Resources
+    {
+        /// <summary>The system's resources (here the app's).</summary>
+        public static Resources System => App;
+    }
+}
