@@ -476,3 +476,25 @@ namespace Android.Support.V4.Provider
     {
     }
 }
+
+namespace Android.Animation
+{
+    /// <summary>Animates values over time.</summary>
+    public partial class ValueAnimator : Java.Lang.Object
+    {
+    }
+}
+
+namespace Java.Lang.Ref
+{
+    /// <summary>A reference that does not keep its object alive.</summary>
+    public partial class WeakReference : Java.Lang.Object
+    {
+        private readonly System.WeakReference<Java.Lang.Object> _reference;
+
+        public WeakReference(Java.Lang.Object referent) => _reference = new System.WeakReference<Java.Lang.Object>(referent);
+
+        /// <summary>The object, or null once it was collected.</summary>
+        public Java.Lang.Object Get() => _reference.TryGetTarget(out var target) ? target : null;
+    }
+}

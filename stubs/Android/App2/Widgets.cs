@@ -366,6 +366,12 @@ namespace Android.Views
             public virtual bool OnSingleTapUp(MotionEvent e) => false;
 
             public virtual bool OnDoubleTap(MotionEvent e) => false;
+
+            public virtual bool OnSingleTapConfirmed(MotionEvent e) => false;
+
+            public virtual void OnLongPress(MotionEvent e)
+            {
+            }
         }
     }
 }
