@@ -16,6 +16,8 @@ namespace Android.Graphics
         public static Color Red => new Color(255, 0, 0);
         public static Color Blue => new Color(0, 0, 255);
         public static Color Green => new Color(0, 255, 0);
+
+        public static implicit operator int(Color color) => color.ToArgb();
     }
 
     /// <summary>Flags of a paint.</summary>

@@ -355,6 +355,9 @@ namespace Android.App
         {
             SystemServices[Context.AudioService] = c => new Android.Media.AudioManager();
             SystemServices[Context.ActivityService] = c => new ActivityManager();
+            SystemServices[Context.WindowService] = c => new Android.Views.WindowManager();
+            SystemServices[Context.LocationService] = c => new Android.Locations.LocationManager();
+            SystemServices[Context.DownloadService] = c => new DownloadManager();
         }
     }
 
@@ -403,10 +406,10 @@ namespace Android.Support.V4.Graphics.Drawable
     {
         public static Android.Graphics.Drawables.Drawable Wrap(Android.Graphics.Drawables.Drawable drawable) => drawable;
 
-        /// <summary>Recolours a colour drawable; other drawables keep their look.</summary>
-        public static void SetTint(Android.Graphics.Drawables.Drawable drawable, Color tint)
+        /// <summary>Recolours a colour drawable (tint as ARGB); other drawables keep their look.</summary>
+        public static void SetTint(Android.Graphics.Drawables.Drawable drawable, int tint)
         {
-            if (drawable is ColorDrawable color) color.Color = tint;
+            if (drawable is ColorDrawable color) color.Color = new Color(tint);
         }
     }
 }

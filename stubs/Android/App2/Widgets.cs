@@ -37,14 +37,14 @@ namespace Android.Widget
         public ArrayAdapter(Context context, int resource, System.Collections.IList objects)
         {
             Context = context;
-            Resource = resource;
+            _resource = resource;
             Objects = objects.Cast<object>().ToList();
         }
 
         public Context Context { get; }
 
         /// <summary>The layout given for an item (0 when GetView makes its own).</summary>
-        protected int Resource { get; }
+        private readonly int _resource;
 
         public override int Count => Objects.Count;
 
@@ -255,6 +255,10 @@ namespace Android.Widget
         public Button(Context context) : base(context) => Clickable = true;
 
         public Button(Context context, IAttributeSet attrs) : base(context, attrs) => Clickable = true;
+
+        protected Button(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
     }
 }
 
@@ -268,6 +272,10 @@ namespace Android.Support.V7.Widget
         }
 
         public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        protected AppCompatButton(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
     }

@@ -249,7 +249,7 @@ namespace Jalbetor.UI.Sidebars
         }
         private void ShowDialog(string initialName, Action<string> onSuccess)
         {
-            if (!Permissions.CheckAndRequestStoragePermission((Android.App.Activity)Context)) return;
+            if (!Permissions.CheckAndRequestStoragePermission((Activity)Context)) return;
             var keyboard = new Keyboard(Context) { AutohideOnDone = false };
             keyboard.Done += (text) =>
             {
