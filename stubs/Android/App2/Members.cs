@@ -15,7 +15,7 @@ namespace Android.Content.Res
     public partial class Resources
     {
         /// <summary>A colour resource as ARGB ("#RGB", "#ARGB", "#RRGGBB" or "#AARRGGBB").</summary>
-        public int GetColor(int id) => ParseColor((string) Value(id, "color"));
+        public Color GetColor(int id) => new Color(ParseColor((string) Value(id, "color")));
 
         internal static int ParseColor(string text)
         {
@@ -100,7 +100,7 @@ namespace Android.Content.Res
             return id == 0 ? defValue : id;
         }
 
-        public int GetColor(int index, int defValue) => _values[index] == null ? defValue : Resources.ParseColor(_values[index]);
+        public Color GetColor(int index, Color defValue) => _values[index] == null ? defValue : new Color(Resources.ParseColor(_values[index]));
 
         public int GetDimensionPixelSize(int index, int defValue) =>
             _values[index] == null ? defValue : (int) Math.Round(Resources.ParseDimension(_values[index], Android.App.AppHost.Density));
@@ -118,7 +118,7 @@ namespace Android.Content
         public const string DownloadService = "download";
         public const string LocationService = "location";
 
-        public int GetColor(int id) => Resources.GetColor(id);
+        public Color GetColor(int id) => Resources.GetColor(id);
 
         public Drawable GetDrawable(int id) => Resources.GetDrawable(id);
 
@@ -561,12 +561,12 @@ namespace Android.Views
     }
 }
 
-namespace Android.Runtime
+namespace Java.Lang
 {
-    /// <summary>Casts of host objects.</summary>
-    public static partial class Extensions
+    public partial class Object
     {
-        public static T JavaCast<T>(this Java.Lang.Object instance) where T : class => instance as T;
+        /// <summary>This object as another host type, or null.</summary>
+        public T JavaCast<T>() where T : class => this as T;
     }
 }
 
@@ -682,6 +682,24 @@ namespace Android.Support.V4.View
             if (item == CurrentItem) return;
             CurrentItem = item;
             PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
+        }
+    }
+}
+
+namespace Android.Net
+{
+    public abstract partial class Uri
+    {
+        /// <summary>An address from its text.</summary>
+        public static Uri Parse(string uriString) => new StringUri(uriString);
+
+        private sealed class StringUri : Uri
+        {
+            private readonly string _text;
+
+            public StringUri(string text) => _text = text;
+
+            public override string ToString() => _text;
         }
     }
 }

@@ -126,6 +126,12 @@ namespace Android.Text
         public System.Collections.Generic.List<(Java.Lang.Object What, int Start, int End)> Spans { get; } = new System.Collections.Generic.List<(Java.Lang.Object, int, int)>();
 
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => Spans.Add((what, start, end));
+
+        public SpannableStringBuilder Append(string text)
+        {
+            _text.Append(text);
+            return this;
+        }
     }
 }
 
