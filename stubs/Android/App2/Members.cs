@@ -114,7 +114,6 @@ namespace Android.Content
 {
     public abstract partial class Context
     {
-        public const string WindowService = "window";
         public const string DownloadService = "download";
         public const string LocationService = "location";
 
@@ -396,28 +395,6 @@ namespace Android.App
 
     public partial class Activity
     {
-        private View _contentView;
-
-        /// <summary>The content: the layout inflated into the window's decor view.</summary>
-        public void SetContentView(int layoutResID)
-        {
-            var decor = (ViewGroup) Window.DecorView;
-            decor.RemoveAllViews();
-            _contentView = LayoutInflater.Inflate(layoutResID, decor);
-        }
-
-        public void SetContentView(View view)
-        {
-            var decor = (ViewGroup) Window.DecorView;
-            decor.RemoveAllViews();
-            decor.AddView(view);
-            _contentView = view;
-        }
-
-        public View FindViewById(int id) => Window.DecorView.FindViewById(id);
-
-        public T FindViewById<T>(int id) where T : View => (T) FindViewById(id);
-
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 
         /// <summary>The theme style id set last.</summary>
@@ -531,158 +508,12 @@ namespace Android.Graphics
     }
 }
 
-namespace Android.Views
-{
-    /// <summary>A screen.</summary>
-    public partial class Display : Java.Lang.Object
-    {
-        /// <summary>The whole screen's size in pixels.</summary>
-        public void GetRealSize(Point outSize)
-        {
-            outSize.X = Android.App.AppHost.WindowWidth;
-            outSize.Y = Android.App.AppHost.WindowHeight;
-        }
-    }
-
-    /// <summary>The window service.</summary>
-    public partial interface IWindowManager
-    {
-        Display DefaultDisplay { get; }
-    }
-
-    internal sealed class WindowManager : Java.Lang.Object, IWindowManager
-    {
-        public Display DefaultDisplay { get; } = new Display();
-    }
-
-    public partial class View
-    {
-        public Resources Resources => Context.Resources;
-    }
-}
-
 namespace Java.Lang
 {
     public partial class Object
     {
         /// <summary>This object as another host type, or null.</summary>
         public T JavaCast<T>() where T : class => this as T;
-    }
-}
-
-namespace Android.Util
-{
-    /// <summary>Units of a size.</summary>
-    public enum ComplexUnitType
-    {
-        Px = 0,
-        Dip = 1,
-        Sp = 2
-    }
-}
-
-namespace Android.Widget
-{
-    public partial class ImageView
-    {
-        /// <summary>The image: a resource id, bitmap, drawable or address.</summary>
-        public Drawable Drawable { get; private set; }
-
-        public int ImageResource { get; private set; }
-
-        public Bitmap ImageBitmap { get; private set; }
-
-        public Android.Net.Uri ImageUri { get; private set; }
-
-        public void SetImageResource(int resId)
-        {
-            ImageResource = resId;
-            Drawable = resId == 0 ? null : Context.GetDrawable(resId);
-        }
-
-        public void SetImageBitmap(Bitmap bm)
-        {
-            ImageBitmap = bm;
-            Drawable = null;
-        }
-
-        public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
-
-        public void SetImageURI(Android.Net.Uri uri) => ImageUri = uri;
-
-        public ScaleType ImageScaleType { get; private set; }
-
-        public void SetScaleType(ScaleType scaleType) => ImageScaleType = scaleType;
-
-        /// <summary>How the image fits the view.</summary>
-        public sealed partial class ScaleType : Java.Lang.Object
-        {
-            private ScaleType()
-            {
-            }
-
-            public static readonly ScaleType Center = new ScaleType();
-            public static readonly ScaleType FitCenter = new ScaleType();
-            public static readonly ScaleType CenterCrop = new ScaleType();
-        }
-    }
-
-    public partial class TextView
-    {
-        public GravityFlags Gravity { get; set; }
-
-        public Android.Views.TextAlignment TextAlignment { get; set; }
-
-        /// <summary>The text colour as ARGB.</summary>
-        public int CurrentTextColor { get; private set; } = unchecked((int) 0xFF000000);
-
-        public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
-
-        public void SetTextColor(ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
-
-        /// <summary>The text size in pixels.</summary>
-        public float TextSize { get; set; } = 14 * Android.App.AppHost.Density;
-
-        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = unit == ComplexUnitType.Px ? size : size * Android.App.AppHost.Density;
-
-        public Typeface Typeface { get; private set; } = Typeface.Default;
-
-        public void SetTypeface(Typeface tf) => Typeface = tf;
-
-        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.DefaultFromStyle(style);
-    }
-
-    public partial class EditText
-    {
-        /// <summary>Whether the system keyboard opens when the field takes focus.</summary>
-        public bool ShowSoftInputOnFocus { get; set; } = true;
-    }
-}
-
-namespace Android.Support.V4.View
-{
-    public partial class ViewPager
-    {
-        private PagerAdapter _adapter;
-
-        public PagerAdapter Adapter
-        {
-            get => _adapter;
-            set => _adapter = value;
-        }
-
-        public int OffscreenPageLimit { get; set; } = 1;
-
-        public int CurrentItem { get; private set; }
-
-        public event EventHandler<PageSelectedEventArgs> PageSelected;
-
-        public void SetCurrentItem(int item, bool smoothScroll)
-        {
-            if (item == CurrentItem) return;
-            CurrentItem = item;
-            PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
-        }
     }
 }
 
@@ -701,5 +532,31 @@ namespace Android.Net
 
             public override string ToString() => _text;
         }
+    }
+}
+
+namespace Android.Views
+{
+    public partial class Display
+    {
+        /// <summary>The whole screen's size in pixels.</summary>
+        public void GetRealSize(Point outSize)
+        {
+            outSize.X = Android.App.AppHost.WindowWidth;
+            outSize.Y = Android.App.AppHost.WindowHeight;
+        }
+    }
+}
+
+namespace Android.Widget
+{
+    public partial class TextView
+    {
+        /// <summary>The face of the text.</summary>
+        public Typeface Typeface { get; private set; } = Typeface.Default;
+
+        public void SetTypeface(Typeface tf) => Typeface = tf;
+
+        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.DefaultFromStyle(style);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for smaller host parts the app uses: HandlerThread, text spans, animations, sound (silent), assets, file provider, drawable tints, ActivityManager.
+// Stand-in for smaller host parts the app uses: HandlerThread, style spans, sound (silent), assets, file provider, drawable tints, ActivityManager, weak references.
 using System;
 using System.IO;
 using Android.Content;
@@ -86,55 +86,6 @@ namespace Android.Runtime
     }
 }
 
-namespace Android.Text
-{
-    /// <summary>How a span grows when text is inserted at its ends.</summary>
-    public enum SpanTypes
-    {
-        InclusiveExclusive = 17,
-        InclusiveInclusive = 18,
-        ExclusiveExclusive = 33,
-        ExclusiveInclusive = 34
-    }
-
-    /// <summary>Text with styled ranges.</summary>
-    public partial class SpannableString : Java.Lang.Object, Java.Lang.ICharSequence
-    {
-        private readonly string _text;
-
-        public SpannableString(string text) => _text = text ?? "";
-
-        /// <summary>The spans set: style, start, end.</summary>
-        public System.Collections.Generic.List<(Java.Lang.Object What, int Start, int End)> Spans { get; } = new System.Collections.Generic.List<(Java.Lang.Object, int, int)>();
-
-        public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => Spans.Add((what, start, end));
-
-        public char CharAt(int index) => _text[index];
-
-        public int Length() => _text.Length;
-
-        public System.Collections.Generic.IEnumerator<char> GetEnumerator() => _text.GetEnumerator();
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
-
-        public override string ToString() => _text;
-    }
-
-    public partial class SpannableStringBuilder
-    {
-        /// <summary>The spans set: style, start, end.</summary>
-        public System.Collections.Generic.List<(Java.Lang.Object What, int Start, int End)> Spans { get; } = new System.Collections.Generic.List<(Java.Lang.Object, int, int)>();
-
-        public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => Spans.Add((what, start, end));
-
-        public SpannableStringBuilder Append(string text)
-        {
-            _text.Append(text);
-            return this;
-        }
-    }
-}
-
 namespace Android.Text.Style
 {
     /// <summary>A bold or italic style over a range of text.</summary>
@@ -143,91 +94,6 @@ namespace Android.Text.Style
         public StyleSpan(TypefaceStyle style) => Style = style;
 
         public TypefaceStyle Style { get; }
-    }
-}
-
-namespace Android.Widget
-{
-    public partial class TextView
-    {
-        /// <summary>How the text of SetText is kept.</summary>
-        public enum BufferType
-        {
-            Normal = 0,
-            Spannable = 1,
-            Editable = 2
-        }
-
-        /// <summary>The styled text last given to SetText, or null.</summary>
-        public Java.Lang.ICharSequence TextFormatted { get; private set; }
-
-        public void SetText(Java.Lang.ICharSequence text, BufferType type)
-        {
-            Text = text?.ToString();
-            TextFormatted = text;
-        }
-    }
-}
-
-namespace Android.Views.Animations
-{
-    /// <summary>How an animation repeats.</summary>
-    public enum RepeatMode
-    {
-        Restart = 1,
-        Reverse = 2
-    }
-
-    /// <summary>Changes the rate of an animation.</summary>
-    public partial interface IInterpolator
-    {
-    }
-
-    /// <summary>A sine curve repeated a number of times.</summary>
-    public partial class CycleInterpolator : Java.Lang.Object, IInterpolator
-    {
-        public CycleInterpolator(float cycles) => Cycles = cycles;
-
-        public float Cycles { get; }
-    }
-
-    /// <summary>An animation of a view; nothing moves on a screen here.</summary>
-    public abstract partial class Animation : Java.Lang.Object
-    {
-        public long Duration { get; set; }
-
-        public int RepeatCount { get; set; }
-
-        public RepeatMode RepeatMode { get; set; } = RepeatMode.Restart;
-
-        public IInterpolator Interpolator { get; set; }
-    }
-
-    /// <summary>Fades a view from one alpha to another.</summary>
-    public partial class AlphaAnimation : Animation
-    {
-        public AlphaAnimation(float fromAlpha, float toAlpha)
-        {
-            FromAlpha = fromAlpha;
-            ToAlpha = toAlpha;
-        }
-
-        public float FromAlpha { get; }
-
-        public float ToAlpha { get; }
-    }
-}
-
-namespace Android.Views
-{
-    public partial class View
-    {
-        /// <summary>The running animation, or null.</summary>
-        public Android.Views.Animations.Animation Animation { get; private set; }
-
-        public void StartAnimation(Android.Views.Animations.Animation animation) => Animation = animation;
-
-        public void ClearAnimation() => Animation = null;
     }
 }
 
@@ -454,14 +320,6 @@ namespace Android.Preferences
     }
 }
 
-namespace Android.Text.Method
-{
-    /// <summary>Keys accepted by a text field.</summary>
-    public partial class DigitsKeyListener : Java.Lang.Object
-    {
-    }
-}
-
 namespace Android.Views.InputMethods
 {
     /// <summary>The on-screen keyboard.</summary>
@@ -486,14 +344,6 @@ namespace Android.Support.V4.Provider
     }
 }
 
-namespace Android.Animation
-{
-    /// <summary>Animates values over time.</summary>
-    public partial class ValueAnimator : Java.Lang.Object
-    {
-    }
-}
-
 namespace Java.Lang.Ref
 {
     /// <summary>A reference that does not keep its object alive.</summary>
@@ -505,5 +355,28 @@ namespace Java.Lang.Ref
 
         /// <summary>The object, or null once it was collected.</summary>
         public Java.Lang.Object Get() => _reference.TryGetTarget(out var target) ? target : null;
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    /// <summary>A drawable of one colour.</summary>
+    public partial class ColorDrawable : Drawable
+    {
+        public ColorDrawable(Color color) => Color = color;
+
+        public Color Color { get; set; }
+
+        public override int Opacity => Color.A == 255 ? (int) Format.Opaque : (int) Format.Translucent;
+
+        public override void Draw(Canvas canvas)
+        {
+        }
+
+        public override void SetAlpha(int alpha) => Color = new Color(Color.R, Color.G, Color.B, alpha);
+
+        public override void SetColorFilter(ColorFilter colorFilter)
+        {
+        }
     }
 }

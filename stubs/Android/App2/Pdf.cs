@@ -1,4 +1,4 @@
-// Stand-in for Android.Graphics.Pdf.PdfDocument and Android.Text.StaticLayout: pages drawn on recording canvases, written as a plain PDF (rectangles, lines, Helvetica text, images).
+// Stand-in for Android.Graphics.Pdf.PdfDocument and Android.Text.StaticLayout: pages drawn on recording canvases, written as a plain PDF (rectangles, laid-out Helvetica text, images).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -48,23 +48,17 @@ namespace Android.Graphics.Pdf
                 var images = new StringBuilder();
                 foreach (var op in page.Canvas.Ops)
                 {
-                    var c = op.Paint?.Color ?? Color.Black;
+                    var c = op.Color;
                     var rgb = F(c.R / 255f) + " " + F(c.G / 255f) + " " + F(c.B / 255f);
                     float Y(float y) => info.PageHeight - y;
                     switch (op.Kind)
                     {
                         case "rect":
-                            var stroke = op.Paint.GetStyle() == Paint.Style.Stroke;
-                            content.Append(rgb).Append(stroke ? " RG " : " rg ").Append(F(op.Rect.Left)).Append(' ').Append(F(Y(op.Rect.Bottom))).Append(' ')
-                                .Append(F(op.Rect.Width())).Append(' ').Append(F(op.Rect.Height())).Append(stroke ? " re S\n" : " re f\n");
-                            break;
-                        case "line":
-                            content.Append(rgb).Append(" RG ").Append(F(op.Rect.Left)).Append(' ').Append(F(Y(op.Rect.Top))).Append(" m ")
-                                .Append(F(op.Rect.Right)).Append(' ').Append(F(Y(op.Rect.Bottom))).Append(" l S\n");
+                            content.Append(rgb).Append(op.Stroke ? " RG " : " rg ").Append(F(op.Rect.Left)).Append(' ').Append(F(Y(op.Rect.Bottom))).Append(' ')
+                                .Append(F(op.Rect.Width())).Append(' ').Append(F(op.Rect.Height())).Append(op.Stroke ? " re S\n" : " re f\n");
                             break;
                         case "text":
-                            var name = op.Paint.Typeface != null && op.Paint.Typeface.IsBold ? "/F2" : "/F1";
-                            content.Append("BT ").Append(rgb).Append(" rg ").Append(name).Append(' ').Append(F(op.Paint.TextSize)).Append(" Tf ")
+                            content.Append("BT ").Append(rgb).Append(" rg ").Append(op.Bold ? "/F2" : "/F1").Append(' ').Append(F(op.TextSize)).Append(" Tf ")
                                 .Append(F(op.Rect.Left)).Append(' ').Append(F(Y(op.Rect.Top))).Append(" Td (").Append(Escape(op.Text)).Append(") Tj ET\n");
                             break;
                         case "bitmap":
@@ -260,7 +254,7 @@ namespace Android.Text
         public void Draw(Canvas canvas)
         {
             var step = _paint.TextSize * _spacingMult + _spacingAdd;
-            for (var i = 0; i < _lines.Count; i++) canvas.DrawText(_lines[i], 0, (i + 1) * step, _paint);
+            for (var i = 0; i < _lines.Count; i++) canvas.RecordText(_lines[i], 0, (i + 1) * step, _paint);
         }
 
         /// <summary>Builds a static layout.</summary>
