@@ -161,26 +161,3 @@ namespace Android.App
         public void SetContentView(Android.Views.View view) => ContentView = view;
     }
 }
-
-namespace Android.Views
-{
-    /// <summary>Window features.</summary>
-    public enum WindowFeatures
-    {
-        NoTitle = 1
-    }
-
-    public partial class Window
-    {
-        /// <summary>The requested features.</summary>
-        public WindowFeatures Features { get; private set; }
-
-        public bool RequestFeature(WindowFeatures featureId)
-        {
-            Features |= featureId;
-            return true;
-        }
-
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
-    }
-}
