@@ -76,6 +76,9 @@ namespace Android.Widget
             ImageUri = null;
         }
 
+        /// <summary>The tint of the image.</summary>
+        public Android.Content.Res.ColorStateList ImageTintList { get; set; }
+
         /// <summary>How the image is fitted to the view.</summary>
         public ScaleType GetScaleType() => _scaleType;
 
