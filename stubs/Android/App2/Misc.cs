@@ -380,3 +380,14 @@ namespace Android.Graphics.Drawables
         }
     }
 }
+
+namespace Android.Runtime
+{
+    /// <summary>Hands the app's resource ids to its libraries; the ids are read by name here, so there is nothing to do.</summary>
+    public static partial class ResourceIdManager
+    {
+        public static void UpdateIdValues()
+        {
+        }
+    }
+}
