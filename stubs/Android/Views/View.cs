@@ -149,7 +149,7 @@ namespace Android.Views
             }
         }
 
-        /// <summary>Width in pixels: as laid out, else the fixed size, the parent's (or window's) for match_parent, 0 for wrap_content.</summary>
+        /// <summary>Width in pixels: as laid out, else the fixed size, the parent's (or window's) less padding and margins for match_parent, 0 for wrap_content.</summary>
         public int Width => _laidOut ? _right - _left : Size(LayoutParameters?.Width, true);
 
         /// <summary>Height in pixels, as Width.</summary>
@@ -160,8 +160,12 @@ namespace Android.Views
             if (Parent is ViewGroup group && group.ChildSize(this, width) is int given) return given;
             if (size >= 0) return size.Value;
             if (size != ViewGroup.LayoutParams.MatchParent) return width ? MinimumWidth : MinimumHeight;
-            if (Parent is View parent) return width ? parent.Width : parent.Height;
-            return width ? AppHost.WindowWidth : AppHost.WindowHeight;
+            if (!(Parent is View parent)) return width ? AppHost.WindowWidth : AppHost.WindowHeight;
+            var m = LayoutParameters as ViewGroup.MarginLayoutParams;
+            var room = width
+                ? parent.Width - parent.PaddingLeft - parent.PaddingRight - (m == null ? 0 : m.LeftMargin + m.RightMargin)
+                : parent.Height - parent.PaddingTop - parent.PaddingBottom - (m == null ? 0 : m.TopMargin + m.BottomMargin);
+            return Math.Max(0, room);
         }
 
         /// <summary>The smallest height the view takes.</summary>
@@ -359,7 +363,7 @@ namespace Android.Views
         public bool RequestFocus()
         {
             if (IsFocused) return true;
-            if (Visibility != ViewStates.Visible || !Enabled) return false;
+            if (!Focusable || Visibility != ViewStates.Visible || !Enabled) return false;
             RootView.FindFocus()?.ClearFocus();
             IsFocused = true;
             FocusChange?.Invoke(this, new FocusChangeEventArgs(true));
@@ -372,6 +376,9 @@ namespace Android.Views
             IsFocused = false;
             FocusChange?.Invoke(this, new FocusChangeEventArgs(false));
         }
+
+        /// <summary>Whether this view or one below it has the focus.</summary>
+        public bool HasFocus => FindFocus() != null;
 
         /// <summary>The focused view in this subtree, or null.</summary>
         public virtual View FindFocus() => IsFocused ? this : null;
@@ -441,7 +448,10 @@ namespace Android.Views
             return OnTouchEvent(e);
         }
 
-        /// <summary>A clickable, enabled view is pressed on Down and clicked on Up (long-clicked when held LongPressTimeout); returns whether it took the touch.</summary>
+        /// <summary>
+        /// A clickable, enabled view is pressed on Down and clicked on Up (long-clicked when held LongPressTimeout; a view focusable in
+        /// touch mode takes the focus instead when it has not got it); returns whether it took the touch.
+        /// </summary>
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             if (!Clickable && !LongClickable) return false;
@@ -455,6 +465,7 @@ namespace Android.Views
                     var wasPressed = _pressed;
                     SetPressed(false);
                     if (!wasPressed) break;
+                    if (FocusableInTouchMode && !IsFocused && RequestFocus()) break;
                     if (LongClickable && e.EventTime - e.DownTime >= LongPressTimeout && PerformLongClick()) break;
                     if (Clickable) PerformClick();
                     break;
