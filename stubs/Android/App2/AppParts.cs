@@ -1,15 +1,4 @@
-// Stand-in for the Android parts only the app's own files name: the Application attribute, the screen's real size, and namespaces the app imports without using a type of them.
-using System;
-
-namespace Android.App
-{
-    /// <summary>Declares the app's Application class.</summary>
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed partial class ApplicationAttribute : Attribute
-    {
-    }
-}
-
+// Stand-in for the Android parts only the app's own files name: the screen's real size and namespaces the app imports without using a type of them.
 namespace Android.Gestures
 {
     /// <summary>A drawn gesture.</summary>
