@@ -1,4 +1,4 @@
-// Stand-in for the Android parts only the app's own files name: the screen's real size and namespaces the app imports without using a type of them.
+// Stand-in for the Android parts only the app's own files name: namespaces the app imports without using a type of them.
 namespace Android.Gestures
 {
     /// <summary>A drawn gesture.</summary>
@@ -12,18 +12,5 @@ namespace Android.Preferences
     /// <summary>Preferences of the platform (the app uses the support library's).</summary>
     public partial class PreferenceManager : Java.Lang.Object
     {
-    }
-}
-
-namespace Android.Views
-{
-    public partial class Display
-    {
-        /// <summary>The whole screen's size in pixels.</summary>
-        public void GetRealSize(Android.Graphics.Point outSize)
-        {
-            outSize.X = Width;
-            outSize.Y = Height;
-        }
     }
 }
