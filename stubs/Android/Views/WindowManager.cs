@@ -20,6 +20,13 @@ namespace Android.Views
 
         /// <summary>Height in pixels.</summary>
         public int Height => AppHost.WindowHeight;
+
+        /// <summary>Writes the display's full size in pixels into the point.</summary>
+        public void GetRealSize(Android.Graphics.Point outSize)
+        {
+            outSize.X = Width;
+            outSize.Y = Height;
+        }
     }
 
     /// <summary>Holds a drawing surface.</summary>
