@@ -5,7 +5,6 @@ using Android.Graphics;
 using Android.Opengl;
 using Android.Util;
 using CoreLibrary.Classes;
-using CoreLibrary.Enums;
 using CoreLibrary.Utils;
 using Jalbetor.Ogl;
 using Jalbetor.Ogl.Buffers;

@@ -15,7 +15,6 @@ using Jalbetor.Ogl;
 using Jalbetor.Ogl.Models;
 using Jalbetor.Ogl.Buffers;
 using Jalbetor.Ogl.Textures;
-using Jalbetor.Ogl.Components;
 using Jalbetor.Ogl.Cameras;
 using Jalbetor.Ogl.Compute;
 using Jalbetor.Ogl.Compute.Reconstructors;
