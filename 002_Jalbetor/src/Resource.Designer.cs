@@ -5,6 +5,56 @@ namespace Jalbetor
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource
 	{
+		public partial class Array
+		{
+			
+			public const int ascan_algorithm = 2130771968;
+			
+			public const int ascan_mode = 2130771969;
+			
+			public const int ascan_representation = 2130771970;
+			
+			public const int ascan_strobe = 2130771971;
+			
+			public const int cursor_type = 2130771972;
+			
+			public const int filter_2d = 2130771973;
+			
+			public const int language_keys = 2130771974;
+			
+			public const int language_values = 2130771975;
+			
+			public const int layout_hand = 2130771976;
+			
+			public const int map_direction_keys = 2130771977;
+			
+			public const int map_direction_values = 2130771978;
+			
+			public const int map_grid = 2130771979;
+			
+			public const int matrix_quality = 2130771980;
+			
+			public const int measurement_mode = 2130771981;
+			
+			public const int unit_keys = 2130771982;
+			
+			public const int unit_values = 2130771983;
+			
+			public const int vector_length_keys = 2130771984;
+			
+			public const int vector_length_values = 2130771985;
+			
+			public const int view_fit = 2130771986;
+			
+			public const int view_projection = 2130771987;
+			
+			public const int view_quality = 2130771988;
+			
+			public const int view_render_mode = 2130771989;
+			
+			public const int view_type = 2130771990;
+		}
+		
 		public partial class Attribute
 		{
 			
@@ -3445,25 +3495,23 @@ namespace Jalbetor
 			
 			public const int UiSettings_ReconstructedData = 2131755166;
 			
-			public const int unit_cm = 2131755347;
+			public const int unit_inch = 2131755347;
 			
-			public const int unit_inch = 2131755348;
+			public const int unit_inch_enlarged = 2131755348;
 			
-			public const int unit_inch_enlarged = 2131755349;
+			public const int unit_milli_meter = 2131755349;
 			
-			public const int unit_milli_meter = 2131755350;
+			public const int unit_mm = 2131755350;
 			
-			public const int unit_mm = 2131755351;
+			public const int unit_mms = 2131755351;
 			
-			public const int unit_mms = 2131755352;
+			public const int unit_mms_enlarged = 2131755352;
 			
-			public const int unit_mms_enlarged = 2131755353;
+			public const int update_download_notification_desc = 2131755353;
 			
-			public const int update_download_notification_desc = 2131755354;
+			public const int update_download_notification_title = 2131755354;
 			
-			public const int update_download_notification_title = 2131755355;
-			
-			public const int utils_help_external_app = 2131755356;
+			public const int utils_help_external_app = 2131755355;
 			
 			public const int v7_preference_off = 2131755236;
 			
