@@ -42,9 +42,9 @@ namespace Android.Content.Res
             return id != 0 ? id : defValue;
         }
 
-        /// <summary>A colour ("#..." or a colour resource) as an ARGB int, else defValue.</summary>
-        public int GetColor(int index, int defValue) =>
-            _values[index] == null ? defValue : Android.Graphics.Color.ParseColor(_values[index]).ToArgb();
+        /// <summary>A colour ("#..." or a colour resource), else defValue.</summary>
+        public Android.Graphics.Color GetColor(int index, int defValue) =>
+            _values[index] == null ? new Android.Graphics.Color(defValue) : Android.Graphics.Color.ParseColor(_values[index]);
 
         /// <summary>A dimension ("12dp", "4px", a dimension resource) in whole pixels, else defValue.</summary>
         public int GetDimensionPixelSize(int index, int defValue)
