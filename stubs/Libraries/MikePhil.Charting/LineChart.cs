@@ -240,6 +240,9 @@ namespace MikePhil.Charting.Charts
             AxisLeft.Calculate(hasLeft ? leftMin : 0f, hasLeft ? leftMax : 1f);
             AxisRight.Calculate(hasRight ? rightMin : 0f, hasRight ? rightMax : 1f);
 
+            // The axes read their visible range through the transformers, so these follow the new
+            // ranges first.
+            PrepareTransformers();
             RendererLeftYAxis?.ComputeAxis(AxisLeft.AxisMinimum, AxisLeft.AxisMaximum, AxisLeft.Inverted);
             RendererRightYAxis?.ComputeAxis(AxisRight.AxisMinimum, AxisRight.AxisMaximum, AxisRight.Inverted);
             _xAxisRenderer?.ComputeAxis(XAxis.AxisMinimum, XAxis.AxisMaximum, false);
