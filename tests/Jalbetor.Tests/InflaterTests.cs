@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Android.App;
 using Android.Widget;
 using Jalbetor.Adapters;
 using Xunit;
@@ -9,10 +8,14 @@ namespace Jalbetor.Tests
     /// <summary>Views the app builds from its layout files.</summary>
     public class InflaterTests
     {
+        private sealed class RowsActivity : Activity
+        {
+        }
+
         [Fact]
         public void ListRowsAreInflatedFromTheAdaptersLayout()
         {
-            var activity = new Activity();
+            var activity = new RowsActivity();
             var list = new ListView(activity) { Adapter = new TextAdapter(activity, new List<string> { "first", "second" }) };
 
             Assert.Equal(2, list.ChildCount);

@@ -85,7 +85,7 @@ namespace MikePhil.Charting.Data
         /// <summary>
         /// Line color as ARGB.
         /// </summary>
-        public int Color => _color;
+        public int Color { get => _color; set => _color = value; }
 
         public void SetColor(int color) => _color = color;
 

@@ -13,6 +13,7 @@ using Jalbetor.Ogl.Models;
 using Jalbetor.Ogl.Textures;
 using Jalbetor.Utils;
 using OpenTK;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 using OpenTK.Graphics.ES31;
 using Color = System.Drawing.Color;
 

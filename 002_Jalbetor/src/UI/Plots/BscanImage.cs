@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Util;
 using OpenTK.Graphics.ES31;
 using OpenTK;
+using MathHelper = CoreLibrary.Utils.MathHelper;
 using Javax.Microedition.Khronos.Opengles;
 using Javax.Microedition.Khronos.Egl;
 

@@ -782,7 +782,7 @@ namespace Jalbetor.UI.Plots
                 var bounds = _view.VisualAreaUnit;
                 // In Height fit mode, the window is refitted to the image proportions at the new
                 // scale, without centring.
-                if (_view.FitMode == ConfigFitMode.Height)
+                if (_view.FitMode == ConfigFitMode.TrueSize)
                 {
                     _view.SetProportionVisualLimits(bounds.Top, bounds.Left, true, false);
                 }
@@ -1311,7 +1311,7 @@ namespace Jalbetor.UI.Plots
                         break;
                     case ModeOption.Map:
                         var map = MainApplication.CurrentMap;
-                        if (map.Config.GridType == ConfigMapGrid.OFF) allowed = true;
+                        if (map.Config.GridType == ConfigMapGrid.Single) allowed = true;
                         else allowed = map.Items.Count <= 1;
                         break;
                 }
@@ -1344,7 +1344,7 @@ namespace Jalbetor.UI.Plots
                                 map.RawData = raw;
                             }
 
-                            if (map.Config.GridType != ConfigMapGrid.OFF)
+                            if (map.Config.GridType != ConfigMapGrid.Single)
                             {
                                 // With a grid, the combined store is emptied before this shot is
                                 // placed.
@@ -1368,8 +1368,6 @@ namespace Jalbetor.UI.Plots
             var max = MaxArea;
             switch (mode)
             {
-                case BscanRefreshMode.None:
-                    break;
                 case BscanRefreshMode.PlotUpdate:
                     RefreshPlot();
                     break;
@@ -2079,7 +2077,7 @@ namespace Jalbetor.UI.Plots
             }
 
             Surface.QueueEvent(
-                () => { Surface.AddData(xOffset, zOffset, config.GridType != ConfigMapGrid.OFF); },
+                () => { Surface.AddData(xOffset, zOffset, config.GridType != ConfigMapGrid.Single); },
                 () => _sync.Set());
             _sync.WaitOne();
             _sync.Reset();
@@ -2094,7 +2092,7 @@ namespace Jalbetor.UI.Plots
             RefreshPlot();
 
             // apply initial scaling and translation
-            if (FitMode == ConfigFitMode.Height) SetProportionVisualLimits(top, left, false);
+            if (FitMode == ConfigFitMode.TrueSize) SetProportionVisualLimits(top, left, false);
             else
             {
                 var bounds = MaxAreaUnit;
@@ -2433,7 +2431,7 @@ namespace Jalbetor.UI.Plots
             var bounds = MaxAreaUnit;
             // Height fit shows the full height at image proportions; otherwise the whole image
             // fills the plot.
-            if (FitMode == ConfigFitMode.Height)
+            if (FitMode == ConfigFitMode.TrueSize)
             {
                 SetProportionVisualLimits(bounds.Top, bounds.Left, false);
             }
@@ -2607,7 +2605,7 @@ namespace Jalbetor.UI.Plots
                     ((gridType == ConfigMapGrid.Multi) || (gridType == ConfigMapGrid.Horizontal)))
                 {
                     var bounds = VisualAreaUnit;
-                    if (FitMode == ConfigFitMode.Height)
+                    if (FitMode == ConfigFitMode.TrueSize)
                     {
                         SetProportionVisualLimits(bounds.Top, bounds.Left, true, false);
                     }

@@ -799,7 +799,7 @@ namespace Jalbetor.UI.Plots
             {
                 float pixelHeight = _realSize.Z / maxSliceIndex;
 
-                start = pixelHeight * MathHelper.Clamp(config.RenderMode == RenderModeEnum.AllImage ? config.SliceEndIndex : config.SliceStartIndex, 0, maxSliceIndex);
+                start = pixelHeight * MathHelper.Clamp(config.RenderMode == ConfigRenderMode2D.Slice ? config.SliceEndIndex : config.SliceStartIndex, 0, maxSliceIndex);
                 end = pixelHeight * MathHelper.Clamp(config.SliceEndIndex, 0, maxSliceIndex);
             }
             else
