@@ -9,6 +9,7 @@ using Xunit;
 namespace Jalbetor.Tests
 {
     /// <summary>CoreLibrary's jobs that rest on the host: stored settings, resources by name, controls set up from layout attributes.</summary>
+    [Collection("App")]
     public class CoreLibraryHostTests
     {
         private sealed class Attrs : Java.Lang.Object, IAttributeSet

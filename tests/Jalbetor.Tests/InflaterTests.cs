@@ -6,6 +6,7 @@ using Xunit;
 namespace Jalbetor.Tests
 {
     /// <summary>Views the app builds from its layout files.</summary>
+    [Collection("App")]
     public class InflaterTests
     {
         private sealed class RowsActivity : Activity

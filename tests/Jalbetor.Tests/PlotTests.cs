@@ -10,6 +10,7 @@ using Application = Android.App.Application;
 namespace Jalbetor.Tests
 {
     /// <summary>The plots' jobs: axis ticks, touch on the A-scan, envelope of the trace.</summary>
+    [Collection("App")]
     public class PlotTests
     {
         private static float[] Ticks(MikePhil.Charting.Components.AxisBase axis) =>

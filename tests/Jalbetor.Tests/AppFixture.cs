@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Xunit;
+
+namespace Jalbetor.Tests
+{
+    /// <summary>
+    /// The app started once for all tests that need the host, as examples/Launch starts it: the application
+    /// class, then SplashActivity, on a main thread of its own. No licence is stored; a test that works behind
+    /// the gate stores one itself and calls <see cref="Relaunch"/>.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        private Handler _handler;
+
+        public AppFixture()
+        {
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                Looper.PrepareMainLooper();
+                _handler = new Handler(Looper.MainLooper);
+                App = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+                App.OnCreate();
+                Utils.AppSettings.DeviceScanPrefix = "127.0.0.";
+                App.StartActivity(new Intent(App, typeof(SplashActivity)));
+                ready.Set();
+                Looper.Loop();
+            }) { IsBackground = true };
+            thread.Start();
+            ready.Wait();
+            WaitFor(() => Main != null);
+        }
+
+        public MainApplication App { get; private set; }
+
+        /// <summary>The activities of the host, front last.</summary>
+        public IEnumerable<Android.App.Activity> Activities => Run(() =>
+            ((IEnumerable<Android.App.Activity>) typeof(Android.App.Activity)
+                .GetField("Stack", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToList());
+
+        /// <summary>The MainActivity in front, or null.</summary>
+        public MainActivity Main => Activities.OfType<MainActivity>().LastOrDefault();
+
+        /// <summary>Runs on the main thread and waits for the result.</summary>
+        public T Run<T>(Func<T> func)
+        {
+            if (Looper.MainLooper.IsCurrentThread)
+            {
+                return func();
+            }
+            var done = new ManualResetEventSlim();
+            T result = default;
+            Exception error = null;
+            _handler.Post(() =>
+            {
+                try { result = func(); }
+                catch (Exception e) { error = e; }
+                done.Set();
+            });
+            if (!done.Wait(30000)) throw new TimeoutException("The main thread did not answer.");
+            if (error != null) throw new TargetInvocationException(error);
+            return result;
+        }
+
+        public void Run(Action action) => Run(() => { action(); return 0; });
+
+        /// <summary>Waits until the condition, checked on the main thread, holds.</summary>
+        public void WaitFor(Func<bool> condition, int milliseconds = 20000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!Run(condition))
+            {
+                if (watch.ElapsedMilliseconds > milliseconds) throw new TimeoutException("The condition did not come true.");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Starts a new MainActivity over the current one, which then finishes (its OnResume reads the stored licence again).</summary>
+        public MainActivity Relaunch()
+        {
+            var old = Main;
+            Run(() => App.StartActivity(new Intent(App, typeof(MainActivity))));
+            WaitFor(() => Main != null && Main != old);
+            Run(() => old?.Finish());
+            return Main;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>Every test that touches the host runs in this collection, one at a time, on the one started app.</summary>
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
