@@ -25,7 +25,7 @@ namespace Launch
             var application = (Application) Activator.CreateInstance(applicationType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             application.OnCreate();
             // The device scan looks for units on this machine only.
-            CoreLibrary.Settings.SetString("set_device_scan_prefix", "127.0.0.");
+            Jalbetor.Utils.AppSettings.DeviceScanPrefix = "127.0.0.";
             Console.CancelKeyPress += (sender, e) =>
             {
                 e.Cancel = true;
