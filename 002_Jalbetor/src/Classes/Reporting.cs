@@ -207,6 +207,9 @@ namespace Jalbetor.Classes
                 Directory.CreateDirectory(_basePath);
 
             string imgName = FileHelper.GenerateName() + ".png";
+            // Names have a one-second resolution: a later image of the same second gets a number.
+            for (int n = 1; File.Exists(Path.Combine(_basePath, imgName)); n++)
+                imgName = FileHelper.GenerateName() + "_" + n + ".png";
             if (FileHelper.SaveBitmap(image, Path.Combine(_basePath, imgName)))
             {
                 Items.Add(new ReportItem(this)

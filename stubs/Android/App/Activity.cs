@@ -22,6 +22,9 @@ namespace Android.App
         /// <summary>Started activities, the one in front last.</summary>
         private static readonly List<Activity> Stack = new List<Activity>();
 
+        /// <summary>Intents for outside apps (no activity class here), as started, oldest first.</summary>
+        private static readonly List<Intent> Outside = new List<Intent>();
+
         private Window _window;
         private Activity _caller;
         private int _requestCode = -1;
@@ -140,6 +143,7 @@ namespace Android.App
         {
             if (intent.ComponentType == null)
             {
+                lock (Outside) Outside.Add(intent);
                 if (caller == null || requestCode < 0) return;
                 var ok = intent.Action == Android.Bluetooth.BluetoothAdapter.ActionRequestEnable && Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable();
                 new Handler(Looper.MainLooper).Post(() => caller.OnActivityResult(requestCode, ok ? Result.Ok : Result.Canceled, null));

@@ -9,6 +9,9 @@ namespace Android.Widget
     /// <summary>A floating view shown over the window.</summary>
     public partial class PopupWindow : Java.Lang.Object
     {
+        /// <summary>The popups showing, last shown last.</summary>
+        private static readonly System.Collections.Generic.List<PopupWindow> Showing = new System.Collections.Generic.List<PopupWindow>();
+
         public PopupWindow(Context context)
         {
         }
@@ -73,6 +76,7 @@ namespace Android.Widget
             OffsetX = xoff;
             OffsetY = yoff;
             IsShowing = true;
+            lock (Showing) Showing.Add(this);
         }
 
         /// <summary>Shows the popup at a place of the window.</summary>
@@ -83,6 +87,7 @@ namespace Android.Widget
         {
             if (!IsShowing) return;
             IsShowing = false;
+            lock (Showing) Showing.Remove(this);
             Anchor = null;
             DismissEvent?.Invoke(this, EventArgs.Empty);
         }

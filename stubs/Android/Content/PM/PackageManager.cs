@@ -42,9 +42,9 @@ namespace Android.Content.PM
         /// <summary>The facts of a package archive; archives can't be read here, so null.</summary>
         public PackageInfo GetPackageArchiveInfo(string archiveFilePath, PackageInfoFlags flags) => null;
 
-        /// <summary>The activities that handle the intent: none besides the app's own classes.</summary>
+        /// <summary>The activities that handle the intent: the app's own classes, and for an action the outside app that Activity records.</summary>
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) =>
-            intent.ComponentType != null ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
+            intent.ComponentType != null || intent.Action != null ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
 
         public partial class NameNotFoundException : Java.Lang.Exception
         {
