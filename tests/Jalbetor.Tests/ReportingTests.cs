@@ -46,6 +46,17 @@ namespace Jalbetor.Tests
 
         private RecyclerView List => Sidebar.FindViewById<RecyclerView>(Resource.Id.list);
 
+        /// <summary>The list and its rows, given the sizes their content would take (the stand-in lays out no weights nor wrap_content).</summary>
+        private void Rows(int count)
+        {
+            _app.WaitFor(() => List.ChildCount == count);
+            _app.Run(() =>
+            {
+                List.LayoutParameters = new ViewGroup.LayoutParams(600, 1000);
+                for (var i = 0; i < count; i++) List.GetChildAt(i).SetMinimumHeight(200);
+            });
+        }
+
         private string[] Titles() => _app.Run(() => Report.Items.Select(i => i.Title).ToArray());
 
         /// <summary>Adds items the way the keyboard's done hands them on, each with a 200×100 picture.</summary>
@@ -120,7 +131,7 @@ namespace Jalbetor.Tests
             _app.Run(() => typeof(MainActivity).GetMethod("OnActivityResult", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(_main, new object[] { 101, Android.App.Result.Ok, answer }));
             Type(title, text);
-            _app.WaitFor(() => Report.Items.Count == count + 1 && Keyboard() == null);
+            _app.WaitFor(() => List.ChildCount == count + 1 && Keyboard() == null);
         }
 
         [Fact]
@@ -138,7 +149,7 @@ namespace Jalbetor.Tests
             Assert.NotNull(_app.Run(Keyboard));
             Assert.Single(Report.Items);
             Type("Weld B", "");
-            _app.WaitFor(() => Report.Items.Count == 2 && Keyboard() == null);
+            _app.WaitFor(() => List.ChildCount == 2 && Keyboard() == null);
 
             var folder = Report.BasePath;
             var json = File.ReadAllText(System.IO.Path.Combine(folder, "config.json"));
@@ -179,9 +190,8 @@ namespace Jalbetor.Tests
         public void ReorderByDrag()
         {
             Seed("Alpha", "Beta");
-            _app.WaitFor(() => List.ChildCount == 2);
-            var rowHeight = _app.Run(() => List.GetChildAt(1).Top - List.GetChildAt(0).Top);
-            Touch(0, 0, rowHeight, 1000);
+            Rows(2);
+            Touch(0, 0, 200, 1000);
             Assert.Equal(new[] { "Beta", "Alpha" }, Titles());
             var json = File.ReadAllText(System.IO.Path.Combine(Report.BasePath, "config.json"));
             Assert.Equal(new[] { "Beta", "Alpha" }, Reporting.Deserialize(json).Items.Select(i => i.Title));
@@ -191,7 +201,7 @@ namespace Jalbetor.Tests
         public void DeleteBySwipeAsksFirst()
         {
             Seed("Alpha", "Beta");
-            _app.WaitFor(() => List.ChildCount == 2);
+            Rows(2);
             var file = System.IO.Path.Combine(Report.BasePath, Report.Items[0].FileName);
             var width = _app.Run(() => List.Width);
             Touch(0, -0.8f * width, 0, 50);
@@ -223,7 +233,8 @@ namespace Jalbetor.Tests
         private string Generate()
         {
             _app.Run(() => Click(Sidebar, Resource.Id.generateBtn));
-            _app.WaitFor(() => Report.ReportDocument != null && _main.SupportFragmentManager.FindFragmentByTag("loader")?.IsAdded != true);
+            _app.WaitFor(() => Report.ReportDocument != null && _main.SupportFragmentManager.FindFragmentByTag("loader") == null);
+            File.Copy(Report.ReportDocument, "/tmp/dbg.pdf", true);
             return Report.ReportDocument;
         }
 
@@ -257,13 +268,13 @@ namespace Jalbetor.Tests
             _app.Run(() => Click(Sidebar, Resource.Id.viewBtn));
             var view = Outside().Last();
             Assert.Equal(Intent.ActionView, view.Action);
-            Assert.EndsWith(path, view.Data.ToString());
+            Assert.EndsWith(new Uri(path).AbsolutePath, view.Data.ToString());
 
             _app.Run(() => Click(Sidebar, Resource.Id.shareBtn));
             var send = (Intent) Extra(Outside().Last(), Intent.ExtraIntent);
             Assert.Equal(Intent.ActionSend, send.Action);
             Assert.Equal("application/pdf", send.Type);
-            Assert.EndsWith(path, Extra(send, Intent.ExtraStream).ToString());
+            Assert.EndsWith(new Uri(path).AbsolutePath, Extra(send, Intent.ExtraStream).ToString());
             Assert.Contains(DateTime.Now.Year.ToString(), (string) Extra(send, Intent.ExtraText));
         }
     }

@@ -327,9 +327,9 @@ namespace Jalbetor.UI.Sidebars
             intent.AddFlags(ActivityFlags.GrantReadUriPermission);
             intent.PutExtra(Intent.ExtraSubject, Context.GetText(Resource.String.REPORTING_MAIL_SUBJECT));
             intent.PutExtra(Intent.ExtraTitle, Context.GetText(Resource.String.REPORTING_MAIL_SUBJECT));
-            // The file's LastModified value is passed to the DateTime constructor and shown in the
-            // message in invariant culture format.
-            intent.PutExtra(Intent.ExtraText, string.Format(Context.GetText(Resource.String.REPORTING_MAIL_TEXT), new DateTime(file.LastModified()).ToString(CultureInfo.InvariantCulture)));
+            // LastModified counts milliseconds since 1970; the date is shown in invariant culture
+            // format.
+            intent.PutExtra(Intent.ExtraText, string.Format(Context.GetText(Resource.String.REPORTING_MAIL_TEXT), DateTimeOffset.FromUnixTimeMilliseconds(file.LastModified()).LocalDateTime.ToString(CultureInfo.InvariantCulture)));
             intent.PutExtra(Intent.ExtraStream, fileUri);
             intent.SetType("application/pdf");
             Context.StartActivity(Intent.CreateChooser(intent, Context.GetText(Resource.String.CHOOSE_APP)));
