@@ -232,9 +232,13 @@ namespace Jalbetor.Tests
         /// <summary>Presses Generate and waits for the PDF.</summary>
         private string Generate()
         {
-            _app.Run(() => Click(Sidebar, Resource.Id.generateBtn));
-            _app.WaitFor(() => Report.ReportDocument != null && _main.SupportFragmentManager.FindFragmentByTag("loader") == null);
-            File.Copy(Report.ReportDocument, "/tmp/dbg.pdf", true);
+            var loader = _app.Run(() =>
+            {
+                Click(Sidebar, Resource.Id.generateBtn);
+                return _main.SupportFragmentManager.FindFragmentByTag("loader");
+            });
+            Assert.NotNull(loader);
+            _app.WaitFor(() => !loader.IsAdded);
             return Report.ReportDocument;
         }
 
