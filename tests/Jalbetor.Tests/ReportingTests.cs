@@ -229,17 +229,24 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => List.ChildCount == 0);
         }
 
-        /// <summary>Presses Generate and waits for the PDF.</summary>
+        /// <summary>Presses Generate and waits for the whole PDF (the loader is shared with other work, so it is no sign).</summary>
         private string Generate()
         {
-            var loader = _app.Run(() =>
-            {
-                Click(Sidebar, Resource.Id.generateBtn);
-                return _main.SupportFragmentManager.FindFragmentByTag("loader");
-            });
-            Assert.NotNull(loader);
-            _app.WaitFor(() => !loader.IsAdded);
+            _app.Run(() => Click(Sidebar, Resource.Id.generateBtn));
+            _app.WaitFor(() => Report.ReportDocument is string path && Ends(path, "%%EOF\n"));
             return Report.ReportDocument;
+        }
+
+        private static bool Ends(string path, string tail)
+        {
+            using (var file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+            {
+                if (file.Length < tail.Length) return false;
+                file.Seek(-tail.Length, SeekOrigin.End);
+                var bytes = new byte[tail.Length];
+                file.ReadExactly(bytes);
+                return System.Text.Encoding.ASCII.GetString(bytes) == tail;
+            }
         }
 
         [Fact]
@@ -266,7 +273,7 @@ namespace Jalbetor.Tests
             _app.Run(() => Click(Sidebar, Resource.Id.viewBtn));
             var alert = _app.Run(() => ((Alert) _main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View.FindViewById<TextView>(Resource.Id.dialog_text).Text);
             Assert.Equal(_main.GetText(Resource.String.MSG_REPORT_NOT_EXISTS), alert);
-            Answer(true);
+            _app.Run(() => Click(((Alert) _main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View, Resource.Id.dialog_overlay));
 
             var path = Generate();
             _app.Run(() => Click(Sidebar, Resource.Id.viewBtn));
