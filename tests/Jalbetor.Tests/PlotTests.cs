@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using Android.Views;
 using CoreLibrary;
 using Jalbetor.Classes.Plot;
 using Jalbetor.Classes.Plot.Renderer;
+using Jalbetor.UI.Pages;
+using Jalbetor.UI.Plots;
 using MikePhil.Charting.Data;
 using Xunit;
 using Application = Android.App.Application;
@@ -13,6 +16,10 @@ namespace Jalbetor.Tests
     [Collection("App")]
     public class PlotTests
     {
+        private readonly AppFixture _app;
+
+        public PlotTests(AppFixture app) => _app = app;
+
         private static float[] Ticks(MikePhil.Charting.Components.AxisBase axis) =>
             axis.MEntries.Take(axis.MEntryCount).Select(v => (float) System.Math.Round(v, 3)).ToArray();
 
@@ -52,6 +59,50 @@ namespace Jalbetor.Tests
             // The step search stops at the ends of the list.
             Assert.Equal(500f, AxisHelper.CalcScaleStep(100000));
             Assert.Equal(1f, AxisHelper.CalcScaleStep(2));
+        }
+
+        [Fact]
+        public void LongPressOnTheAscanCentresTheSelectedGateUnderTheFinger()
+        {
+            _app.Run(() =>
+            {
+                var view = new AscanView(_app.Main) { LayoutParameters = new ViewGroup.LayoutParams(1000, 500) };
+                view.Create();
+                view.Zoom(0, 1000);
+                view.SelectedStrobe = 0;
+                var area = view.VisualArea;
+                view.Plot.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 300, 125, 0));
+                view.Plot.DispatchTouchEvent(MotionEvent.Obtain(0, 600, MotionEventActions.Up, 300, 125, 0));
+
+                // Gate 1 (100..250) is centred on the sample under x = 300, at the level under y = 125 (a quarter down).
+                Assert.Equal(225f, view.Strobe1.X0, 1);
+                Assert.Equal(375f, view.Strobe1.X1, 1);
+                Assert.Equal(area.Bottom - area.Height() / 4f, view.Strobe1.Y, 1);
+            });
+        }
+
+        [Fact]
+        public void EnvelopeShotGivesTheAmplitudeOfASineBurst()
+        {
+            var config = MainApplication.ConfigAscan;
+            var (representation, arable) = (config.Representation, config.ArableView);
+            var trace = new short[4096];
+            for (var i = 0; i < trace.Length; i++)
+                trace[i] = (short) (8000 * System.Math.Exp(-System.Math.Pow((i - 2048) / 200.0, 2)) * System.Math.Sin(2 * System.Math.PI * 0.05 * i));
+            try
+            {
+                config.Representation = ConfigAscanRepresentation.Envelope;
+                config.ArableView = false;
+                _app.Run(() => ((AscanPage) _app.Main.PageContent.GetContent(PageContentType.Ascan)).DoShot(new float[0], trace));
+            }
+            finally
+            {
+                (config.Representation, config.ArableView) = (representation, arable);
+            }
+
+            Assert.InRange(trace[2048], 7900, 8100);
+            Assert.InRange(trace[2248], 2850, 3050); // 8000 / e one width from the centre
+            Assert.InRange(trace[100], 0, 20);
         }
     }
 }
