@@ -197,8 +197,6 @@ namespace MikePhil.Charting.Data
 
         public IList<ILineDataSet> DataSets => _dataSets;
 
-        public int DataSetCount => _dataSets.Count;
-
         public ILineDataSet GetDataSetByIndex(int index) =>
             index < 0 || index >= _dataSets.Count ? null : _dataSets[index];
 
@@ -234,12 +232,6 @@ namespace MikePhil.Charting.Data
                 max = Math.Max(max, set.YMax);
             }
             return min <= max;
-        }
-
-        public void NotifyDataChanged()
-        {
-            foreach (var set in _dataSets)
-                (set as LineDataSet)?.CalcMinMax();
         }
     }
 }

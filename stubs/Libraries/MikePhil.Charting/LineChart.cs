@@ -19,7 +19,7 @@ namespace MikePhil.Charting.Charts
     {
         protected ViewPortHandler MViewPortHandler = new ViewPortHandler();
         private LineData _data;
-        private float _extraLeft, _extraTop, _extraRight, _extraBottom;
+        private float _extraLeft, _extraTop;
 
         protected Chart(Context context) : base(context)
         {
@@ -53,14 +53,12 @@ namespace MikePhil.Charting.Charts
         /// </summary>
         public float ExtraLeftOffset { get => _extraLeft; set => _extraLeft = Utils.ConvertDpToPixel(value); }
         public float ExtraTopOffset { get => _extraTop; set => _extraTop = Utils.ConvertDpToPixel(value); }
-        public float ExtraRightOffset { get => _extraRight; set => _extraRight = Utils.ConvertDpToPixel(value); }
-        public float ExtraBottomOffset { get => _extraBottom; set => _extraBottom = Utils.ConvertDpToPixel(value); }
 
         public bool IsDrawMarkersEnabled { get; private set; } = true;
         public void SetDrawMarkers(bool enabled) => IsDrawMarkersEnabled = enabled;
 
-        public bool IsTouchEnabled { get; private set; } = true;
-        public void SetTouchEnabled(bool enabled) => IsTouchEnabled = enabled;
+        private bool _touchEnabled = true;
+        public void SetTouchEnabled(bool enabled) => _touchEnabled = enabled;
 
         /// <summary>
         /// The chart data; setting it recomputes ranges and offsets.
@@ -170,8 +168,8 @@ namespace MikePhil.Charting.Charts
         public bool ScaleXEnabled { get; set; } = true;
         public bool ScaleYEnabled { get; set; } = true;
         public void SetScaleEnabled(bool enabled) => ScaleXEnabled = ScaleYEnabled = enabled;
-        public bool IsPinchZoomEnabled { get; private set; }
-        public void SetPinchZoom(bool enabled) => IsPinchZoomEnabled = enabled;
+        private bool _pinchZoom;
+        public void SetPinchZoom(bool enabled) => _pinchZoom = enabled;
 
         public void SetDrawGridBackground(bool enabled) => MDrawGridBackground = enabled;
         public void SetDrawBorders(bool enabled) => MDrawBorders = enabled;
@@ -183,7 +181,7 @@ namespace MikePhil.Charting.Charts
         public float YChartMin => Math.Min(AxisLeft.AxisMinimum, AxisRight.AxisMinimum);
         public float YChartMax => Math.Max(AxisLeft.AxisMaximum, AxisRight.AxisMaximum);
 
-        public YAxis GetAxis(YAxis.AxisDependency axis) => axis == YAxis.AxisDependency.Left ? AxisLeft : AxisRight;
+        private YAxis GetAxis(YAxis.AxisDependency axis) => axis == YAxis.AxisDependency.Left ? AxisLeft : AxisRight;
 
         public bool IsInverted(YAxis.AxisDependency axis) => GetAxis(axis).Inverted;
 
@@ -253,7 +251,7 @@ namespace MikePhil.Charting.Charts
         {
             if (!_customViewPort)
             {
-                float left = ExtraLeftOffset, top = ExtraTopOffset, right = ExtraRightOffset, bottom = ExtraBottomOffset;
+                float left = ExtraLeftOffset, top = ExtraTopOffset, right = 0f, bottom = 0f;
                 if (AxisLeft.NeedsOffset)
                     left += RequiredWidth(AxisLeft);
                 if (AxisRight.NeedsOffset)

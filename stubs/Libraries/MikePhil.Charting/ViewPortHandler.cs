@@ -39,7 +39,6 @@ namespace MikePhil.Charting.Util
 
         public float ChartWidth => _chartWidth;
         public float ChartHeight => _chartHeight;
-        public bool HasChartDimens => _chartWidth > 0 && _chartHeight > 0;
 
         /// <summary>
         /// Sets the chart size, keeping the current offsets around the content.

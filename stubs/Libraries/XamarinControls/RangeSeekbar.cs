@@ -37,11 +37,6 @@ namespace XamarinControls
         /// </summary>
         public bool SingleThumb { get; set; }
 
-        public double MinValue => _min;
-        public double MaxValue => _max;
-        public double SelectedMinValue => _low;
-        public double SelectedMaxValue => _high;
-
         /// <summary>
         /// Sets the range and keeps the selected values inside it.
         /// </summary>
