@@ -104,5 +104,29 @@ namespace Jalbetor.Tests
             Assert.InRange(trace[2248], 2850, 3050); // 8000 / e one width from the centre
             Assert.InRange(trace[100], 0, 20);
         }
+
+        [Fact]
+        public void DraggingTheSliceBarRaisesTheBscanRangeChange()
+        {
+            _app.Run(() =>
+            {
+                var plot = _app.Main.PageContent.GetContent(PageContentType.Bscan).FindViewById<BscanView>(Resource.Id.plot);
+                var bar = plot.FindViewById<XamarinControls.RangeSeekbar>(Resource.Id.bscan_seekbar);
+                bar.Layout(0, 0, 1000, 40);
+                bar.SetRange(0, 100);
+                bar.SetValues(0, 100);
+                (int, int)? range = null;
+                System.Action<int, int> handler = (from, to) => range = (from, to);
+                plot.RangeChanged += handler;
+                bar.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 100, 20, 0));
+                bar.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Move, 300, 20, 0));
+                Assert.Null(range);
+                bar.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, 300, 20, 0));
+                plot.RangeChanged -= handler;
+
+                // The low thumb, nearest to the finger, follows it to 30 of 0..100; the event comes on lifting.
+                Assert.Equal((30, 100), range);
+            });
+        }
     }
 }
