@@ -137,12 +137,18 @@ namespace Device
                 while (true)
                 {
                     TcpClient client;
-                    try { client = listener.AcceptTcpClient(); }
+                    NetworkStream stream;
+                    try
+                    {
+                        client = listener.AcceptTcpClient();
+                        client.NoDelay = true;
+                        stream = client.GetStream();
+                    }
                     catch (Exception) { return; }
-                    client.NoDelay = true;
                     lock (_clients)
                         _clients.Add(client);
-                    new Thread(() => serve(client.GetStream())) { IsBackground = true }.Start();
+                    // A connection closed by Stop ends its thread quietly.
+                    new Thread(() => { try { serve(stream); } catch (Exception) { } }) { IsBackground = true }.Start();
                 }
             }) { IsBackground = true, Name = $"Unit {Address}:{port}" }.Start();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -22,6 +23,8 @@ namespace Jalbetor.Tests
 
         public AppFixture()
         {
+            // A data folder of this run's own, so the app starts with nothing stored.
+            System.Environment.SetEnvironmentVariable("ANDROID_DATA_DIR", Path.Combine(Path.GetTempPath(), "jalbetor-tests-" + Guid.NewGuid().ToString("N")));
             var ready = new ManualResetEventSlim();
             var thread = new Thread(() =>
             {

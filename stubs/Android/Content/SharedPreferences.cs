@@ -106,7 +106,9 @@ namespace Android.Content
                     : new XElement(p.Value is bool ? "boolean" : p.Value is int ? "int" : p.Value is long ? "long" : "float",
                         new XAttribute("name", p.Key), new XAttribute("value", p.Value is bool b ? (b ? "true" : "false") : Convert.ToString(p.Value, CultureInfo.InvariantCulture)))));
                 Directory.CreateDirectory(Path.GetDirectoryName(_path));
-                new XDocument(root).Save(_path);
+                // Written aside, then moved over the old file, so a reader never sees it half written.
+                new XDocument(root).Save(_path + ".tmp");
+                File.Move(_path + ".tmp", _path, true);
             }
         }
 
