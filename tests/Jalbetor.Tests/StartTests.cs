@@ -1,3 +1,11 @@
+using System;
+using System.IO;
+using System.Threading;
+using Android.Views;
+using Android.Widget;
+using Jalbetor.UI;
+using Jalbetor.UI.Controls;
+using Jalbetor.Utils;
 using Xunit;
 
 namespace Jalbetor.Tests
@@ -11,10 +19,106 @@ namespace Jalbetor.Tests
         public StartTests(AppFixture app) => _app = app;
 
         [Fact]
-        public void SplashStartsMainActivity()
+        public void SplashStartsMainActivity_WithItsPagesAndSidebars()
         {
-            Assert.NotNull(_app.Main);
+            var main = _app.Main;
+            Assert.NotNull(main);
             Assert.DoesNotContain(_app.Activities, a => a is SplashActivity);
+            _app.Run(() =>
+            {
+                Assert.Same(main.StatusBar, main.FindViewById<StatusBar>(Resource.Id.mainStatusBar));
+                Assert.NotNull(main.SidebarTabs);
+                Assert.NotNull(main.PageContent.GetContent(PageContentType.Connection));
+                Assert.NotNull(main.SidebarContent.GetContent(SidebarContentType.SystemConfig));
+                Assert.NotNull(main.ConfigManager);
+                Assert.NotNull(main.ConnectionManager);
+            });
+        }
+
+        [Fact]
+        public void NoLicence_KeyDialogRefusesEmptyShortAndUnreachableKeys()
+        {
+            AppSettings.LicenseType = LicenseType.None;
+            var main = _app.Relaunch();
+            var dialog = _app.Run(() => main.SupportFragmentManager.FindFragmentByTag(LicenseKeyDialog.TAG) as LicenseKeyDialog);
+            Assert.NotNull(dialog?.View);
+            View Key(int id) => dialog.View.FindViewById(id);
+
+            Assert.Equal(main.GetText(Resource.String.license_key_required), ToastOf(() => Key(Resource.Id.doneBtn).PerformClick()));
+
+            Assert.Equal(main.GetText(Resource.String.license_invalid_key), ToastOf(() =>
+            {
+                Key(Resource.Id.keyA).PerformClick();
+                Key(Resource.Id.key1).PerformClick();
+                Key(Resource.Id.doneBtn).PerformClick();
+            }));
+
+            // The dialog's own probe finds neither the licence server nor the internet.
+            var error = _app.Run(() => dialog.View.FindViewById<TextView>(Resource.Id.errorText));
+            _app.WaitFor(() => error.Text == main.GetText(Resource.String.error_license_inetoff));
+            _app.Run(() =>
+            {
+                for (var i = 0; i < 14; i++) Key(Resource.Id.keyQ).PerformClick();
+                Assert.Equal("A1QQ-QQQQ-QQQQ-QQQQ", dialog.View.FindViewById<EditText>(Resource.Id.licField).Text);
+                Key(Resource.Id.doneBtn).PerformClick();
+                Assert.NotNull(main.SupportFragmentManager.FindFragmentByTag("loader"));
+            });
+            _app.WaitFor(() => main.SupportFragmentManager.FindFragmentByTag("loader") == null);
+            _app.Run(() =>
+            {
+                Assert.Equal(ViewStates.Visible, dialog.View.FindViewById(Resource.Id.errorBlock).Visibility);
+                Assert.Equal(main.GetText(Resource.String.error_license_inetoff), error.Text);
+                Assert.Same(dialog, main.SupportFragmentManager.FindFragmentByTag(LicenseKeyDialog.TAG));
+                Assert.Null(main.SupportFragmentManager.FindFragmentByTag(StartupDialog.TAG));
+                Assert.True(dialog.Dialog.IsShowing);
+            });
+            Assert.Equal(LicenseType.None, AppSettings.LicenseType);
+            Assert.Equal("", AppSettings.LicenseKey);
+        }
+
+        [Fact]
+        public void FirstAcceptedStart_StartupDialogShowsLicence_NoUpdateOffered()
+        {
+            AppSettings.LicenseType = LicenseType.SW1;
+            AppSettings.LicenseDate = new DateTime(2026, 1, 2).ToString("d");
+            AppSettings.Mode = ModeOption.Setup;
+            MainApplication.FirstMainLaunch = true;
+            try
+            {
+                var main = _app.Relaunch();
+                var dialog = _app.Run(() => main.SupportFragmentManager.FindFragmentByTag(StartupDialog.TAG) as StartupDialog);
+                Assert.True(dialog?.IsShowing);
+                Assert.False(MainApplication.FirstMainLaunch);
+                _app.Run(() =>
+                {
+                    Assert.Null(main.SupportFragmentManager.FindFragmentByTag(LicenseKeyDialog.TAG));
+                    Assert.Equal(main.GetText(Resource.String.startup_sw_warning_build_san), dialog.View.FindViewById<TextView>(Resource.Id.text_license).Text);
+                    Assert.Equal(ViewStates.Visible, dialog.View.FindViewById(Resource.Id.advanced_container).Visibility);
+                });
+                // The version check fails at once without the server; give it time to answer.
+                Thread.Sleep(1000);
+                _app.Run(() =>
+                {
+                    Assert.NotEqual(ViewStates.Visible, main.FindViewById(Resource.Id.sidebar_version).Visibility);
+                    Assert.True(string.IsNullOrEmpty(dialog.View.FindViewById<TextView>(Resource.Id.text_version).Text));
+                });
+            }
+            finally
+            {
+                AppSettings.LicenseType = LicenseType.None;
+            }
+        }
+
+        /// <summary>Runs the action on the main thread and returns the text of the toast it showed.</summary>
+        private string ToastOf(Action action)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try { _app.Run(action); }
+            finally { Console.SetOut(console); }
+            var line = Array.Find(output.ToString().Split('\n'), l => l.StartsWith("Toast: "));
+            return line?.Substring("Toast: ".Length).TrimEnd('\r');
         }
     }
 }
