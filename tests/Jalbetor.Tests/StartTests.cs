@@ -53,17 +53,18 @@ namespace Jalbetor.Tests
                 Key(Resource.Id.doneBtn).PerformClick();
             }));
 
-            // The dialog's own probe finds neither the licence server nor the internet.
+            // The dialog's own probe finds neither the licence server nor the internet; its message is cleared so the key's refusal shows its own.
             var error = _app.Run(() => dialog.View.FindViewById<TextView>(Resource.Id.errorText));
             _app.WaitFor(() => error.Text == main.GetText(Resource.String.error_license_inetoff));
             _app.Run(() =>
             {
+                dialog.SetError("");
                 for (var i = 0; i < 14; i++) Key(Resource.Id.keyQ).PerformClick();
                 Assert.Equal("A1QQ-QQQQ-QQQQ-QQQQ", dialog.View.FindViewById<EditText>(Resource.Id.licField).Text);
                 Key(Resource.Id.doneBtn).PerformClick();
                 Assert.NotNull(main.SupportFragmentManager.FindFragmentByTag("loader"));
             });
-            _app.WaitFor(() => main.SupportFragmentManager.FindFragmentByTag("loader") == null);
+            _app.WaitFor(() => main.SupportFragmentManager.FindFragmentByTag("loader") == null && error.Text != "");
             _app.Run(() =>
             {
                 Assert.Equal(ViewStates.Visible, dialog.View.FindViewById(Resource.Id.errorBlock).Visibility);
