@@ -82,6 +82,7 @@ namespace Jalbetor.Tests
         {
             AppSettings.LicenseType = LicenseType.SW1;
             AppSettings.LicenseDate = new DateTime(2026, 1, 2).ToString("d");
+            var mode = AppSettings.Mode;
             AppSettings.Mode = ModeOption.Setup;
             MainApplication.FirstMainLaunch = true;
             try
@@ -107,6 +108,7 @@ namespace Jalbetor.Tests
             finally
             {
                 AppSettings.LicenseType = LicenseType.None;
+                AppSettings.Mode = mode;
             }
         }
 
