@@ -97,8 +97,9 @@ namespace Jalbetor.Tests
                     Assert.Equal(main.GetText(Resource.String.startup_sw_warning_build_san), dialog.View.FindViewById<TextView>(Resource.Id.text_license).Text);
                     Assert.Equal(ViewStates.Visible, dialog.View.FindViewById(Resource.Id.advanced_container).Visibility);
                 });
-                // The version check fails at once without the server; give it time to answer.
-                Thread.Sleep(1000);
+                // The version check fails at once without the server: wait until the busy pool has taken it up, then for its answer.
+                _app.WaitFor(() => ThreadPool.PendingWorkItemCount == 0);
+                Thread.Sleep(500);
                 _app.Run(() =>
                 {
                     Assert.NotEqual(ViewStates.Visible, main.FindViewById(Resource.Id.sidebar_version).Visibility);
