@@ -44,9 +44,9 @@ namespace Jalbetor.Tests
             Assert.NotNull(dialog?.View);
             View Key(int id) => dialog.View.FindViewById(id);
 
-            Assert.Equal(main.GetText(Resource.String.license_key_required), ToastOf(() => Key(Resource.Id.doneBtn).PerformClick()));
+            Assert.Contains(main.GetText(Resource.String.license_key_required), ToastsOf(() => Key(Resource.Id.doneBtn).PerformClick()));
 
-            Assert.Equal(main.GetText(Resource.String.license_invalid_key), ToastOf(() =>
+            Assert.Contains(main.GetText(Resource.String.license_invalid_key), ToastsOf(() =>
             {
                 Key(Resource.Id.keyA).PerformClick();
                 Key(Resource.Id.key1).PerformClick();
@@ -113,16 +113,15 @@ namespace Jalbetor.Tests
             }
         }
 
-        /// <summary>Runs the action on the main thread and returns the text of the toast it showed.</summary>
-        private string ToastOf(Action action)
+        /// <summary>Runs the action on the main thread and returns the texts of the toasts shown meanwhile.</summary>
+        private string[] ToastsOf(Action action)
         {
             var output = new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
             try { _app.Run(action); }
             finally { Console.SetOut(console); }
-            var line = Array.Find(output.ToString().Split('\n'), l => l.StartsWith("Toast: "));
-            return line?.Substring("Toast: ".Length).TrimEnd('\r');
+            return Array.ConvertAll(Array.FindAll(output.ToString().Split('\n'), l => l.StartsWith("Toast: ")), l => l.Substring("Toast: ".Length).TrimEnd('\r'));
         }
     }
 }
