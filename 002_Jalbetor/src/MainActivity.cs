@@ -597,7 +597,7 @@ namespace Jalbetor
 
                     if (string.IsNullOrEmpty(title))
                     {
-                        Toast.MakeText(this, Resource.String.license_key_required, ToastLength.Long)
+                        Toast.MakeText(this, Resource.String.NAME_MISSING, ToastLength.Long)
                             .Show();
                         return;
                     }

@@ -145,7 +145,12 @@ namespace Jalbetor.Tests
             var answer = new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(ImageFile(Bitmap.CompressFormat.Jpeg, ".jpg", 40, 40))));
             _app.Run(() => typeof(MainActivity).GetMethod("OnActivityResult", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(_main, new object[] { 101, Android.App.Result.Ok, answer }));
-            Type("  ", "no title");
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try { Type("  ", "no title"); }
+            finally { Console.SetOut(console); }
+            Assert.Contains("Toast: " + _main.GetText(Resource.String.NAME_MISSING), output.ToString());
             Assert.NotNull(_app.Run(Keyboard));
             Assert.Single(Report.Items);
             Type("Weld B", "");
