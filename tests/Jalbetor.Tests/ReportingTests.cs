@@ -258,14 +258,21 @@ namespace Jalbetor.Tests
         public void GenerateReportPdf()
         {
             Seed("Alpha", "Beta", "Gamma");
-            using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Generate()))
+            var path = Generate();
+            var downloads = (List<string>) typeof(Android.App.DownloadManager).GetField("Completed", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Contains(path, _app.Run(() => downloads.ToList()));
+            using (var pdf = UglyToad.PdfPig.PdfDocument.Open(path))
             {
                 Assert.Equal(2, pdf.NumberOfPages);
                 var first = pdf.GetPage(1);
                 Assert.Equal(2100, first.Width, 0);
                 Assert.Contains("Alpha", first.Text);
                 Assert.Contains("Notes on Beta", string.Join(" ", first.GetWords().Select(w => w.Text)));
-                Assert.Equal(2, first.GetImages().Count());
+                Assert.Equal(new[] { 2050.0, 2050.0 }, first.GetImages().Select(i => Math.Round(i.Bounds.Width)));
+                // Two header bars, full width, 60 high, light blue.
+                var bars = first.Paths.Where(p => p.IsFilled).Select(p => (p.GetBoundingRectangle().Value.Width, p.GetBoundingRectangle().Value.Height,
+                    Math.Round(p.FillColor.ToRGBValues().g * 255)));
+                Assert.Equal(new[] { (2050.0, 60.0, 229.0), (2050.0, 60.0, 229.0) }, bars);
                 Assert.Contains("Gamma", pdf.GetPage(2).Text);
                 Assert.Single(pdf.GetPage(2).GetImages());
             }

@@ -13,6 +13,9 @@ namespace Android.App
 
         private static long _lastId;
 
+        /// <summary>The paths of the files listed as finished downloads, oldest first.</summary>
+        private static readonly System.Collections.Generic.List<string> Completed = new System.Collections.Generic.List<string>();
+
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register() => AppHost.SystemServices[Context.DownloadService] = c => new DownloadManager();
 
@@ -48,6 +51,7 @@ namespace Android.App
         public long AddCompletedDownload(string title, string description, bool isMediaScannerScannable, string mimeType, string path, long length, bool showNotification)
         {
             if (!File.Exists(path)) throw new Java.Lang.IllegalArgumentException("Invalid path: " + path);
+            lock (Completed) Completed.Add(path);
             return Interlocked.Increment(ref _lastId);
         }
 
