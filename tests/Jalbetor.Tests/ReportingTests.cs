@@ -66,7 +66,7 @@ namespace Jalbetor.Tests
             {
                 var bitmap = Bitmap.CreateBitmap(200, 100, Bitmap.Config.Argb8888);
                 bitmap.EraseColor(Color.Argb(255, 30, 90, 200));
-                Sidebar.OnAddItem(bitmap, title, "Notes on " + title);
+                Sidebar.OnAddItem(bitmap, title, "Notes on " + title + string.Concat(Enumerable.Repeat(", seen along the weld", 12)));
             }
         });
 
@@ -274,6 +274,10 @@ namespace Jalbetor.Tests
                     Math.Round(p.FillColor.ToRGBValues().g * 255)));
                 Assert.Equal(new[] { (2050.0, 60.0, 229.0), (2050.0, 60.0, 229.0) }, bars);
                 Assert.Contains("Gamma", pdf.GetPage(2).Text);
+                // The text wraps inside the page: the title's line and at least two lines of text.
+                var words = pdf.GetPage(2).GetWords().ToList();
+                Assert.True(words.Select(w => Math.Round(w.BoundingBox.Bottom)).Distinct().Count() >= 3);
+                Assert.All(words, w => Assert.True(w.BoundingBox.Right <= 2075));
                 Assert.Single(pdf.GetPage(2).GetImages());
             }
         }
