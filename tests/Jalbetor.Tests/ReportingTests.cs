@@ -119,10 +119,9 @@ namespace Jalbetor.Tests
             return path;
         }
 
-        /// <summary>Adds an item through the add button: the document request, its answer, the keyboard.</summary>
-        private void AddPicture(string file, string title, string text)
+        /// <summary>Presses Add and answers its document request with the file, as the picker would.</summary>
+        private void Pick(string file)
         {
-            var count = Report.Items.Count;
             _app.Run(() => Click(Sidebar, Resource.Id.addBtn));
             var request = Outside().Last();
             Assert.Equal(Intent.ActionOpenDocument, request.Action);
@@ -130,21 +129,19 @@ namespace Jalbetor.Tests
             var answer = new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(file)));
             _app.Run(() => typeof(MainActivity).GetMethod("OnActivityResult", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(_main, new object[] { 101, Android.App.Result.Ok, answer }));
-            Type(title, text);
-            _app.WaitFor(() => List.ChildCount == count + 1 && Keyboard() == null);
         }
 
         [Fact]
         public void AddPictureFromDocument()
         {
-            var png = ImageFile(Bitmap.CompressFormat.Png, ".png", 64, 48);
-            AddPicture(png, "Weld A", "Root crack");
+            Pick(ImageFile(Bitmap.CompressFormat.Png, ".png", 64, 48));
+            _app.WaitFor(() => Keyboard() != null);
+            Assert.Equal("loaded_image 1", _app.Run(() => Keyboard().FindViewById<EditText>(Resource.Id.field_title).Text));
+            Type("Weld A", "Root crack");
+            _app.WaitFor(() => List.ChildCount == 1 && Keyboard() == null);
 
-            // An empty title is refused: the keyboard stays and nothing is added.
-            _app.Run(() => Click(Sidebar, Resource.Id.addBtn));
-            var answer = new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(ImageFile(Bitmap.CompressFormat.Jpeg, ".jpg", 40, 40))));
-            _app.Run(() => typeof(MainActivity).GetMethod("OnActivityResult", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(_main, new object[] { 101, Android.App.Result.Ok, answer }));
+            // An empty title is refused with a message: the keyboard stays and nothing is added.
+            Pick(ImageFile(Bitmap.CompressFormat.Jpeg, ".jpg", 40, 40));
             var output = new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
