@@ -293,8 +293,10 @@ namespace Jalbetor.UI.Pages {
                 });
             });
 
-            // Runs after Parallel.For returns, but Adds queued with RunOnUiThread may not have run
-            // yet, so Count can miss late entries.
+            // Waits for the Adds queued with RunOnUiThread, so Count holds every entry.
+            context.RunOnUiThread(() => ev.Set());
+            ev.WaitOne();
+
             for (var i = 0; i < _listAdapter.Count; ++i) {
                 var connection = _listAdapter.GetItem(i);
                 // Only a successful test copies the reported version onto the matching configured

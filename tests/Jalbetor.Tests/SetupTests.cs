@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.Views;
+using Android.Widget;
+using Device;
+using Jalbetor.Adapters;
+using Jalbetor.Classes;
+using Jalbetor.UI.Controls;
+using Jalbetor.UI.Pages;
+using Jalbetor.Utils;
+using Xunit;
+
+namespace Jalbetor.Tests
+{
+    /// <summary>
+    /// Setup mode jobs from the start, behind the licence gate (SW1 stored), against stand-in units on 127.0.5.x.
+    /// </summary>
+    [Collection("App")]
+    public class SetupTests : IDisposable
+    {
+        private readonly AppFixture _app;
+        private readonly StringWriter _log = new StringWriter();
+
+        public SetupTests(AppFixture app)
+        {
+            _app = app;
+            AppSettings.LicenseType = LicenseType.SW1;
+            AppSettings.DeviceScanPrefix = "127.0.5.";
+            Forget();
+            _app.Relaunch();
+            _app.Run(() => _app.Main.StatusBar.SelectMode(ModeOption.Setup));
+        }
+
+        private ConnectionPage Page => _app.Run(() => (ConnectionPage)_app.Main.PageContent.GetContent(PageContentType.Connection));
+
+        private ConnectionConfig Config => MainApplication.ConfigConnection;
+
+        [Fact]
+        public void Discover_ListsUnitsOnThePrefix_WithIpMacSerialVersion()
+        {
+            // No unit on the prefix: no row holds a unit (every loopback address answers, none has an identity).
+            Assert.DoesNotContain(Scan(), c => c.Mac != "");
+
+            using (var a = StartUnit("127.0.5.2"))
+            using (var b = StartUnit("127.0.5.5"))
+            {
+                var units = Scan().Where(c => c.Mac != "").OrderBy(c => c.IP).ToList();
+
+                Assert.Equal(new[] { (a.Address, a.Mac, a.Serial, a.Version), (b.Address, b.Mac, b.Serial, b.Version) },
+                    units.Select(c => (c.IP, c.Mac, c.Serial, c.Version)));
+            }
+        }
+
+        [Fact]
+        public void AssignMaster_StoresIt_AndForgetClearsIt()
+        {
+            using (var unit = StartUnit("127.0.5.3"))
+            {
+                Scan();
+                Tap(unit.Address, Resource.Id.action_set_master);
+
+                Assert.Equal(unit.Serial, AppSettings.ConnectionConfig.Master?.Serial);
+                _app.Run(() => Page.FindViewById(Resource.Id.connection_item_delete_btn).PerformClick());
+
+                Assert.Null(AppSettings.ConnectionConfig.Master);
+                Assert.Equal("IP: 0.0.0.0", _app.Run(() => Config1().Text));
+            }
+        }
+
+        [Fact]
+        public void Identify_LongPressAndPopupAction_SendBlink()
+        {
+            using (var unit = StartUnit("127.0.5.4"))
+            {
+                Scan();
+                _app.Run(() => TouchRow(unit.Address, true));
+                _app.WaitFor(() => _log.ToString().Contains("BLINK"));
+
+                _log.GetStringBuilder().Clear();
+                Tap(unit.Address, Resource.Id.action_doindent);
+                _app.WaitFor(() => _log.ToString().Contains("BLINK"));
+            }
+        }
+
+        public void Dispose()
+        {
+            Forget();
+        }
+
+        private void Forget()
+        {
+            _app.Run(() =>
+            {
+                Config.Master = null;
+                Config.Slave = null;
+                Config.Type = ConfigConnectionType.Single;
+                AppSettings.ConnectionConfig = Config;
+                if (_app.Main?.ConnectionManager != null)
+                    _app.Main.ConnectionManager.OnConfigChanged(Config);
+            });
+        }
+
+        private Unit StartUnit(string address)
+        {
+            var unit = new Unit(address) { Output = TextWriter.Synchronized(_log) };
+            unit.Start();
+            return unit;
+        }
+
+        // The Connection page's refresh button, then the rows once the scan is over.
+        private System.Collections.Generic.List<Connection> Scan()
+        {
+            var refresh = _app.Run(() => Page.FindViewById<Android.Support.V4.Widget.SwipeRefreshLayout>(Resource.Id.device_select_refresh_layout));
+            _app.Run(() => Page.FindViewById(Resource.Id.refresh).PerformClick());
+            _app.WaitFor(() => !refresh.Refreshing, 60000);
+            return _app.Run(() => ((ConnectionAdapter)Page.FindViewById<ListView>(Resource.Id.device_select_list).Adapter).Items.ToList());
+        }
+
+        // Taps the row of the unit at ip, then the popup action.
+        private void Tap(string ip, int action)
+        {
+            _app.Run(() =>
+            {
+                TouchRow(ip, false);
+                var popup = (PopupWindow)typeof(ConnectionPage).GetField("_popup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Page);
+                popup.ContentView.FindViewById(action).PerformClick();
+            });
+        }
+
+        // A tap (or a long press) on the row of the unit at ip, as the list raises it from a touch.
+        private void TouchRow(string ip, bool held)
+        {
+            var list = Page.FindViewById<ListView>(Resource.Id.device_select_list);
+            var adapter = (ConnectionAdapter)list.Adapter;
+            var position = Enumerable.Range(0, adapter.Count).First(i => adapter.GetItem(i).IP == ip);
+            if (held)
+                typeof(AdapterView).GetMethod("PerformItemLongClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(list, new object[] { list.GetChildAt(position), position, (long)position });
+            else
+                list.PerformItemClick(list.GetChildAt(position), position, position);
+        }
+
+        private TextView Config1() => Page.FindViewById<TextView>(Resource.Id.connection_item_ip);
+    }
+}
