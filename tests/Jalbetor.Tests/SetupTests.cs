@@ -34,6 +34,8 @@ namespace Jalbetor.Tests
 
         private ConnectionPage Page => _app.Run(() => (ConnectionPage)_app.Main.PageContent.GetContent(PageContentType.Connection));
 
+        private ConnectionManager Manager => _app.Main.ConnectionManager;
+
         private ConnectionConfig Config => MainApplication.ConfigConnection;
 
         [Fact]
@@ -80,6 +82,49 @@ namespace Jalbetor.Tests
                 _log.GetStringBuilder().Clear();
                 Tap(unit.Address, Resource.Id.action_doindent);
                 _app.WaitFor(() => _log.ToString().Contains("BLINK"));
+            }
+        }
+
+        [Fact]
+        public void AutoConnect_SendsSettings_ShowsConnected_AndRetriesWhenTheUnitStops()
+        {
+            var unit = StartUnit("127.0.5.6");
+            try
+            {
+                Scan();
+                Tap(unit.Address, Resource.Id.action_set_master);
+                _app.WaitFor(() => Manager.IsConnected && Config.Master.IsOnline, 30000);
+                _app.WaitFor(() => unit.Settings.ContainsKey("MEASURING STATE"));
+
+                Assert.Equal(1, unit.MainState);
+                Assert.All(new[] { "GAIN", "TGC X 100", "TGC DELAY", "ZONDER PERIODS", "ZONDER FREQUENCY", "VECTOR LENGTH", "LASER" },
+                    key => Assert.Contains(key, unit.Settings.Keys));
+
+                unit.Dispose();
+                _app.WaitFor(() => !Manager.IsConnected && !Config.Master.IsOnline, 30000);
+                unit = StartUnit("127.0.5.6");
+                _app.WaitFor(() => Manager.IsConnected && Config.Master.IsOnline, 30000);
+            }
+            finally
+            {
+                unit.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AutoConnect_RefusesOlderFirmware_AndClearsTheStoredUnit()
+        {
+            using (var unit = StartUnit("127.0.5.7"))
+            {
+                unit.Version = "1 | 0 | 0 | 2.42.9";
+                Scan();
+                Tap(unit.Address, Resource.Id.action_set_master);
+                _app.WaitFor(() => Config.Master == null, 30000);
+
+                Assert.Null(AppSettings.ConnectionConfig.Master);
+                Assert.Equal(0, unit.MainState);
+                _app.WaitFor(() => _app.Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) is Alert alert && alert.IsShowing
+                    && alert.View.FindViewById<TextView>(Resource.Id.warning_text)?.Text.Contains("2.43.0") == true);
             }
         }
 
