@@ -71,6 +71,35 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
+        public void Topology_Double16x4InDeveloperMode_IsStored_AndRestartsTheSessionAsAPair()
+        {
+            ToggleDeveloperMode(true);
+            using (var master = StartUnit("127.0.5.8"))
+            using (var slave = StartUnit("127.0.5.9"))
+            {
+                try
+                {
+                    Scan();
+                    Tap(master.Address, Resource.Id.action_set_master);
+                    _app.WaitFor(() => Manager.IsConnected && master.MainState == 1, 30000);
+                    _app.Run(() => Page.FindViewById(Resource.Id.type_double_horizontal).PerformClick());
+                    Tap(slave.Address, Resource.Id.action_set_slave);
+
+                    Assert.Equal((ConfigConnectionType.Horizontal, slave.Serial), (AppSettings.ConnectionConfig.Type, AppSettings.ConnectionConfig.Slave?.Serial));
+                    _app.WaitFor(() => Manager.IsConnected && master.MainState == 2 && slave.MainState == 4, 30000);
+
+                    _app.Run(() => Page.FindViewById(Resource.Id.type_single).PerformClick());
+                    Assert.Equal(ConfigConnectionType.Single, AppSettings.ConnectionConfig.Type);
+                    _app.WaitFor(() => Manager.IsConnected && master.MainState == 1, 30000);
+                }
+                finally
+                {
+                    ToggleDeveloperMode(false);
+                }
+            }
+        }
+
+        [Fact]
         public void Identify_LongPressAndPopupAction_SendBlink()
         {
             using (var unit = StartUnit("127.0.5.4"))
@@ -145,6 +174,13 @@ namespace Jalbetor.Tests
                     _app.Main.ConnectionManager.OnConfigChanged(Config);
             });
         }
+
+        // The developer mode as the version widget's taps switch it.
+        private void ToggleDeveloperMode(bool enabled) => _app.Run(() =>
+        {
+            if (CoreLibrary.AppSettings.IsDeveloperEnabled != enabled)
+                _app.Main.ConfigManager.ToggleDeveloperMode(_app.Main);
+        });
 
         private Unit StartUnit(string address)
         {
