@@ -157,6 +157,33 @@ namespace Jalbetor.Tests
             }
         }
 
+        [Fact]
+        public void Battery_StatusBarShowsTheLevel_AndTheTapOpensThePerUnitDetails()
+        {
+            using (var unit = StartUnit("127.0.5.10"))
+            {
+                Scan();
+                Tap(unit.Address, Resource.Id.action_set_master);
+                var icon = _app.Run(() => _app.Main.FindViewById<ImageView>(Resource.Id.statusBarBatteryIcon));
+                int Shown() => (int)typeof(ImageView).GetProperty("ImageResource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(icon);
+                _app.WaitFor(() => Manager.IsConnected && Shown() != Resource.Drawable.battery_unknown_bolt, 30000);
+
+                _app.Run(() => _app.Main.FindViewById(Resource.Id.statusBarBatteryContainer).PerformClick());
+                _app.WaitFor(() => _app.Main.SupportFragmentManager.FindFragmentByTag(BatteryInfoDialog.TAG) is BatteryInfoDialog d && d.IsShowing && d.View != null);
+                _app.Run(() =>
+                {
+                    var dialog = (BatteryInfoDialog)_app.Main.SupportFragmentManager.FindFragmentByTag(BatteryInfoDialog.TAG);
+                    var level = int.Parse(dialog.View.FindViewById<TextView>(Resource.Id.level_number).Text.TrimEnd('%'));
+                    Assert.InRange(level, 1, 100);
+                    Assert.Equal(GuiHelper.GetBatteryIcon(level), Shown());
+                    var items = dialog.View.FindViewById<LinearLayout>(Resource.Id.items_container);
+                    Assert.Equal(1, items.ChildCount);
+                    Assert.Equal("SN. " + unit.Serial, items.GetChildAt(0).FindViewById<TextView>(Resource.Id.fieldSerial).Text);
+                    dialog.Hide();
+                });
+            }
+        }
+
         public void Dispose()
         {
             Forget();
