@@ -61,6 +61,8 @@ namespace Device
         public int Averaging { get; private set; } = 1;
         public int Frequency { get; private set; } = 50;
         public float Periods { get; private set; } = 1f;
+        /// <summary>An element (0..31) that sends nothing in the self-check, as a broken sensor; -1 is none.</summary>
+        public int FaultySensor { get; set; } = -1;
         public int SingleTransmitter { get; private set; }
         public int QuadroTransmitter { get; private set; }
         /// <summary>Last value of each setting received, by mnemonic.</summary>
@@ -255,7 +257,7 @@ namespace Device
         private List<byte[]> Frames(int state)
         {
             var key = $"{state} {MainState} {VectorLength} {Averaging} {Frequency} {Periods} {SingleTransmitter} {QuadroTransmitter} {_pair1} {_pair2} " +
-                      $"{Reflector.Depth} {Reflector.X} {Reflector.Y} {Reflector.Velocity} {Reflector.Delay} {Reflector.SurfaceWave}";
+                      $"{Reflector.Depth} {Reflector.X} {Reflector.Y} {Reflector.Velocity} {Reflector.Delay} {Reflector.SurfaceWave} {FaultySensor}";
             if (key == _framesKey)
                 return _frames;
             var frames = new List<byte[]>();
@@ -295,7 +297,7 @@ namespace Device
                     for (int i = 0; i < 9; i++)
                         frames.Add(Noise(9, i));
                     for (int i = 0; i < 32; i++)
-                        frames.Add(Raw(9, 9 + i, Element(i), true));
+                        frames.Add(Raw(9, 9 + i, i == FaultySensor ? null : Element(i), true));
                     break;
                 case 13:
                     frames.Add(Raw(13, 0, Column(QuadroTransmitter), false));

@@ -158,6 +158,35 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
+        public void SensorTest_ShowsEachSensorPassedOrFailed()
+        {
+            using (var unit = StartUnit("127.0.5.11"))
+            {
+                unit.FaultySensor = 19;
+                Scan();
+                Tap(unit.Address, Resource.Id.action_set_master);
+                _app.WaitFor(() => Manager.IsConnected, 30000);
+
+                _app.Run(() => Page.FindViewById(Resource.Id.connection_item_test_btn).PerformClick());
+                _app.WaitFor(() => unit.MeasuringState == 9);
+                var grid = _app.Run(() => ((SensorTestDialog)_app.Main.SupportFragmentManager.FindFragmentByTag(SensorTestDialog.TAG)).View
+                    .FindViewById<GridLayout>(Resource.Id.grid_sensors));
+                // Each tile shows its probability once judged (tints are not kept by the stand-in views): the silent sensor
+                // has no correlated neighbour, every other one passes the 0.9 and 14 dB rule.
+                string Probability(int i) => grid.GetChildAt(i).FindViewById<TextView>(Resource.Id.field_probability).Text;
+                _app.WaitFor(() => Enumerable.Range(0, 32).All(i => !string.IsNullOrEmpty(Probability(i))), 60000);
+                var probabilities = _app.Run(() => Enumerable.Range(0, 32).Select(i => float.Parse(Probability(i), System.Globalization.CultureInfo.InvariantCulture)).ToList());
+
+                Assert.Equal(new[] { 19 }, Enumerable.Range(0, 32).Where(i => probabilities[i] < 0.9f));
+                Assert.All(_app.Run(() => Enumerable.Range(0, 32).Where(i => i != 19)
+                    .Select(i => int.Parse(grid.GetChildAt(i).FindViewById<TextView>(Resource.Id.field_amplitude).Text.Split(' ')[0])).ToList()),
+                    db => Assert.True(db >= 14));
+                _app.Run(() => ((SensorTestDialog)_app.Main.SupportFragmentManager.FindFragmentByTag(SensorTestDialog.TAG)).Hide());
+                _app.WaitFor(() => unit.MeasuringState != 9);
+            }
+        }
+
+        [Fact]
         public void Battery_StatusBarShowsTheLevel_AndTheTapOpensThePerUnitDetails()
         {
             using (var unit = StartUnit("127.0.5.10"))
@@ -165,7 +194,7 @@ namespace Jalbetor.Tests
                 Scan();
                 Tap(unit.Address, Resource.Id.action_set_master);
                 var icon = _app.Run(() => _app.Main.FindViewById<ImageView>(Resource.Id.statusBarBatteryIcon));
-                int Shown() => (int)typeof(ImageView).GetProperty("ImageResource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(icon);
+                int Shown() => (int)Internal(icon, "ImageResource");
                 _app.WaitFor(() => Manager.IsConnected && Shown() != Resource.Drawable.battery_unknown_bolt, 30000);
 
                 _app.Run(() => _app.Main.FindViewById(Resource.Id.statusBarBatteryContainer).PerformClick());
@@ -208,6 +237,9 @@ namespace Jalbetor.Tests
             if (CoreLibrary.AppSettings.IsDeveloperEnabled != enabled)
                 _app.Main.ConfigManager.ToggleDeveloperMode(_app.Main);
         });
+
+        private static object Internal<T>(T target, string property) =>
+            typeof(T).GetProperty(property, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
 
         private Unit StartUnit(string address)
         {
