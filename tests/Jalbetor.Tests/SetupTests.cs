@@ -63,6 +63,7 @@ namespace Jalbetor.Tests
                 Tap(unit.Address, Resource.Id.action_set_master);
 
                 Assert.Equal(unit.Serial, AppSettings.ConnectionConfig.Master?.Serial);
+                Assert.Equal("IP: " + unit.Address, _app.Run(() => Config1().Text));
                 _app.Run(() => Page.FindViewById(Resource.Id.connection_item_delete_btn).PerformClick());
 
                 Assert.Null(AppSettings.ConnectionConfig.Master);
