@@ -39,7 +39,7 @@ namespace Jalbetor.Tests
         private ConnectionConfig Config => MainApplication.ConfigConnection;
 
         [Fact]
-        public void Discover_ListsUnitsOnThePrefix_WithIpMacSerialVersion()
+        public void Discover_RefreshAndPull_ListUnitsOnThePrefix_WithIpMacSerialVersion()
         {
             // No unit on the prefix: no row holds a unit (every loopback address answers, none has an identity).
             Assert.DoesNotContain(Scan(), c => c.Mac != "");
@@ -47,7 +47,7 @@ namespace Jalbetor.Tests
             using (var a = StartUnit("127.0.5.2"))
             using (var b = StartUnit("127.0.5.5"))
             {
-                var units = Scan().Where(c => c.Mac != "").OrderBy(c => c.IP).ToList();
+                var units = Scan(pull: true).Where(c => c.Mac != "").OrderBy(c => c.IP).ToList();
 
                 Assert.Equal(new[] { (a.Address, a.Mac, a.Serial, a.Version), (b.Address, b.Mac, b.Serial, b.Version) },
                     units.Select(c => (c.IP, c.Mac, c.Serial, c.Version)));
@@ -217,6 +217,7 @@ namespace Jalbetor.Tests
         public void Dispose()
         {
             Forget();
+            AppSettings.DeviceScanPrefix = "127.0.0.";
         }
 
         private void Forget()
@@ -249,11 +250,19 @@ namespace Jalbetor.Tests
             return unit;
         }
 
-        // The Connection page's refresh button, then the rows once the scan is over.
-        private System.Collections.Generic.List<Connection> Scan()
+        // The Connection page's refresh button (or a pull down on the list), then the rows once the scan is over.
+        private System.Collections.Generic.List<Connection> Scan(bool pull = false)
         {
             var refresh = _app.Run(() => Page.FindViewById<Android.Support.V4.Widget.SwipeRefreshLayout>(Resource.Id.device_select_refresh_layout));
-            _app.Run(() => Page.FindViewById(Resource.Id.refresh).PerformClick());
+            if (pull)
+                _app.Run(() =>
+                {
+                    refresh.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 5, 5, 0));
+                    refresh.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Move, 5, 600, 0));
+                    refresh.DispatchTouchEvent(MotionEvent.Obtain(0, 200, MotionEventActions.Up, 5, 600, 0));
+                });
+            else
+                _app.Run(() => Page.FindViewById(Resource.Id.refresh).PerformClick());
             _app.WaitFor(() => !refresh.Refreshing, 60000);
             return _app.Run(() => ((ConnectionAdapter)Page.FindViewById<ListView>(Resource.Id.device_select_list).Adapter).Items.ToList());
         }
