@@ -41,16 +41,17 @@ namespace Jalbetor.Tests
         [Fact]
         public void Discover_RefreshAndPull_ListUnitsOnThePrefix_WithIpMacSerialVersion()
         {
-            // No unit on the prefix: no row holds a unit (every loopback address answers, none has an identity).
-            Assert.DoesNotContain(Scan(), c => c.Mac != "");
+            // No unit on the prefix: no row shows a unit (every loopback address answers, none has an identity).
+            Scan();
+            Assert.DoesNotContain(Rows(), row => row.Contains("MAC"));
 
             using (var a = StartUnit("127.0.5.2"))
             using (var b = StartUnit("127.0.5.5"))
             {
-                var units = Scan(pull: true).Where(c => c.Mac != "").OrderBy(c => c.IP).ToList();
+                Scan(pull: true);
 
-                Assert.Equal(new[] { (a.Address, a.Mac, a.Serial, a.Version), (b.Address, b.Mac, b.Serial, b.Version) },
-                    units.Select(c => (c.IP, c.Mac, c.Serial, c.Version)));
+                Assert.Equal(new[] { a, b }.Select(u => $"IP: {u.Address}\r\nMAC: {u.Mac}\r\nSN: {u.Serial}\r\nV: {u.Version}"),
+                    Rows().Where(row => row.Contains("MAC")).OrderBy(row => row));
             }
         }
 
@@ -250,8 +251,8 @@ namespace Jalbetor.Tests
             return unit;
         }
 
-        // The Connection page's refresh button (or a pull down on the list), then the rows once the scan is over.
-        private System.Collections.Generic.List<Connection> Scan(bool pull = false)
+        // The Connection page's refresh button (or a pull down on the list), then waits for the scan to end.
+        private void Scan(bool pull = false)
         {
             var refresh = _app.Run(() => Page.FindViewById<Android.Support.V4.Widget.SwipeRefreshLayout>(Resource.Id.device_select_refresh_layout));
             if (pull)
@@ -264,8 +265,14 @@ namespace Jalbetor.Tests
             else
                 _app.Run(() => Page.FindViewById(Resource.Id.refresh).PerformClick());
             _app.WaitFor(() => !refresh.Refreshing, 60000);
-            return _app.Run(() => ((ConnectionAdapter)Page.FindViewById<ListView>(Resource.Id.device_select_list).Adapter).Items.ToList());
         }
+
+        // The text of each row the list shows.
+        private string[] Rows() => _app.Run(() =>
+        {
+            var list = Page.FindViewById<ListView>(Resource.Id.device_select_list);
+            return Enumerable.Range(0, list.ChildCount).Select(i => list.GetChildAt(i).FindViewById<TextView>(Resource.Id.Text1).Text).ToArray();
+        });
 
         // Taps the row of the unit at ip, then the popup action.
         private void Tap(string ip, int action)
