@@ -124,7 +124,8 @@ namespace Jalbetor.Tests
             {
                 Scan();
                 Tap(unit.Address, Resource.Id.action_set_master);
-                _app.WaitFor(() => Manager.IsConnected && Config.Master.IsOnline, 30000);
+                var status = _app.Run(() => Page.FindViewById<ImageView>(Resource.Id.connection_item_status));
+                _app.WaitFor(() => Manager.IsConnected && (int)Internal(status, "ImageResource") == Resource.Drawable.icon_status_pos, 30000);
                 _app.WaitFor(() => unit.Settings.ContainsKey("MEASURING STATE"));
 
                 Assert.Equal(1, unit.MainState);
@@ -132,7 +133,7 @@ namespace Jalbetor.Tests
                     key => Assert.Contains(key, unit.Settings.Keys));
 
                 unit.Dispose();
-                _app.WaitFor(() => !Manager.IsConnected && !Config.Master.IsOnline, 30000);
+                _app.WaitFor(() => !Manager.IsConnected && (int)Internal(status, "ImageResource") == Resource.Drawable.icon_status_neg, 30000);
                 unit = StartUnit("127.0.5.6");
                 _app.WaitFor(() => Manager.IsConnected && Config.Master.IsOnline, 30000);
             }
