@@ -43,5 +43,8 @@ namespace Android.Widget
         public int ScrollY { get; private set; }
 
         public void ScrollTo(int x, int y) => ScrollY = y;
+
+        /// <summary>Takes every touch that reaches it, as a scrolling view does, so the gesture's later events come here.</summary>
+        public override bool OnTouchEvent(MotionEvent e) => Enabled;
     }
 }
