@@ -1,6 +1,7 @@
 using System.Linq;
 using Android.Views;
 using Jalbetor.UI;
+using Jalbetor.UI.Controls;
 using Jalbetor.Utils;
 using Xunit;
 
@@ -26,6 +27,11 @@ namespace Jalbetor.Tests
         private MainActivity Main => _app.Main;
 
         private void Click(int id) => _app.Run(() => Main.FindViewById<View>(id).PerformClick());
+
+        private View SystemWidget(int id) => _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.SystemConfig).FindViewById<View>(id));
+
+        /// <summary>Taps the plus button of a system settings widget (the next value of a list, or a switch flipped).</summary>
+        private void Plus(int widgetId) => _app.Run(() => SystemWidget(widgetId).FindViewById<View>(Resource.Id.btnPlus).PerformClick());
 
         private PageContentType Page => _app.Run(() => Main.PageContent.CurrentItem);
 
@@ -83,6 +89,115 @@ namespace Jalbetor.Tests
             });
             Assert.False(Shown());
             Assert.Equal(AscanPanelOption.None, MainApplication.ConfigUI.AscanPanel);
+        }
+    
+        [Fact]
+        public void UnitsRelabelAndConvertValues()
+        {
+            _app.Run(() => CoreLibrary.AppSettings.Unit = CoreLibrary.MeasureUnit.Inch);
+            _app.Relaunch();
+            Plus(Resource.Id.unit_widget);
+            Assert.Equal(CoreLibrary.MeasureUnit.Mm, CoreLibrary.AppSettings.Unit);
+            var velocity = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.BscanConfig).FindViewById<NumericUpDown>(Resource.Id.configVelocity));
+            var mm = _app.Run(() => velocity.Value);
+            Plus(Resource.Id.unit_widget);
+            Assert.Equal(CoreLibrary.MeasureUnit.Inch, CoreLibrary.AppSettings.Unit);
+            Assert.Contains(_app.Run(() => Main.GetText(Resource.String.unit_inch_enlarged)), _app.Run(() => velocity.Title));
+            Assert.Equal(Utils.MathHelper.ToMeasureVelocityValue(mm, CoreLibrary.MeasureUnit.Inch), _app.Run(() => velocity.Value), 1);
+            Assert.NotEqual(mm, _app.Run(() => velocity.Value));
+            Plus(Resource.Id.unit_widget);
+        }
+
+        [Fact]
+        public void LanguageRestartsTheActivityInTheChosenLocale()
+        {
+            _app.Run(() => CoreLibrary.Utils.LocaleHelper.Language = "de");
+            var old = _app.Relaunch();
+            Assert.Equal("de", _app.Run(() => old.Resources.Configuration.Locale.Language));
+            Plus(Resource.Id.language_widget);
+            _app.WaitFor(() => Main != null && Main != old);
+            Assert.Equal("en", _app.Run(() => Main.Resources.Configuration.Locale.Language));
+            Assert.DoesNotContain(old, _app.Activities);
+        }
+
+        [Fact]
+        public void HandednessMovesTabsSidebarAndPages()
+        {
+            _app.Run(() => AppSettings.Layout = ConfigLayout.RightHanded);
+            _app.Relaunch();
+            int TabsLeft() => _app.Run(() => Main.SidebarTabs.Left);
+            Assert.True(TabsLeft() > 0);
+            Plus(Resource.Id.layout_widget);
+            Assert.Equal(ConfigLayout.LeftHanded, AppSettings.Layout);
+            Assert.Equal(0, TabsLeft());
+            Assert.True(_app.Run(() => Main.PageContent.Left > Main.SidebarContent.Left));
+            Plus(Resource.Id.layout_widget);
+            Assert.True(TabsLeft() > 0);
+        }
+
+        [Fact]
+        public void SoundSwitchesAreStored()
+        {
+            var sound = AppSettings.Sound;
+            var device = AppSettings.DeviceSound;
+            Plus(Resource.Id.sound_widget);
+            Plus(Resource.Id.device_sounds_widget);
+            Assert.Equal(!sound, AppSettings.Sound);
+            Assert.Equal(!device, AppSettings.DeviceSound);
+            Plus(Resource.Id.sound_widget);
+            Plus(Resource.Id.device_sounds_widget);
+        }
+
+        [Fact]
+        public void AscanOverlayAndCursorTypeReachTheConfigs()
+        {
+            Click(Resource.Id.statusBarModeBscan);
+            Click(Resource.Id.statusBarModeSetup);
+            var ascan = MainApplication.CurrentConfig.AscanMode;
+            var cursor = MainApplication.CurrentBscan.Config.CursorType;
+            Plus(Resource.Id.ascan_mode_widget);
+            Plus(Resource.Id.cursor_type_widget);
+            Assert.NotEqual(ascan, MainApplication.CurrentConfig.AscanMode);
+            Assert.NotEqual(cursor, MainApplication.CurrentBscan.Config.CursorType);
+            Assert.Equal(MainApplication.CurrentBscan.Config.CursorType, MainApplication.CurrentMap.Config.CursorType);
+        }
+
+        [Fact]
+        public void SevenVersionTapsToggleDeveloperMode()
+        {
+            _app.Run(() => CoreLibrary.AppSettings.IsDeveloperEnabled = false);
+            _app.Relaunch();
+            var benchmark = SystemWidget(Resource.Id.do_benchmark_widget);
+            void Taps(int n) { for (var i = 0; i < n; i++) _app.Run(() => SystemWidget(Resource.Id.version_widget).PerformClick()); }
+            Taps(6);
+            Assert.False(CoreLibrary.AppSettings.IsDeveloperEnabled);
+            Taps(1);
+            Assert.True(CoreLibrary.AppSettings.IsDeveloperEnabled);
+            Assert.Equal(ViewStates.Visible, _app.Run(() => benchmark.Visibility));
+            Taps(7);
+            Assert.False(CoreLibrary.AppSettings.IsDeveloperEnabled);
+            Assert.Equal(ViewStates.Gone, _app.Run(() => benchmark.Visibility));
+        }
+
+        [Fact]
+        public void DeveloperWidgetsSetTheirOptions()
+        {
+            _app.Run(() => CoreLibrary.AppSettings.IsDeveloperEnabled = true);
+            _app.Relaunch();
+            var ui = MainApplication.ConfigUI;
+            var (emulate, benchmark, save, vector) = (ui.EmulateData, ui.DoBenchmark, AppSettings.SaveReconstructedData, AppSettings.VectorLengthLimit);
+            Plus(Resource.Id.emulate_data_widget);
+            Plus(Resource.Id.do_benchmark_widget);
+            Plus(Resource.Id.reconstruct_data_widget);
+            Plus(Resource.Id.vector_length_widget);
+            Assert.Equal(!emulate, MainApplication.ConfigUI.EmulateData);
+            Assert.Equal(!benchmark, MainApplication.ConfigUI.DoBenchmark);
+            Assert.Equal(!save, AppSettings.SaveReconstructedData);
+            Assert.NotEqual(vector, AppSettings.VectorLengthLimit);
+            Plus(Resource.Id.emulate_data_widget);
+            Plus(Resource.Id.do_benchmark_widget);
+            Plus(Resource.Id.reconstruct_data_widget);
+            _app.Run(() => { AppSettings.VectorLengthLimit = vector; CoreLibrary.AppSettings.IsDeveloperEnabled = false; });
         }
     }
 }

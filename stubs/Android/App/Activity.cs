@@ -176,7 +176,8 @@ namespace Android.App
             if (activity._caller != null) activity._caller.OnActivityResult(activity._requestCode, activity._resultCode, activity._resultData);
             var next = Stack.Count > 0 ? Stack[Stack.Count - 1] : null;
             if (wasFront) next?.Resume();
-            if (Stack.Count == 0) Looper.MainLooper.Quit();
+            // The app ends when no activity is left once the current work is done (a handler may finish one and start the next).
+            if (Stack.Count == 0) new Handler(Looper.MainLooper).Post(() => { if (Stack.Count == 0) Looper.MainLooper.Quit(); });
         }
 
         private void Resume()
