@@ -50,6 +50,21 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
+        public void LeavingLiveBscanWithDataAsksToSave()
+        {
+            Click(Resource.Id.statusBarModeBscan);
+            _app.Run(() => MainApplication.CurrentBscan.RawData = MainApplication.CurrentBscan.MeasureData = new float[16]);
+            Click(Resource.Id.statusBarModeAscan);
+            var alert = _app.Run(() => Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) as Alert);
+            Assert.True(_app.Run(() => alert.IsShowing));
+            Assert.Equal(_app.Run(() => Main.GetText(Resource.String.Jalbetor_4_0_AutoDataSave)), _app.Run(() => alert.View.FindViewById<Android.Widget.TextView>(Resource.Id.dialog_text).Text));
+            Assert.Equal(PageContentType.Bscan, Page);
+            _app.Run(() => alert.View.FindViewById<View>(Resource.Id.dialog_negative).PerformClick());
+            _app.WaitFor(() => Main.PageContent.CurrentItem == PageContentType.Ascan);
+            Assert.Null(MainApplication.CurrentBscan.RawData);
+        }
+
+        [Fact]
         public void TouchStripSwitchesModeByColumn()
         {
             void Touch(int column) => _app.Run(() =>
