@@ -164,6 +164,31 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
+        public void DeviceLedReachesTheUnit()
+        {
+            using (var unit = CommsTests.StartUnit("127.0.6.1"))
+            {
+                _app.Run(() => MainApplication.ConfigConnection.Master = new Classes.Connection { IP = "127.0.6.1" });
+                _app.Relaunch();
+                try
+                {
+                    _app.WaitFor(() => Main.ConnectionManager.IsConnected, 30000);
+                    var led = AppSettings.DeviceLED;
+                    Plus(Resource.Id.device_led_widget);
+                    Assert.Equal(!led, AppSettings.DeviceLED);
+                    _app.WaitFor(() => unit.Settings.TryGetValue("LASER", out var v) && v == (led ? "OFF" : "ON"));
+                    Plus(Resource.Id.device_led_widget);
+                    _app.WaitFor(() => unit.Settings["LASER"] == (led ? "ON" : "OFF"));
+                }
+                finally
+                {
+                    _app.Run(() => MainApplication.ConfigConnection.Master = null);
+                    _app.Relaunch();
+                }
+            }
+        }
+
+        [Fact]
         public void AscanOverlayAndCursorTypeReachTheConfigs()
         {
             Click(Resource.Id.statusBarModeBscan);
