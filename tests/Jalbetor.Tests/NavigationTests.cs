@@ -47,6 +47,8 @@ namespace Jalbetor.Tests
             Click(Resource.Id.statusBarModeSetup);
             Assert.Equal(ModeOption.Setup, AppSettings.Mode);
             Assert.Equal(PageContentType.Connection, Page);
+            Assert.Equal(SidebarContentType.SystemConfig, _app.Run(() => Main.SidebarContent.CurrentItem));
+            Assert.Equal(ViewStates.Visible, _app.Run(() => Main.SidebarContent.Visibility));
         }
 
         [Fact]
@@ -81,6 +83,12 @@ namespace Jalbetor.Tests
             Assert.Equal(ModeOption.Map, AppSettings.Mode);
             Touch(5);
             Assert.Equal(PageContentType.Connection, Page);
+            _app.Run(() => MainApplication.ConfigConnection.Type = ConfigConnectionType.Horizontal);
+            Touch(1);
+            Assert.Equal(ModeOption.Setup, AppSettings.Mode);
+            Touch(3);
+            Assert.Equal(ModeOption.Ascan, AppSettings.Mode);
+            _app.Run(() => MainApplication.ConfigConnection.Type = ConfigConnectionType.Single);
         }
 
         [Fact]
@@ -214,9 +222,13 @@ namespace Jalbetor.Tests
             Taps(1);
             Assert.True(CoreLibrary.AppSettings.IsDeveloperEnabled);
             Assert.Equal(ViewStates.Visible, _app.Run(() => benchmark.Visibility));
+            Click(Resource.Id.statusBarModeAscan);
+            var reportTab = _app.Run(() => Main.FindViewById<View>(Resource.Id.sidebar_config_scheme));
+            Assert.Equal(ViewStates.Visible, _app.Run(() => reportTab.Visibility));
             Taps(7);
             Assert.False(CoreLibrary.AppSettings.IsDeveloperEnabled);
             Assert.Equal(ViewStates.Gone, _app.Run(() => benchmark.Visibility));
+            Assert.Equal(ViewStates.Gone, _app.Run(() => reportTab.Visibility));
         }
 
         [Fact]
