@@ -191,7 +191,8 @@ namespace Jalbetor.Tests
                 finally
                 {
                     _app.Run(() => MainApplication.ConfigConnection.Master = null);
-                    _app.Relaunch();
+                    unit.Dispose();
+                    _app.WaitFor(() => !Main.ConnectionManager.IsConnected, 30000);
                 }
             }
         }
