@@ -247,6 +247,11 @@ namespace Jalbetor.Tests
             Assert.Equal(!benchmark, MainApplication.ConfigUI.DoBenchmark);
             Assert.Equal(!save, AppSettings.SaveReconstructedData);
             Assert.NotEqual(vector, AppSettings.VectorLengthLimit);
+            Click(Resource.Id.statusBarModeCrack);
+            var quality = MainApplication.CurrentConfig.MatrixQuality;
+            Assert.True(_app.Run(() => SystemWidget(Resource.Id.matrix_quality_widget).Enabled));
+            Plus(Resource.Id.matrix_quality_widget);
+            Assert.NotEqual(quality, MainApplication.CurrentConfig.MatrixQuality);
             Plus(Resource.Id.emulate_data_widget);
             Plus(Resource.Id.do_benchmark_widget);
             Plus(Resource.Id.reconstruct_data_widget);
