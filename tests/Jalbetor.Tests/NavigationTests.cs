@@ -128,6 +128,9 @@ namespace Jalbetor.Tests
             Assert.Contains(_app.Run(() => Main.GetText(Resource.String.unit_inch_enlarged)), _app.Run(() => velocity.Title));
             Assert.Equal(Utils.MathHelper.ToMeasureVelocityValue(mm, CoreLibrary.MeasureUnit.Inch), _app.Run(() => velocity.Value), 1);
             Assert.NotEqual(mm, _app.Run(() => velocity.Value));
+            var bar = (ViewGroup) _app.Run(() => Main.PageContent.GetContent(PageContentType.Bscan).TopBarContent);
+            Assert.Contains(_app.Run(() => Main.GetText(Resource.String.dimen_velocity_inch)),
+                _app.Run(() => Enumerable.Range(0, bar.ChildCount).Select(i => (bar.GetChildAt(i) as TopBarItem)?.UnitLabel).ToList()));
             Plus(Resource.Id.unit_widget);
         }
 
