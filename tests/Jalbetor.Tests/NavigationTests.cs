@@ -157,6 +157,15 @@ namespace Jalbetor.Tests
             Assert.Equal(ConfigLayout.LeftHanded, AppSettings.Layout);
             Assert.Equal(0, TabsLeft());
             Assert.True(_app.Run(() => Main.PageContent.Left > Main.SidebarContent.Left));
+            Click(Resource.Id.statusBarModeAscan);
+            var sidebar = _app.Run(() => Main.SidebarContent);
+            if (_app.Run(() => sidebar.Visibility) != ViewStates.Visible) Click(Resource.Id.sidebar_config_bscan);
+            _app.Run(() =>
+            {
+                sidebar.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 300, 100, 0));
+                sidebar.DispatchTouchEvent(MotionEvent.Obtain(0, 20, MotionEventActions.Move, 100, 100, 0));
+            });
+            Assert.Equal(ViewStates.Gone, _app.Run(() => sidebar.Visibility));
             Plus(Resource.Id.layout_widget);
             Assert.True(TabsLeft() > 0);
         }
