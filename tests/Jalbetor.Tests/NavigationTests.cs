@@ -20,6 +20,7 @@ namespace Jalbetor.Tests
             {
                 AppSettings.LicenseType = LicenseType.SW1;
                 AppSettings.Mode = ModeOption.Setup;
+                MainApplication.ConfigConnection.Type = ConfigConnectionType.Single;
             });
             _app.Relaunch();
         }
