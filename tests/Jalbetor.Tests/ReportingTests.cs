@@ -205,7 +205,8 @@ namespace Jalbetor.Tests
             Seed("Alpha", "Beta");
             Rows(2);
             var file = System.IO.Path.Combine(Report.BasePath, Report.Items[0].FileName);
-            var width = _app.Run(() => List.Width);
+            // The row goes away toward the screen's edge: left, or right when left-handed.
+            var width = _app.Run(() => List.Width) * (AppSettings.Layout == ConfigLayout.LeftHanded ? -1 : 1);
             Touch(0, -0.8f * width, 0, 50);
             Answer(false);
             Assert.Equal(new[] { "Alpha", "Beta" }, Titles());
