@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using Android.Views;
+using Device;
+using Jalbetor.UI.Controls;
+using Jalbetor.UI.Pages;
+using Jalbetor.UI.Plots;
+using Jalbetor.Utils;
+using Xunit;
+
+namespace Jalbetor.Tests
+{
+    /// <summary>
+    /// A-scan mode jobs from the start, behind the licence gate (SW1 stored), against a stand-in unit on 127.0.7.x.
+    /// </summary>
+    [Collection("App")]
+    public class AscanTests : IDisposable
+    {
+        private readonly AppFixture _app;
+        private readonly Unit _unit;
+
+        public AscanTests(AppFixture app)
+        {
+            _app = app;
+            _unit = CommsTests.StartUnit("127.0.7.1");
+            _app.Run(() =>
+            {
+                AppSettings.LicenseType = LicenseType.SW1;
+                AppSettings.Mode = ModeOption.Ascan;
+                MainApplication.ConfigConnection.Type = ConfigConnectionType.Single;
+                MainApplication.ConfigConnection.Master = new Classes.Connection { IP = _unit.Address };
+            });
+            _app.Relaunch();
+            _app.WaitFor(() => Main.ConnectionManager.IsConnected, 30000);
+        }
+
+        private MainActivity Main => _app.Main;
+
+        private AscanPage Page => _app.Run(() => (AscanPage)Main.PageContent.GetContent(PageContentType.Ascan));
+
+        private AscanView Plot => _app.Run(() => Page.FindViewById<AscanView>(Resource.Id.PageAscan_Plot));
+
+        // The values the top bar shows: amplitude 1, time 1, amplitude 2, time 2, delta amplitude, delta time.
+        private double[] TopBar() => _app.Run(() =>
+        {
+            var bar = (ViewGroup)Page.TopBarContent;
+            return Enumerable.Range(0, bar.ChildCount).Select(i => ((TopBarItem)bar.GetChildAt(i)).Value).ToArray();
+        });
+
+        // A tap on the A-scan plot at the given time (µs) and level (%), from down to up (ms of the gesture clock).
+        private void Touch(float time, float level, long down, long up) => _app.Run(() =>
+        {
+            var chart = Plot.Plot;
+            var px = chart.GetTransformer(MikePhil.Charting.Components.YAxis.AxisDependency.Left).GetPixelForValues(time, level);
+            chart.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, (float)px.X, (float)px.Y, 0));
+            chart.DispatchTouchEvent(MotionEvent.Obtain(down, up, MotionEventActions.Up, (float)px.X, (float)px.Y, 0));
+        });
+
+        private short[] Trace() => _app.Run(() => Plot.Data.ToArray());
+
+        [Fact]
+        public void LiveAscan_ShowsTheReceiversTrace_AndTheTopBarTheGatedEcho()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2, 30000);
+            _app.WaitFor(() => Plot.Data.Any(v => v != 0), 30000);
+            var expected = new short[4096];
+            Reflector.Fill(expected, 0, 1, Reflector.Column(_unit.QuadroTransmitter), Reflector.Element(0), _unit.VectorLength, _unit.Frequency, _unit.Periods);
+            var trace = Trace();
+            Assert.Equal(expected, trace);
+
+            // Gate 1 selected by a double tap on it, then placed on the echo by a long press.
+            var peak = Array.IndexOf(trace, trace.Max());
+            Touch(175, 75, 0, 50);
+            Touch(175, 75, 100, 150);
+            Touch(peak, 50, 1000, 1600);
+            _app.WaitFor(() => TopBar()[1] == peak);
+            Assert.Equal(MathHelper.AmplitudeToDecibel(trace[peak]), TopBar()[0], 3);
+        }
+
+        public void Dispose()
+        {
+            _app.Run(() => MainApplication.ConfigConnection.Master = null);
+            _unit.Dispose();
+            _app.WaitFor(() => !Main.ConnectionManager.IsConnected, 30000);
+        }
+    }
+}
