@@ -77,6 +77,69 @@ namespace Jalbetor.Tests
             Assert.Equal(MathHelper.AmplitudeToDecibel(trace[peak]), TopBar()[0], 3);
         }
 
+        // Taps the plus (or minus) button of an A-scan settings widget.
+        private void Step(int widgetId, bool plus = true) => _app.Run(() =>
+        {
+            var widget = Main.SidebarContent.GetContent(SidebarContentType.AscanConfig).FindViewById<View>(widgetId);
+            (widget.FindViewById<View>(plus ? Resource.Id.btn_plus : Resource.Id.btn_minus) ?? widget.FindViewById<View>(plus ? Resource.Id.btnPlus : Resource.Id.btnMinus)).PerformClick();
+        });
+
+        [Fact]
+        public void Settings_EachHardwareSettingReachesTheUnit_AndItsNextTraces()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2 && Plot.Data.Any(v => v != 0), 30000);
+            var before = _unit.Settings;
+            var (periods, averaging) = (_unit.Periods, _unit.Averaging);
+            foreach (var id in new[] { Resource.Id.analog_gain, Resource.Id.tgc, Resource.Id.tgc_delay, Resource.Id.periods_number, Resource.Id.average_count, Resource.Id.tr_quadro })
+                Step(id);
+            try
+            {
+                _app.WaitFor(() => new[] { "GAIN", "TGC X 100", "TGC DELAY" }.All(k => _unit.Settings[k] != before[k]));
+                _app.WaitFor(() => _unit.Periods != periods && _unit.Averaging == averaging + 1 && _unit.QuadroTransmitter == 1);
+                var expected = new short[4096];
+                Reflector.Fill(expected, 0, 1, Reflector.Column(1), Reflector.Element(0), _unit.VectorLength, _unit.Frequency, _unit.Periods);
+                _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
+
+                Step(Resource.Id.measurement_mode);
+                Step(Resource.Id.tr_single);
+                _app.WaitFor(() => _unit.MeasuringState == 1 && _unit.SingleTransmitter == 1);
+                Reflector.Fill(expected, 0, 1, Reflector.Element(1), Reflector.Element(0), _unit.VectorLength, _unit.Frequency, _unit.Periods);
+                _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
+            }
+            finally
+            {
+                foreach (var id in new[] { Resource.Id.analog_gain, Resource.Id.tgc, Resource.Id.tgc_delay, Resource.Id.periods_number, Resource.Id.average_count, Resource.Id.tr_quadro, Resource.Id.tr_single })
+                    Step(id, false);
+                Step(Resource.Id.measurement_mode, false);
+            }
+        }
+
+        [Fact]
+        public void SensorMap_PickingARowSetsTheReceiver_AndTheTracesFollowIt()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2 && Plot.Data.Any(v => v != 0), 30000);
+            void Pick(int row) => _app.Run(() =>
+            {
+                var chart = Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable).Plot;
+                var px = chart.GetTransformer(MikePhil.Charting.Components.YAxis.AxisDependency.Left).GetPixelForValues(300, row + 0.5f);
+                chart.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, (float)px.X, (float)px.Y, 0));
+                chart.DispatchTouchEvent(MotionEvent.Obtain(0, 600, MotionEventActions.Up, (float)px.X, (float)px.Y, 0));
+            });
+            Pick(12);
+            try
+            {
+                Assert.Equal(13, MainApplication.ConfigAscan.Receiver);
+                Assert.Equal(13, _app.Run(() => (int)Main.SidebarContent.GetContent(SidebarContentType.AscanConfig).FindViewById<NumericUpDown>(Resource.Id.rc).Value));
+                var expected = new short[4096];
+                Reflector.Fill(expected, 0, 1, Reflector.Column(_unit.QuadroTransmitter), Reflector.Element(12), _unit.VectorLength, _unit.Frequency, _unit.Periods);
+                _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
+            }
+            finally
+            {
+                Pick(0);
+            }
+        }
+
         public void Dispose()
         {
             _app.Run(() => MainApplication.ConfigConnection.Master = null);
