@@ -140,6 +140,78 @@ namespace Jalbetor.Tests
             }
         }
 
+        [Fact]
+        public void Representation_EnvelopeReplacesTheTraceByItsHilbertMagnitude()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2 && Plot.Data.Any(v => v != 0), 30000);
+            var trace = Trace();
+            var peak = Array.IndexOf(trace, trace.Max());
+            var quarter = (int)Math.Round(250f / _unit.Frequency);
+            try
+            {
+                while (MainApplication.ConfigAscan.Representation != ConfigAscanRepresentation.Envelope)
+                    Step(Resource.Id.representation);
+                _app.WaitFor(() => Plot.Data.All(v => v >= 0) && Plot.Data.Max() > 0);
+                var envelope = Trace();
+                Assert.InRange(envelope[peak], trace[peak] * 0.95, trace[peak] * 1.05);
+                Assert.InRange(Math.Abs((int)trace[peak + quarter]), 0, trace[peak] / 10);
+                Assert.InRange(envelope[peak + quarter], trace[peak] * 0.35, trace[peak] * 0.65);
+            }
+            finally
+            {
+                while (MainApplication.ConfigAscan.Representation != ConfigAscanRepresentation.Normal)
+                    Step(Resource.Id.representation);
+            }
+        }
+
+        [Fact]
+        public void Gates_SelectedPlacedAndDraggedByTouch_ShowTheirFrontsAndTheDeltas()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2 && Plot.Data.Any(v => v != 0), 30000);
+            var trace = Trace();
+            var peak = Array.IndexOf(trace, trace.Max());
+            int Front(int from, int to, float percent) => Enumerable.Range(from, to - from).First(i => trace[i] >= MathHelper.PercentToRawAmplitude(percent));
+            try
+            {
+                while (MainApplication.ConfigAscan.AmplitudeAlgorithm != ConfigAscanAlgorithm.DeltaFronts)
+                    Step(Resource.Id.algorithm);
+                // Gate 1: double tap selects it, a long press centres it on the echo at 20 %.
+                Touch(175, 75, 0, 50);
+                Touch(175, 75, 100, 150);
+                Assert.Equal(ConfigAscanStrobe.First, MainApplication.ConfigAscan.StrobeSelection);
+                Touch(peak, 20, 1000, 1600);
+                // Gate 2: double tap selects it, a drag brings it from 600 µs at -50 % onto the echo at 50 %.
+                Touch(600, -50, 2000, 2050);
+                Touch(600, -50, 2100, 2150);
+                Assert.Equal(ConfigAscanStrobe.Second, MainApplication.ConfigAscan.StrobeSelection);
+                _app.Run(() =>
+                {
+                    var chart = Plot.Plot;
+                    var transformer = chart.GetTransformer(MikePhil.Charting.Components.YAxis.AxisDependency.Left);
+                    var from = transformer.GetPixelForValues(600, -50);
+                    var to = transformer.GetPixelForValues(peak, 50);
+                    chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3000, MotionEventActions.Down, (float)from.X, (float)from.Y, 0));
+                    chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3050, MotionEventActions.Move, (float)(from.X + to.X) / 2, (float)(from.Y + to.Y) / 2, 0));
+                    chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3100, MotionEventActions.Move, (float)to.X, (float)to.Y, 0));
+                    chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3150, MotionEventActions.Up, (float)to.X, (float)to.Y, 0));
+                });
+                var (front1, front2) = (Front(peak - 75, peak + 75, 20), Front(peak - 200, peak + 200, 50));
+                Assert.True(front1 < front2);
+                _app.WaitFor(() => TopBar()[1] == front1 && TopBar()[3] == front2);
+                var bar = TopBar();
+                Assert.Equal(MathHelper.AmplitudeToDecibel(trace[front1]), bar[0], 3);
+                Assert.Equal(MathHelper.AmplitudeToDecibel(trace[front2]), bar[2], 3);
+                Assert.Equal((Math.Abs(bar[0] - bar[2]), front2 - front1), (bar[4], bar[5]));
+            }
+            finally
+            {
+                while (MainApplication.ConfigAscan.AmplitudeAlgorithm != ConfigAscanAlgorithm.Peak)
+                    Step(Resource.Id.algorithm);
+                while (MainApplication.ConfigAscan.StrobeSelection != ConfigAscanStrobe.None)
+                    Step(Resource.Id.strobe);
+            }
+        }
+
         public void Dispose()
         {
             _app.Run(() => MainApplication.ConfigConnection.Master = null);
