@@ -102,13 +102,14 @@ namespace Jalbetor.Tests
 
                 Step(Resource.Id.measurement_mode);
                 Step(Resource.Id.tr_single);
+                Step(Resource.Id.rc);
                 _app.WaitFor(() => _unit.MeasuringState == 1 && _unit.SingleTransmitter == 1);
-                Reflector.Fill(expected, 0, 1, Reflector.Element(1), Reflector.Element(0), _unit.VectorLength, _unit.Frequency, _unit.Periods);
+                Reflector.Fill(expected, 0, 1, Reflector.Element(1), Reflector.Element(1), _unit.VectorLength, _unit.Frequency, _unit.Periods);
                 _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
             }
             finally
             {
-                foreach (var id in new[] { Resource.Id.analog_gain, Resource.Id.tgc, Resource.Id.tgc_delay, Resource.Id.periods_number, Resource.Id.average_count, Resource.Id.tr_quadro, Resource.Id.tr_single })
+                foreach (var id in new[] { Resource.Id.analog_gain, Resource.Id.tgc, Resource.Id.tgc_delay, Resource.Id.periods_number, Resource.Id.average_count, Resource.Id.tr_quadro, Resource.Id.tr_single, Resource.Id.rc })
                     Step(id, false);
                 Step(Resource.Id.measurement_mode, false);
             }
