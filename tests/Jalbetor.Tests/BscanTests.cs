@@ -51,10 +51,11 @@ namespace Jalbetor.Tests
                 {
                     _app.WaitFor(() => Main.ConnectionManager.IsConnected && unit.MeasuringState != 0, 30000);
                     _app.Run(() => MainApplication.CurrentBscan.ReconstructedData = null);
+                    var plot = Plot;
+                    var old = _app.Run(() => plot.Data);
                     unit.Press(1);
                     _app.WaitFor(() => MainApplication.CurrentBscan.ReconstructedData != null, 60000);
-                    var plot = Plot;
-                    _app.WaitFor(() => plot.Data != null, 30000);
+                    _app.WaitFor(() => plot.Data != null && plot.Data != old, 30000);
                     var (x, y) = _app.Run(() =>
                     {
                         var data = plot.Data;
