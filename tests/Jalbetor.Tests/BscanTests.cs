@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Device;
 using Jalbetor.Classes;
+using Jalbetor.UI;
 using Jalbetor.UI.Pages;
 using Jalbetor.UI.Plots;
 using Jalbetor.Utils;
@@ -78,5 +79,41 @@ namespace Jalbetor.Tests
                 }
             }
         }
+
+        [Fact]
+        public void EmulatedShot_InDeveloperMode_ReconstructsTheArrayData()
+        {
+            _app.Relaunch();
+            Developer(true);
+            try
+            {
+                _app.Run(() => MainApplication.CurrentBscan.ReconstructedData = null);
+                var shot = _app.Run(() => Page.FindViewById<Android.Views.View>(Resource.Id.shotBtn));
+                // The dumps load behind a loading indicator, with the shot button disabled until both are in.
+                _app.WaitFor(() => MainApplication.MatrixFakeData != null, 60000);
+                _app.WaitFor(() => shot.Visibility == Android.Views.ViewStates.Visible && shot.Enabled);
+                var plot = Plot;
+                var old = _app.Run(() => plot.Data);
+                _app.Run(() => shot.PerformClick());
+                _app.WaitFor(() => MainApplication.CurrentBscan.ReconstructedData != null, 60000);
+
+                Assert.Same(_app.Run(() => MainApplication.ArrayFakeData), _app.Run(() => MainApplication.CurrentBscan.RawData));
+                _app.WaitFor(() => plot.Data != null && plot.Data != old && plot.Data.Max() > 0, 30000);
+            }
+            finally
+            {
+                Developer(false);
+            }
+        }
+
+        // Developer mode as the version widget's taps switch it, and the emulate-data switch of the system panel.
+        private void Developer(bool enabled) => _app.Run(() =>
+        {
+            if (CoreLibrary.AppSettings.IsDeveloperEnabled != enabled)
+                Main.ConfigManager.ToggleDeveloperMode(Main);
+            if (MainApplication.ConfigUI.EmulateData != enabled)
+                Main.SidebarContent.GetContent(SidebarContentType.SystemConfig).FindViewById<Android.Views.View>(Resource.Id.emulate_data_widget)
+                    .FindViewById<Android.Views.View>(Resource.Id.btnPlus).PerformClick();
+        });
     }
 }

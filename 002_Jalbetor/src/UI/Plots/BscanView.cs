@@ -1755,7 +1755,8 @@ namespace Jalbetor.UI.Plots
 
                 // Blocks until the surface has taken the new data, so the viewport refresh and
                 // slice read below see it.
-                Surface.QueueEvent(() => { Surface.AddData(); }, () => _sync.Set());
+                // A B-scan or crack record holds one shot: its image replaces the store instead of merging with the one shown before.
+                Surface.QueueEvent(() => { Surface.AddData(0, 0, false); }, () => _sync.Set());
                 _sync.WaitOne();
                 _sync.Reset();
                 RefreshViewportToOrigin();
