@@ -1,4 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.Support.V7.Widget;
+using Android.Widget;
 using Android.Views;
 using Jalbetor.Classes;
 using Jalbetor.UI;
@@ -21,7 +26,7 @@ namespace Jalbetor.Tests
                 AppSettings.LicenseType = LicenseType.SW1;
                 AppSettings.Mode = ModeOption.Map;
                 MainApplication.ConfigUI.EmulateData = true;
-                MainApplication.CurrentMap.Delete();
+                MainApplication.CurrentMap.Clear();
                 MainApplication.CurrentMap.Config.ProjectionType = ConfigProjectionView.BScan;
             });
             _app.Relaunch();
@@ -39,6 +44,44 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => MainApplication.MatrixFakeData != null && button.Enabled);
             _app.Run(() => button.PerformClick());
             _app.WaitFor(() => (Map.CursorX, Map.CursorY) != (x, y), 30000);
+        }
+
+        private View MapList => _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.MapList));
+
+        private RecyclerView List => _app.Run(() => MapList.FindViewById<RecyclerView>(Resource.Id.list));
+
+        private string[] Rows() => _app.Run(() => Enumerable.Range(0, List.GetAdapter().ItemCount)
+            .Select(i => List.FindViewHolderForAdapterPosition(i).ItemView.FindViewById<TextView>(Resource.Id.Text1).Text).ToArray());
+
+        /// <summary>Types the letters on the name keyboard that the tap opened, then Done; returns the name typed.</summary>
+        private string TypeName(params int[] keys) => _app.Run(() =>
+        {
+            var shown = (List<PopupWindow>)typeof(PopupWindow).GetField("Shown", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var keyboard = shown.Last().ContentView;
+            var field = keyboard.FindViewById<EditText>(Resource.Id.keyboard_field);
+            field.Text = "";
+            foreach (var key in keys) keyboard.FindViewById<View>(key).PerformClick();
+            var text = field.Text;
+            keyboard.FindViewById<View>(Resource.Id.keyboard_done_btn).PerformClick();
+            return text;
+        });
+
+        [Fact]
+        public void SavedMapIsListed_OpensOffline_AndNewGoesBackToLive()
+        {
+            Shot();
+            _app.Run(() => MapList.FindViewById<View>(Resource.Id.saveBtn).PerformClick());
+            var name = TypeName(Resource.Id.keyboard_m_btn, Resource.Id.keyboard_a_btn, Resource.Id.keyboard_p_btn);
+            _app.WaitFor(() => Rows().Contains(name));
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(MeasureMap.DEFAULT_PATH), name, "1_1", "raw_data.bin")));
+            Assert.Equal(0, _app.Run(() => Map.Items.Count));
+
+            _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
+            _app.WaitFor(() => Map.Config.OfflineMode && Map.Name == name);
+            Assert.True(_app.Run(() => Map.HasItem(1, 1)));
+
+            _app.Run(() => MapList.FindViewById<View>(Resource.Id.newBtn).PerformClick());
+            _app.WaitFor(() => !Map.Config.OfflineMode && Map.IsDefault);
         }
 
         [Fact]

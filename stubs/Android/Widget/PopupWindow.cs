@@ -29,6 +29,9 @@ namespace Android.Widget
             Focusable = focusable;
         }
 
+        // The popups on screen, as the window manager holds their windows (front last).
+        private static readonly System.Collections.Generic.List<PopupWindow> Shown = new System.Collections.Generic.List<PopupWindow>();
+
         /// <summary>Raised when the popup is dismissed.</summary>
         public event EventHandler DismissEvent;
 
@@ -73,6 +76,7 @@ namespace Android.Widget
             OffsetX = xoff;
             OffsetY = yoff;
             IsShowing = true;
+            Shown.Add(this);
         }
 
         /// <summary>Shows the popup at a place of the window.</summary>
@@ -83,6 +87,7 @@ namespace Android.Widget
         {
             if (!IsShowing) return;
             IsShowing = false;
+            Shown.Remove(this);
             Anchor = null;
             DismissEvent?.Invoke(this, EventArgs.Empty);
         }
