@@ -7,6 +7,7 @@ using Android.Widget;
 using Android.Views;
 using Jalbetor.Classes;
 using Jalbetor.UI;
+using Jalbetor.UI.Controls;
 using Jalbetor.Utils;
 using Xunit;
 
@@ -69,19 +70,44 @@ namespace Jalbetor.Tests
         [Fact]
         public void SavedMapIsListed_OpensOffline_AndNewGoesBackToLive()
         {
-            Shot();
-            _app.Run(() => MapList.FindViewById<View>(Resource.Id.saveBtn).PerformClick());
-            var name = TypeName(Resource.Id.keyboard_m_btn, Resource.Id.keyboard_a_btn, Resource.Id.keyboard_p_btn);
-            _app.WaitFor(() => Rows().Contains(name));
-            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(MeasureMap.DEFAULT_PATH), name, "1_1", "raw_data.bin")));
+            var name = SaveAs(Resource.Id.keyboard_m_btn, Resource.Id.keyboard_a_btn, Resource.Id.keyboard_p_btn);
+            Assert.True(File.Exists(Path.Combine(Folder(name), "1_1", "raw_data.bin")));
             Assert.Equal(0, _app.Run(() => Map.Items.Count));
 
-            _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
+            TapRow(name);
             _app.WaitFor(() => Map.Config.OfflineMode && Map.Name == name);
             Assert.True(_app.Run(() => Map.HasItem(1, 1)));
 
             _app.Run(() => MapList.FindViewById<View>(Resource.Id.newBtn).PerformClick());
             _app.WaitFor(() => !Map.Config.OfflineMode && Map.IsDefault);
+        }
+
+        private void TapRow(string name) => _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
+
+        private string SaveAs(params int[] keys)
+        {
+            Shot();
+            _app.Run(() => MapList.FindViewById<View>(Resource.Id.saveBtn).PerformClick());
+            var name = TypeName(keys);
+            _app.WaitFor(() => Rows().Contains(name));
+            return name;
+        }
+
+        private static string Folder(string name) => Path.Combine(Path.GetDirectoryName(MeasureMap.DEFAULT_PATH), name);
+
+        [Fact]
+        public void RenameMovesTheOpenMapAndItsRow()
+        {
+            var name = SaveAs(Resource.Id.keyboard_o_btn, Resource.Id.keyboard_l_btn, Resource.Id.keyboard_d_btn);
+            TapRow(name);
+            _app.WaitFor(() => Map.Config.OfflineMode && Map.Name == name);
+
+            _app.Run(() => MapList.FindViewById<View>(Resource.Id.renameBtn).PerformClick());
+            var renamed = TypeName(Resource.Id.keyboard_n_btn, Resource.Id.keyboard_e_btn, Resource.Id.keyboard_w_btn);
+            Assert.Equal(renamed, _app.Run(() => Map.Name));
+            Assert.Contains(renamed, Rows());
+            Assert.DoesNotContain(name, Rows());
+            Assert.True(File.Exists(Path.Combine(Folder(renamed), "1_1", "raw_data.bin")) && !Directory.Exists(Folder(name)));
         }
 
         [Fact]
