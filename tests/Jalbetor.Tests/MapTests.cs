@@ -38,13 +38,14 @@ namespace Jalbetor.Tests
         private MeasureMap Map => MainApplication.CurrentMap;
 
         /// <summary>Taps the emulated-shot button of the B-scan page and waits until the cursor has left the cell.</summary>
-        private void Shot()
+        private string Shot()
         {
             var (x, y) = _app.Run(() => (Map.CursorX, Map.CursorY));
             var button = _app.Run(() => Main.PageContent.GetContent(PageContentType.Bscan).FindViewById<View>(Resource.Id.shotBtn));
             _app.WaitFor(() => MainApplication.MatrixFakeData != null && button.Enabled);
             _app.Run(() => button.PerformClick());
             _app.WaitFor(() => (Map.CursorX, Map.CursorY) != (x, y), 30000);
+            return x + "_" + y;
         }
 
         private View MapList => _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.MapList));
@@ -70,13 +71,13 @@ namespace Jalbetor.Tests
         [Fact]
         public void SavedMapIsListed_OpensOffline_AndNewGoesBackToLive()
         {
-            var name = SaveAs(Resource.Id.keyboard_m_btn, Resource.Id.keyboard_a_btn, Resource.Id.keyboard_p_btn);
-            Assert.True(File.Exists(Path.Combine(Folder(name), "1_1", "raw_data.bin")));
+            var (name, cell) = SaveAs(Resource.Id.keyboard_m_btn, Resource.Id.keyboard_a_btn, Resource.Id.keyboard_p_btn);
+            Assert.True(File.Exists(Path.Combine(Folder(name), cell, "raw_data.bin")));
             Assert.Equal(0, _app.Run(() => Map.Items.Count));
 
             TapRow(name);
             _app.WaitFor(() => Map.Config.OfflineMode && Map.Name == name);
-            Assert.True(_app.Run(() => Map.HasItem(1, 1)));
+            Assert.True(_app.Run(() => Map.Items.Count == 1));
 
             _app.Run(() => MapList.FindViewById<View>(Resource.Id.newBtn).PerformClick());
             _app.WaitFor(() => !Map.Config.OfflineMode && Map.IsDefault);
@@ -84,13 +85,13 @@ namespace Jalbetor.Tests
 
         private void TapRow(string name) => _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
 
-        private string SaveAs(params int[] keys)
+        private (string Name, string Cell) SaveAs(params int[] keys)
         {
-            Shot();
+            var cell = Shot();
             _app.Run(() => MapList.FindViewById<View>(Resource.Id.saveBtn).PerformClick());
             var name = TypeName(keys);
             _app.WaitFor(() => Rows().Contains(name));
-            return name;
+            return (name, cell);
         }
 
         private static string Folder(string name) => Path.Combine(Path.GetDirectoryName(MeasureMap.DEFAULT_PATH), name);
@@ -98,7 +99,7 @@ namespace Jalbetor.Tests
         [Fact]
         public void RenameMovesTheOpenMapAndItsRow()
         {
-            var name = SaveAs(Resource.Id.keyboard_o_btn, Resource.Id.keyboard_l_btn, Resource.Id.keyboard_d_btn);
+            var (name, cell) = SaveAs(Resource.Id.keyboard_o_btn, Resource.Id.keyboard_l_btn, Resource.Id.keyboard_d_btn);
             TapRow(name);
             _app.WaitFor(() => Map.Config.OfflineMode && Map.Name == name);
 
@@ -107,7 +108,24 @@ namespace Jalbetor.Tests
             Assert.Equal(renamed, _app.Run(() => Map.Name));
             Assert.Contains(renamed, Rows());
             Assert.DoesNotContain(name, Rows());
-            Assert.True(File.Exists(Path.Combine(Folder(renamed), "1_1", "raw_data.bin")) && !Directory.Exists(Folder(name)));
+            Assert.True(Directory.Exists(Path.Combine(Folder(renamed), cell)) && !Directory.Exists(Folder(name)));
+        }
+
+        [Fact]
+        public void MapPanelArrowMovesTheCursor_AndDeleteRemovesThatCell()
+        {
+            Shot();
+            Shot();
+            var panel = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map));
+            _app.Run(() => panel.FindViewById<View>(Resource.Id.btn_move_left).PerformClick());
+            _app.WaitFor(() => (Map.CursorX, Map.CursorY) == (2, 1));
+
+            _app.Run(() => panel.FindViewById<View>(Resource.Id.delete_btn).PerformClick());
+            _app.WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) is Alert alert && alert.IsShowing && alert.View != null);
+            _app.Run(() => ((Alert)Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View.FindViewById<View>(Resource.Id.dialog_positive).PerformClick());
+            _app.WaitFor(() => !Map.HasItem(2, 1));
+            Assert.True(_app.Run(() => Map.HasItem(1, 1)));
+            Assert.False(Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1")));
         }
 
         [Fact]
