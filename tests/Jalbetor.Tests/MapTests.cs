@@ -1,0 +1,154 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.Support.V7.Widget;
+using Android.Widget;
+using Android.Views;
+using Jalbetor.Classes;
+using Jalbetor.UI;
+using Jalbetor.UI.Controls;
+using Jalbetor.Utils;
+using Xunit;
+
+namespace Jalbetor.Tests
+{
+    /// <summary>Map mode from the start, behind the licence gate (SW1 stored), with the emulated data of developer mode and GL on Mesa.</summary>
+    [Collection("App")]
+    public class MapTests
+    {
+        private readonly AppFixture _app;
+
+        public MapTests(AppFixture app)
+        {
+            _app = app;
+            _app.Run(() =>
+            {
+                AppSettings.LicenseType = LicenseType.SW1;
+                AppSettings.Mode = ModeOption.Map;
+                MainApplication.ConfigUI.EmulateData = true;
+                MainApplication.CurrentMap.Clear();
+                MainApplication.CurrentMap.Config.ProjectionType = ConfigProjectionView.BScan;
+            });
+            _app.Relaunch();
+        }
+
+        private MainActivity Main => _app.Main;
+
+        private MeasureMap Map => MainApplication.CurrentMap;
+
+        /// <summary>Taps the emulated-shot button of the B-scan page and waits until the cursor has left the cell.</summary>
+        private string Shot()
+        {
+            var (x, y) = _app.Run(() => (Map.CursorX, Map.CursorY));
+            var button = _app.Run(() => Main.PageContent.GetContent(PageContentType.Bscan).FindViewById<View>(Resource.Id.shotBtn));
+            _app.WaitFor(() => MainApplication.MatrixFakeData != null && button.Enabled);
+            _app.Run(() => button.PerformClick());
+            _app.WaitFor(() => (Map.CursorX, Map.CursorY) != (x, y), 30000);
+            return x + "_" + y;
+        }
+
+        private View MapList => _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.MapList));
+
+        private RecyclerView List => _app.Run(() => MapList.FindViewById<RecyclerView>(Resource.Id.list));
+
+        private string[] Rows() => _app.Run(() => Enumerable.Range(0, List.GetAdapter().ItemCount)
+            .Select(i => List.FindViewHolderForAdapterPosition(i).ItemView.FindViewById<TextView>(Resource.Id.Text1).Text).ToArray());
+
+        /// <summary>Types the letters on the name keyboard that the tap opened, then Done; returns the name typed.</summary>
+        private string TypeName(params int[] keys) => _app.Run(() =>
+        {
+            var shown = (List<PopupWindow>)typeof(PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var keyboard = shown.Last().ContentView;
+            var field = keyboard.FindViewById<EditText>(Resource.Id.keyboard_field);
+            field.Text = "";
+            foreach (var key in keys) keyboard.FindViewById<View>(key).PerformClick();
+            var text = field.Text;
+            keyboard.FindViewById<View>(Resource.Id.keyboard_done_btn).PerformClick();
+            return text;
+        });
+
+        [Fact]
+        public void SavedMapIsListed_OpensOffline_AndNewGoesBackToLive()
+        {
+            var (name, cell) = SaveAs(Resource.Id.keyboard_m_btn, Resource.Id.keyboard_a_btn, Resource.Id.keyboard_p_btn);
+            Assert.True(File.Exists(Path.Combine(Folder(name), cell, "raw_data.bin")));
+            Assert.Equal(0, _app.Run(() => Map.Items.Count));
+
+            TapRow(name);
+            _app.WaitFor(() => Map.Config.OfflineMode && Map.Name == name);
+            Assert.True(_app.Run(() => Map.Items.Count == 1));
+
+            _app.Run(() => MapList.FindViewById<View>(Resource.Id.newBtn).PerformClick());
+            _app.WaitFor(() => !Map.Config.OfflineMode && Map.IsDefault);
+        }
+
+        private void TapRow(string name) => _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
+
+        private (string Name, string Cell) SaveAs(params int[] keys)
+        {
+            var cell = Shot();
+            _app.Run(() => MapList.FindViewById<View>(Resource.Id.saveBtn).PerformClick());
+            var name = TypeName(keys);
+            _app.WaitFor(() => Rows().Contains(name));
+            return (name, cell);
+        }
+
+        private static string Folder(string name) => Path.Combine(Path.GetDirectoryName(MeasureMap.DEFAULT_PATH), name);
+
+        [Fact]
+        public void RenameMovesTheOpenMapAndItsRow()
+        {
+            var (name, cell) = SaveAs(Resource.Id.keyboard_o_btn, Resource.Id.keyboard_l_btn, Resource.Id.keyboard_d_btn);
+            TapRow(name);
+            _app.WaitFor(() => Map.Config.OfflineMode && Map.Name == name);
+
+            _app.Run(() => MapList.FindViewById<View>(Resource.Id.renameBtn).PerformClick());
+            var renamed = TypeName(Resource.Id.keyboard_n_btn, Resource.Id.keyboard_e_btn, Resource.Id.keyboard_w_btn);
+            Assert.Equal(renamed, _app.Run(() => Map.Name));
+            Assert.Contains(renamed, Rows());
+            Assert.DoesNotContain(name, Rows());
+            Assert.True(Directory.Exists(Path.Combine(Folder(renamed), cell)) && !Directory.Exists(Folder(name)));
+        }
+
+        [Fact]
+        public void MapPanelArrowMovesTheCursor_AndDeleteRemovesThatCell()
+        {
+            Shot();
+            Shot();
+            var panel = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map));
+            _app.Run(() => panel.FindViewById<View>(Resource.Id.btn_move_left).PerformClick());
+            _app.WaitFor(() => (Map.CursorX, Map.CursorY) == (2, 1));
+
+            _app.Run(() => panel.FindViewById<View>(Resource.Id.delete_btn).PerformClick());
+            _app.WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) is Alert alert && alert.IsShowing && alert.View != null);
+            _app.Run(() => ((Alert)Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View.FindViewById<View>(Resource.Id.dialog_positive).PerformClick());
+            _app.WaitFor(() => !Map.HasItem(2, 1));
+            Assert.True(_app.Run(() => Map.HasItem(1, 1)));
+            Assert.False(Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1")));
+        }
+
+        [Fact]
+        public void ShotsFillTheCursorCell_SaveIt_AndAdvanceWrappingAtTheSize()
+        {
+            _app.Run(() =>
+            {
+                Map.Config.ShotDirection = ConfigMapDirection.Right;
+                Map.Config.SizeX = 2;
+            });
+            Assert.Equal(PageContentType.Bscan, _app.Run(() => Main.PageContent.CurrentItem));
+
+            Shot();
+            Assert.Equal((2, 1), _app.Run(() => (Map.CursorX, Map.CursorY)));
+            Shot();
+            Assert.Equal((1, 2), _app.Run(() => (Map.CursorX, Map.CursorY)));
+            Assert.True(_app.Run(() => Map.HasItem(1, 1) && Map.HasItem(2, 1) && Map.Items.Count == 2));
+            _app.WaitFor(() => File.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1", "saft_data.bin")));
+            Assert.True(File.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "1_1", "raw_data.bin")));
+
+            _app.Run(() => { Map.CursorX = 1; Map.CursorY = 1; });
+            Shot();
+            Assert.Equal(2, _app.Run(() => Map.Items.Count));
+        }
+    }
+}
