@@ -115,5 +115,44 @@ namespace Jalbetor.Tests
                 Main.SidebarContent.GetContent(SidebarContentType.SystemConfig).FindViewById<Android.Views.View>(Resource.Id.emulate_data_widget)
                     .FindViewById<Android.Views.View>(Resource.Id.btnPlus).PerformClick();
         });
+
+        [Fact]
+        public void CrackMatrixShot_GivesTheSlices_WithTheReflector()
+        {
+            _app.Run(() => AppSettings.Mode = ModeOption.Crack);
+            using (var unit = CommsTests.StartUnit("127.0.8.2"))
+            {
+                _app.Run(() => MainApplication.ConfigConnection.Master = new Connection { IP = "127.0.8.2" });
+                _app.Relaunch();
+                try
+                {
+                    _app.WaitFor(() => Main.ConnectionManager.IsConnected && unit.MeasuringState != 0, 30000);
+                    _app.Run(() => MainApplication.CurrentCrack.ReconstructedData = null);
+                    var plot = Plot;
+                    var old = _app.Run(() => plot.Data);
+                    unit.Press(1);
+                    _app.WaitFor(() => MainApplication.CurrentCrack.ReconstructedData != null, 60000);
+                    _app.WaitFor(() => plot.Data != null && plot.Data != old, 30000);
+
+                    var slices = _app.Run(() => MainApplication.CurrentCrack.Config.MatrixSliceCount);
+                    Assert.Equal(SaftConfig.ImageWidth * SaftConfig.ImageHeight * slices, _app.Run(() => MainApplication.CurrentCrack.ReconstructedData.Length));
+                    var (x, y) = _app.Run(() =>
+                    {
+                        var i = Array.IndexOf(plot.Data, plot.Data.Max());
+                        return (i % plot.DataSize.Width, i / plot.DataSize.Width);
+                    });
+                    _app.Run(() => plot.UpdateCursors(x, y));
+                    Assert.InRange(Bar("_xBarItem"), Reflector.X - 10, Reflector.X + 10);
+                    Assert.InRange(Bar("_zBarItem"), Reflector.Depth - 10, Reflector.Depth + 10);
+                }
+                finally
+                {
+                    _app.Run(() => MainApplication.ConfigConnection.Master = null);
+                    unit.Dispose();
+                    _app.WaitFor(() => !Main.ConnectionManager.IsConnected, 30000);
+                    _app.Run(() => AppSettings.Mode = ModeOption.Bscan);
+                }
+            }
+        }
     }
 }
