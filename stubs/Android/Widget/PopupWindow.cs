@@ -32,8 +32,6 @@ namespace Android.Widget
             Focusable = focusable;
         }
 
-        // The popups on screen, as the window manager holds their windows (front last).
-
         /// <summary>Raised when the popup is dismissed.</summary>
         public event EventHandler DismissEvent;
 
