@@ -96,6 +96,13 @@ namespace Jalbetor.Tests
             return Main;
         }
 
+        /// <summary>Switches developer mode as the version widget's taps do, when it isn't so already.</summary>
+        public void DeveloperMode(bool enabled) => Run(() =>
+        {
+            if (CoreLibrary.AppSettings.IsDeveloperEnabled != enabled)
+                Main.ConfigManager.ToggleDeveloperMode(Main);
+        });
+
         public void Dispose()
         {
         }

@@ -106,11 +106,10 @@ namespace Jalbetor.Tests
             }
         }
 
-        // Developer mode as the version widget's taps switch it, and the emulate-data switch of the system panel.
+        // Developer mode, and the emulate-data switch of the system panel.
         private void Developer(bool enabled) => _app.Run(() =>
         {
-            if (CoreLibrary.AppSettings.IsDeveloperEnabled != enabled)
-                Main.ConfigManager.ToggleDeveloperMode(Main);
+            _app.DeveloperMode(enabled);
             if (MainApplication.ConfigUI.EmulateData != enabled)
                 Main.SidebarContent.GetContent(SidebarContentType.SystemConfig).FindViewById<Android.Views.View>(Resource.Id.emulate_data_widget)
                     .FindViewById<Android.Views.View>(Resource.Id.btnPlus).PerformClick();

@@ -171,9 +171,9 @@ namespace Jalbetor.Tests
             }
         }
 
-        internal static Unit StartUnit(string address)
+        internal static Unit StartUnit(string address, System.IO.TextWriter output = null)
         {
-            var unit = new Unit(address) { Output = System.IO.TextWriter.Null };
+            var unit = new Unit(address) { Output = output ?? System.IO.TextWriter.Null };
             unit.Start();
             return unit;
         }

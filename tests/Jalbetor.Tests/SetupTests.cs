@@ -75,7 +75,7 @@ namespace Jalbetor.Tests
         [Fact]
         public void Topology_Double16x4InDeveloperMode_IsStored_AndRestartsTheSessionAsAPair()
         {
-            ToggleDeveloperMode(true);
+            _app.DeveloperMode(true);
             using (var master = StartUnit("127.0.5.8"))
             using (var slave = StartUnit("127.0.5.9"))
             {
@@ -96,7 +96,7 @@ namespace Jalbetor.Tests
                 }
                 finally
                 {
-                    ToggleDeveloperMode(false);
+                    _app.DeveloperMode(false);
                 }
             }
         }
@@ -235,22 +235,10 @@ namespace Jalbetor.Tests
             });
         }
 
-        // The developer mode as the version widget's taps switch it.
-        private void ToggleDeveloperMode(bool enabled) => _app.Run(() =>
-        {
-            if (CoreLibrary.AppSettings.IsDeveloperEnabled != enabled)
-                _app.Main.ConfigManager.ToggleDeveloperMode(_app.Main);
-        });
-
         private static object Internal<T>(T target, string property) =>
             typeof(T).GetProperty(property, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
 
-        private Unit StartUnit(string address)
-        {
-            var unit = new Unit(address) { Output = TextWriter.Synchronized(_log) };
-            unit.Start();
-            return unit;
-        }
+        private Unit StartUnit(string address) => CommsTests.StartUnit(address, TextWriter.Synchronized(_log));
 
         // The Connection page's refresh button (or a pull down on the list), then waits for the scan to end.
         private void Scan(bool pull = false)
