@@ -123,6 +123,13 @@ namespace OpenTK.Graphics.ES31
         public static bool UnmapBuffer(BufferTarget target) => glUnmapBuffer((int)target) != 0;
         public static void MemoryBarrier(MemoryBarrierMask barriers) => glMemoryBarrier((int)barriers);
 
+        public static void ReadPixels<T>(int x, int y, int width, int height, PixelFormat format, PixelType type, T[] pixels) where T : struct
+        {
+            var handle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
+            try { glReadPixels(x, y, width, height, (int)format, (int)type, handle.AddrOfPinnedObject()); }
+            finally { handle.Free(); }
+        }
+
         public static void RenderbufferStorage(RenderbufferTarget target, RenderbufferInternalFormat format, int width, int height)
             => glRenderbufferStorage((int)target, (int)format, width, height);
 
@@ -248,6 +255,7 @@ namespace OpenTK.Graphics.ES31
         [DllImport(Lib)] private static extern void glGetShaderiv(int shader, int pname, int* value);
         [DllImport(Lib)] private static extern int glGetUniformLocation(int program, string name);
         [DllImport(Lib)] private static extern void glLineWidth(float width);
+        [DllImport(Lib)] private static extern void glReadPixels(int x, int y, int width, int height, int format, int type, IntPtr pixels);
         [DllImport(Lib)] private static extern void glLinkProgram(int program);
         [DllImport(Lib)] private static extern IntPtr glMapBufferRange(int target, IntPtr offset, IntPtr length, int access);
         [DllImport(Lib)] private static extern void glMemoryBarrier(int barriers);

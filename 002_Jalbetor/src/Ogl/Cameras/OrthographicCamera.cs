@@ -32,9 +32,10 @@ namespace Jalbetor.Ogl.Cameras
         }
 
         /// <summary>
-        /// Near and far keep the defaults of the parameterless constructor.
+        /// A flat 2D camera: its callers draw quads at z = 0 with an identity view, so the depth
+        /// range is -1..1 around them.
         /// </summary>
-        public OrthographicCamera(float left, float right, float top, float bottom) : this(left, right, top, bottom, 0.1f, 1.0f) { }
+        public OrthographicCamera(float left, float right, float top, float bottom) : this(left, right, top, bottom, -1f, 1f) { }
 
         public OrthographicCamera(float left, float right, float top, float bottom, float near, float far) : this()
         {

@@ -499,9 +499,13 @@ namespace Jalbetor.UI.Plots
             _mipRender.OffsetZ = z;
         }
 
+        /// <summary>
+        /// Keeps drawing what the store holds. Before the first AddData there is no store texture
+        /// yet, and nothing is kept.
+        /// </summary>
         public void MarkStoreKeepData()
         {
-            _dataLoaded = true;
+            _dataLoaded = _store.StoreBuffer != null;
         }
 
         public void ClearStore()
