@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using Android.Opengl;
 using Device;
 using Jalbetor.Classes;
@@ -18,7 +20,8 @@ namespace Jalbetor.Tests
     /// The GL jobs on Mesa headless, through the reconstructors, the volume store and the
     /// polygonizer as the views run them, on data of the unit stand-in's simulated reflector
     /// (its defaults: a point 400 mm deep in a 2600 m/s material), with the array moved SHIFT mm
-    /// along its rows, so that the point lies -SHIFT mm from the array centre.
+    /// along its rows, so that the point lies -SHIFT mm from the array centre; and what the B-scan view draws of the
+    /// store, from the start (the volume view's drawing is in VolumeTests).
     /// </summary>
     [Collection("App")]
     public class GlTests
@@ -28,6 +31,12 @@ namespace Jalbetor.Tests
         private const float SHIFT = -100f;
 
         private readonly SaftConfig _config = new SaftConfig();
+        private readonly AppFixture _app;
+
+        public GlTests(AppFixture app)
+        {
+            _app = app;
+        }
 
         private static (float X, float Y) Moved((float X, float Y) element) => (element.X + SHIFT, element.Y);
 
@@ -160,6 +169,48 @@ namespace Jalbetor.Tests
                 var position = new Vector3(vertices[6 * v], vertices[6 * v + 1], vertices[6 * v + 2]);
                 Assert.InRange((position - centre).Length, radius - 0.3, radius + 0.3);
             }
+        }
+
+        [Fact]
+        public void BscanImageDrawsTheStoreSliceWhereItHasTheReflector()
+        {
+            _app.Run(() =>
+            {
+                Utils.AppSettings.LicenseType = Utils.LicenseType.SW1;
+                Utils.AppSettings.Mode = ModeOption.Bscan;
+                MainApplication.ConfigUI.EmulateData = true;
+                MainApplication.CurrentBscan.Config.ProjectionType = ConfigProjectionView.BScan;
+            });
+            _app.Relaunch();
+            var page = _app.Run(() => _app.Main.PageContent.GetContent(PageContentType.Bscan));
+            var plot = (UI.Plots.BscanView)typeof(UI.Pages.BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            var shot = _app.Run(() => page.FindViewById<Android.Views.View>(Resource.Id.shotBtn));
+            _app.WaitFor(() => MainApplication.MatrixFakeData != null && shot.Enabled, 60000);
+            var old = _app.Run(() => plot.Data);
+            _app.Run(() => shot.PerformClick());
+            _app.WaitFor(() => plot.Data != null && plot.Data != old, 60000);
+
+            // The slice's brightest cell, where the view's data rectangle puts it (row 0 at the top).
+            var (data, columns, area, image) = _app.Run(() => (plot.Data, plot.DataSize.Width, plot.Surface.Rect, plot.Surface));
+            var peak = Array.IndexOf(data, data.Max());
+            var x = (peak % columns + 0.5f - area.Left) / (area.Right - area.Left) * image.Width;
+            var y = image.Height - (peak / columns + 0.5f - area.Top) / (area.Bottom - area.Top) * image.Height;
+
+            // One frame drawn and read back on the view's GL thread (rows bottom first); its saturated (red) pixels.
+            var pixels = new byte[image.Width * image.Height * 4];
+            var done = new ManualResetEventSlim();
+            _app.Run(() => image.Render());
+            image.QueueEvent(() =>
+            {
+                image.OnDrawFrame(null);
+                GL.ReadPixels(0, 0, image.Width, image.Height, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
+            }, done.Set);
+            Assert.True(done.Wait(30000));
+            var red = Enumerable.Range(0, pixels.Length / 4).Where(i => pixels[4 * i] > 220 && pixels[4 * i + 1] < 40 && pixels[4 * i + 2] < 40)
+                .Select(i => (X: i % image.Width, Y: i / image.Width)).ToArray();
+            Assert.InRange(x, red.Min(p => p.X), red.Max(p => p.X));
+            Assert.InRange(y, red.Min(p => p.Y), red.Max(p => p.Y));
+            Assert.All(red, p => Assert.InRange(Math.Sqrt((p.X - x) * (p.X - x) + (p.Y - y) * (p.Y - y)), 0, 80));
         }
 
         // Maps a GL buffer of 32-bit floats, or of integers.
