@@ -37,6 +37,15 @@ namespace Android.Views
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) =>
             new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, _x = new[] { x }, _y = new[] { y } };
 
+        /// <summary>An event of several pointers, at the given coordinates (the ids, states, precisions and flags are not kept).</summary>
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, int pointerCount, PointerProperties[] pointerProperties,
+            PointerCoords[] pointerCoords, int metaState, int buttonState, float xPrecision, float yPrecision, int deviceId, int edgeFlags, int source, int flags) =>
+            new MotionEvent
+            {
+                DownTime = downTime, EventTime = eventTime, Action = action,
+                _x = pointerCoords.Take(pointerCount).Select(c => c.X).ToArray(), _y = pointerCoords.Take(pointerCount).Select(c => c.Y).ToArray()
+            };
+
         /// <summary>A copy of another event.</summary>
         public static MotionEvent Obtain(MotionEvent other) => other.Offset(0, 0);
 
@@ -95,6 +104,20 @@ namespace Android.Views
         /// <summary>Gives the event back; nothing to do here.</summary>
         public void Recycle()
         {
+        }
+
+        /// <summary>Who a pointer is.</summary>
+        public sealed class PointerProperties : Java.Lang.Object
+        {
+            public int Id { get; set; }
+        }
+
+        /// <summary>Where a pointer is.</summary>
+        public sealed class PointerCoords : Java.Lang.Object
+        {
+            public float X { get; set; }
+
+            public float Y { get; set; }
         }
     }
 }
