@@ -7,6 +7,8 @@ using Jalbetor.UI;
 using Jalbetor.UI.Pages;
 using Jalbetor.UI.Plots;
 using Jalbetor.Utils;
+using Android.Views;
+using MikePhil.Charting.Components;
 using Xunit;
 
 namespace Jalbetor.Tests
@@ -27,6 +29,7 @@ namespace Jalbetor.Tests
             {
                 AppSettings.LicenseType = LicenseType.SW1;
                 AppSettings.Mode = ModeOption.Bscan;
+                CoreLibrary.AppSettings.Unit = CoreLibrary.MeasureUnit.Mm;
                 MainApplication.ConfigConnection.Type = ConfigConnectionType.Single;
             });
         }
@@ -152,6 +155,138 @@ namespace Jalbetor.Tests
                     _app.Run(() => AppSettings.Mode = ModeOption.Bscan);
                 }
             }
+        }
+    
+        [Fact]
+        public void EmulatedMatrixShot_InCrackMode_GivesTheSlices_AndTheSeekbarPicksTheRange()
+        {
+            _app.Run(() => AppSettings.Mode = ModeOption.Crack);
+            _app.Relaunch();
+            Developer(true);
+            try
+            {
+                var plot = Shoot(() => MainApplication.CurrentCrack);
+                Assert.Same(_app.Run(() => MainApplication.MatrixFakeData), _app.Run(() => MainApplication.CurrentCrack.RawData));
+                var slices = _app.Run(() => MainApplication.CurrentCrack.Config.MatrixSliceCount);
+                Assert.Equal(SaftConfig.ImageWidth * SaftConfig.ImageHeight * slices, _app.Run(() => MainApplication.CurrentCrack.ReconstructedData.Length));
+
+                // The low thumb of the slice range dragged to the middle: the image shows the upper half of the slices.
+                var old = _app.Run(() => plot.Data);
+                _app.Run(() =>
+                {
+                    var bar = plot.FindViewById<XamarinControls.RangeSeekbar>(Resource.Id.bscan_seekbar);
+                    bar.Layout(0, 0, 1000, 40);
+                    bar.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 20, 0));
+                    bar.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Move, 500, 20, 0));
+                    bar.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, 500, 20, 0));
+                });
+                Assert.Equal((slices / 2, slices - 1), _app.Run(() => (MainApplication.CurrentCrack.Config.SliceStartIndex, MainApplication.CurrentCrack.Config.SliceEndIndex)));
+                _app.WaitFor(() => plot.Data != old, 30000);
+            }
+            finally
+            {
+                Developer(false);
+                _app.Run(() => AppSettings.Mode = ModeOption.Bscan);
+            }
+        }
+
+        [Fact]
+        public void Touch_SetsTheCursorAndItsArea_AndTheAmplitudeFollows()
+        {
+            _app.Relaunch();
+            Developer(true);
+            try
+            {
+                var plot = Shoot(() => MainApplication.CurrentBscan);
+                var (x, y) = Brightest(plot);
+                var (dx, dy) = (x + (x < SaftConfig.ImageWidth / 2 ? 1 : -1) * SaftConfig.ImageWidth / 3, y);
+                // A long press sets the cursor there; the area's peak search finds the reflector and the top bar shows its amplitude.
+                var at = Screen(plot, x, y);
+                Touch(plot, (0, MotionEventActions.Down, new[] { at }), (600, MotionEventActions.Up, new[] { at }));
+                Assert.InRange(_app.Run(() => plot.CursorX), x - 2, x + 2);
+                var peak = _app.Run(() => plot.GetAmplitudeDecibel(x, y));
+                _app.WaitFor(() => Math.Abs(Bar("_amplitudeBarItem") - peak) < 0.01);
+                // A tap moves it.
+                var to = Screen(plot, dx, dy);
+                Touch(plot, (1000, MotionEventActions.Down, new[] { to }), (1050, MotionEventActions.Up, new[] { to }));
+                _app.WaitFor(() => Math.Abs(plot.CursorX - dx) <= 2);
+                _app.WaitFor(() => Math.Abs(Bar("_xBarItem") - plot.RealCursorXUnit) < 1);
+                // Two fingers spread apart widen the cursor area.
+                var width = _app.Run(() => plot.CursorArea.Width());
+                var (a, b) = (Screen(plot, dx - 10, dy), Screen(plot, dx + 10, dy));
+                Touch(plot, (2000, MotionEventActions.Down, new[] { a }), (2010, MotionEventActions.Pointer2Down, new[] { a, b }),
+                    (2050, MotionEventActions.Move, new[] { (a.X - 20, a.Y), (b.X + 20, b.Y) }),
+                    (2100, MotionEventActions.Move, new[] { (a.X - 60, a.Y), (b.X + 60, b.Y) }),
+                    (2150, MotionEventActions.Pointer2Up, new[] { (a.X - 60, a.Y), (b.X + 60, b.Y) }),
+                    (2160, MotionEventActions.Up, new[] { (a.X - 60, a.Y) }));
+                Assert.True(_app.Run(() => plot.CursorArea.Width()) > width);
+            }
+            finally
+            {
+                Developer(false);
+            }
+        }
+
+        [Fact]
+        public void PinchZoomsAndDragPansTheImage_DoubleTapRestoresIt()
+        {
+            _app.Relaunch();
+            var plot = Plot;
+            _app.WaitFor(() => plot.VisualArea.Width() > 10);
+            var full = _app.Run(() => plot.VisualArea);
+            var (cx, cy) = _app.Run(() => (plot.Plot.Width / 2f, plot.Plot.Height / 2f));
+            Touch(plot, (0, MotionEventActions.Down, new[] { (cx - 50, cy) }), (10, MotionEventActions.Pointer2Down, new[] { (cx - 50, cy), (cx + 50, cy) }),
+                (50, MotionEventActions.Move, new[] { (cx - 70, cy), (cx + 70, cy) }),
+                (100, MotionEventActions.Move, new[] { (cx - 200, cy), (cx + 200, cy) }),
+                (150, MotionEventActions.Pointer2Up, new[] { (cx - 200, cy), (cx + 200, cy) }),
+                (160, MotionEventActions.Up, new[] { (cx - 200, cy) }));
+            var zoomed = _app.Run(() => plot.VisualArea);
+            Assert.True(zoomed.Width() < full.Width() * 0.6);
+
+            Touch(plot, (1000, MotionEventActions.Down, new[] { (cx, cy) }), (1050, MotionEventActions.Move, new[] { (cx + 30, cy) }),
+                (1100, MotionEventActions.Move, new[] { (cx + 150, cy) }), (1150, MotionEventActions.Up, new[] { (cx + 150, cy) }));
+            var panned = _app.Run(() => plot.VisualArea);
+            Assert.True(panned.Left < zoomed.Left);
+
+            Touch(plot, (2000, MotionEventActions.Down, new[] { (cx, cy) }), (2050, MotionEventActions.Up, new[] { (cx, cy) }),
+                (2100, MotionEventActions.Down, new[] { (cx, cy) }), (2150, MotionEventActions.Up, new[] { (cx, cy) }));
+            Assert.InRange(_app.Run(() => plot.VisualArea.Width()), full.Width() - 2, full.Width() + 2);
+        }
+
+        // A shot by the shot button (emulated data), waited for until the plot shows its image.
+        private BscanView Shoot(Func<MeasureBscan> record)
+        {
+            var shot = _app.Run(() => Page.FindViewById<View>(Resource.Id.shotBtn));
+            _app.WaitFor(() => MainApplication.MatrixFakeData != null && shot.Visibility == ViewStates.Visible && shot.Enabled, 60000);
+            var plot = Plot;
+            var old = _app.Run(() => plot.Data);
+            _app.Run(() => record().ReconstructedData = null);
+            _app.Run(() => shot.PerformClick());
+            _app.WaitFor(() => record().ReconstructedData != null, 60000);
+            _app.WaitFor(() => plot.Data != null && plot.Data != old && plot.Data.Max() > 0, 30000);
+            return plot;
+        }
+
+        private (int X, int Y) Brightest(BscanView plot) => _app.Run(() =>
+        {
+            var i = Array.IndexOf(plot.Data, plot.Data.Max());
+            return (i % plot.DataSize.Width, i / plot.DataSize.Width);
+        });
+
+        // Where an image pixel lies on the chart.
+        private (float X, float Y) Screen(BscanView plot, int x, int y) => _app.Run(() =>
+        {
+            var p = plot.Plot.GetPixelForValues((float)plot.Config.PxToMm(x), (float)plot.Config.PxToMm(y, true), YAxis.AxisDependency.Left);
+            return ((float)p.X, (float)p.Y);
+        });
+
+        // Touch events on the chart, each with its time, action and fingers.
+        private void Touch(BscanView plot, params (long Time, MotionEventActions Action, (float X, float Y)[] Fingers)[] events)
+        {
+            foreach (var e in events)
+                _app.Run(() => plot.Plot.DispatchTouchEvent(MotionEvent.Obtain(events[0].Time, e.Time, e.Action, e.Fingers.Length,
+                    e.Fingers.Select((f, i) => new MotionEvent.PointerProperties { Id = i }).ToArray(),
+                    e.Fingers.Select(f => new MotionEvent.PointerCoords { X = f.X, Y = f.Y }).ToArray(), 0, 0, 1, 1, 0, 0, 0, 0)));
         }
     }
 }
