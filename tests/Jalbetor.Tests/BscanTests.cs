@@ -253,6 +253,152 @@ namespace Jalbetor.Tests
             Assert.InRange(_app.Run(() => plot.VisualArea.Width()), full.Width() - 2, full.Width() + 2);
         }
 
+        [Fact]
+        public void HardwareSettings_ReachTheUnit()
+        {
+            using (var unit = CommsTests.StartUnit("127.0.8.3"))
+            {
+                _app.Run(() => MainApplication.ConfigConnection.Master = new Connection { IP = "127.0.8.3" });
+                _app.Relaunch();
+                try
+                {
+                    _app.WaitFor(() => Main.ConnectionManager.IsConnected && unit.MeasuringState != 0, 30000);
+                    var state = unit.MeasuringState;
+                    Press(SidebarContentType.BscanConfig, Resource.Id.configAnalogGain);
+                    Press(SidebarContentType.BscanConfig, Resource.Id.configTGC);
+                    Press(SidebarContentType.BscanConfig, Resource.Id.configTGCDelay);
+                    Press(SidebarContentType.BscanConfig, Resource.Id.configPeriodsNumber);
+                    Press(SidebarContentType.BscanConfig, Resource.Id.configFilterFrequency, false);
+                    Press(SidebarContentType.BscanConfig, Resource.Id.configMeasurementMode);
+                    var c = _app.Run(() => MainApplication.CurrentBscan.Config);
+                    _app.WaitFor(() => unit.Settings["GAIN"] == $"{c.AnalogGain}" && unit.Settings["TGC X 100"] == $"{Math.Round(c.TGC * 100)}"
+                        && unit.Settings["TGC DELAY"] == $"{c.TGCDelay}" && unit.Periods == c.TractPeriods && unit.Frequency == c.FilterFrequency
+                        && unit.MeasuringState != state);
+                    Assert.Equal((21, 1, 1.5f, 49, Ogl.Compute.ConfigMeasurementMode.Matrix), (c.AnalogGain, c.TGCDelay, c.TractPeriods, c.FilterFrequency, c.MeasurementMode));
+                }
+                finally
+                {
+                    Defaults();
+                    _app.Run(() => MainApplication.ConfigConnection.Master = null);
+                    unit.Dispose();
+                    _app.WaitFor(() => !Main.ConnectionManager.IsConnected, 30000);
+                }
+            }
+        }
+
+        [Fact]
+        public void ImageSettings_ChangeTheImage()
+        {
+            _app.Relaunch();
+            Developer(true);
+            try
+            {
+                var plot = Shoot(() => MainApplication.CurrentBscan);
+                // Colour gain: the amplitude shown for a weak pixel rises.
+                var (x, y) = _app.Run(() =>
+                {
+                    var i = Array.FindIndex(plot.Data, v => v > 0 && v < plot.Data.Max() / 100);
+                    return (i % plot.DataSize.Width, i / plot.DataSize.Width);
+                });
+                var weak = _app.Run(() => plot.GetAmplitudePercent(x, y));
+                Press(SidebarContentType.ViewConfig, Resource.Id.widget_config_view_gain);
+                Assert.True(_app.Run(() => plot.GetAmplitudePercent(x, y)) > weak);
+                Assert.Equal(16, Bar("_colorGainBarItem"));
+                // Reconstruction settings and the zoom and pan: the image is computed again, and differs.
+                Changes(SidebarContentType.BscanConfig, Resource.Id.configFilterBandwidth, false);
+                // (the set velocity and delay, not those measured on this data, place the surface wave that compensation removes)
+                Press(SidebarContentType.BscanConfig, Resource.Id.configUsingVelocity);
+                Changes(SidebarContentType.BscanConfig, Resource.Id.configVelocity);
+                Changes(SidebarContentType.BscanConfig, Resource.Id.configSurfaceCompensation);
+                Changes(SidebarContentType.BscanConfig, Resource.Id.configFilter2D);
+                Changes(SidebarContentType.ViewConfig, Resource.Id.widget_config_view_zoom);
+                Changes(SidebarContentType.ViewConfig, Resource.Id.widget_config_view_pan);
+                // Fit: another part of the image is in view.
+                var area = _app.Run(() => plot.VisualArea);
+                Press(SidebarContentType.ViewConfig, Resource.Id.widget_config_view_fit);
+                Assert.NotEqual((area.Left, area.Right), _app.Run(() => (plot.VisualArea.Left, plot.VisualArea.Right)));
+                // Measurement mode clears the image; a matrix shot then has a C-scan projection.
+                Press(SidebarContentType.BscanConfig, Resource.Id.configMeasurementMode);
+                _app.WaitFor(() => plot.Data == null);
+                Shoot(() => MainApplication.CurrentBscan);
+                Changes(SidebarContentType.ViewConfig, Resource.Id.widget_config_view_view);
+                Assert.Equal(plot.DataSize.Width * plot.DataSize.Height, _app.Run(() => plot.Data.Length));
+                Assert.Equal(ConfigProjectionView.CScan, _app.Run(() => MainApplication.CurrentBscan.Config.ProjectionType));
+            }
+            finally
+            {
+                Defaults();
+                Developer(false);
+            }
+        }
+
+        [Fact]
+        public void AmplitudeList_HasARowPerShot_SwipeDeletes_ClearEmpties()
+        {
+            _app.Relaunch();
+            Developer(true);
+            try
+            {
+                _app.Run(() => Main.FindViewById<View>(Resource.Id.sidebar_amplitude).PerformClick());
+                _app.WaitFor(() => Main.SidebarContent.CurrentItem == SidebarContentType.AmplitudeMeasuring);
+                var sidebar = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.AmplitudeMeasuring));
+                var list = _app.Run(() => sidebar.FindViewById<Android.Support.V7.Widget.RecyclerView>(Resource.Id.list));
+                string Average() => _app.Run(() => sidebar.FindViewById<Android.Widget.TextView>(Resource.Id.aListAText).Text);
+                _app.Run(() => sidebar.FindViewById<View>(Resource.Id.clearBtn).PerformClick());
+
+                Shoot(() => MainApplication.CurrentBscan);
+                _app.WaitFor(() => list.GetAdapter().ItemCount == 1);
+                Shoot(() => MainApplication.CurrentBscan);
+                _app.WaitFor(() => list.GetAdapter().ItemCount == 2);
+                var mean = _app.Run(() => MainApplication.MeasureManager.Amplitudes.Average(a => a.Value));
+                Assert.Equal(Math.Round(mean), double.Parse(Average(), System.Globalization.CultureInfo.InvariantCulture));
+
+                _app.Run(() =>
+                {
+                    // (rows wrap their content, which has no size here)
+                    list.Layout(0, 0, 600, 1000);
+                    list.GetChildAt(0).Layout(0, 0, 600, 100);
+                    float x = 550, y = 50;
+                    list.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
+                    list.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Move, x - 500, y, 0));
+                    list.DispatchTouchEvent(MotionEvent.Obtain(0, 60, MotionEventActions.Up, x - 500, y, 0));
+                });
+                _app.WaitFor(() => list.GetAdapter().ItemCount == 1 && MainApplication.MeasureManager.Amplitudes.Count == 1);
+
+                _app.Run(() => sidebar.FindViewById<View>(Resource.Id.clearBtn).PerformClick());
+                Assert.Equal(0, _app.Run(() => list.GetAdapter().ItemCount));
+                Assert.Equal("-", Average());
+            }
+            finally
+            {
+                Developer(false);
+            }
+        }
+
+        // Presses the plus (or minus) button of a settings widget: the next value, or a switch flipped.
+        private void Press(SidebarContentType panel, int id, bool plus = true) => _app.Run(() =>
+        {
+            var widget = Main.SidebarContent.GetContent(panel).FindViewById<View>(id);
+            (widget.FindViewById<View>(plus ? Resource.Id.btn_plus : Resource.Id.btn_minus)
+                ?? widget.FindViewById<View>(plus ? Resource.Id.btnPlus : Resource.Id.btnMinus)).PerformClick();
+        });
+
+        // Presses a widget's button and waits for the plot to show another image.
+        private void Changes(SidebarContentType panel, int id, bool plus = true)
+        {
+            var plot = Plot;
+            var old = _app.Run(() => plot.Data);
+            Press(panel, id, plus);
+            _app.WaitFor(() => plot.Data != null && plot.Data != old && !plot.Data.SequenceEqual(old), 30000);
+        }
+
+        // The settings of the live B-scan back to their defaults.
+        private void Defaults() => _app.Run(() =>
+        {
+            MainApplication.GlobalConfig.Reset();
+            MainApplication.CurrentBscan.Config.Reset();
+        });
+
         // A shot by the shot button (emulated data), waited for until the plot shows its image.
         private BscanView Shoot(Func<MeasureBscan> record)
         {
