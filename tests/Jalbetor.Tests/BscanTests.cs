@@ -32,6 +32,7 @@ namespace Jalbetor.Tests
                 CoreLibrary.AppSettings.Unit = CoreLibrary.MeasureUnit.Mm;
                 MainApplication.ConfigConnection.Type = ConfigConnectionType.Single;
             });
+            Defaults();
         }
 
         private MainActivity Main => _app.Main;
@@ -60,12 +61,7 @@ namespace Jalbetor.Tests
                     unit.Press(1);
                     _app.WaitFor(() => MainApplication.CurrentBscan.ReconstructedData != null, 60000);
                     _app.WaitFor(() => plot.Data != null && plot.Data != old, 30000);
-                    var (x, y) = _app.Run(() =>
-                    {
-                        var data = plot.Data;
-                        var i = Array.IndexOf(data, data.Max());
-                        return (i % plot.DataSize.Width, i / plot.DataSize.Width);
-                    });
+                    var (x, y) = Brightest(plot);
                     // The cursor set on the image's brightest pixel: the top bar shows where it is and how strong.
                     _app.Run(() => plot.UpdateCursors(x, y));
                     Assert.InRange(Bar("_xBarItem"), Reflector.X - 10, Reflector.X + 10);
@@ -90,18 +86,9 @@ namespace Jalbetor.Tests
             Developer(true);
             try
             {
-                _app.Run(() => MainApplication.CurrentBscan.ReconstructedData = null);
-                var shot = _app.Run(() => Page.FindViewById<Android.Views.View>(Resource.Id.shotBtn));
                 // The dumps load behind a loading indicator, with the shot button disabled until both are in.
-                _app.WaitFor(() => MainApplication.MatrixFakeData != null, 60000);
-                _app.WaitFor(() => shot.Visibility == Android.Views.ViewStates.Visible && shot.Enabled);
-                var plot = Plot;
-                var old = _app.Run(() => plot.Data);
-                _app.Run(() => shot.PerformClick());
-                _app.WaitFor(() => MainApplication.CurrentBscan.ReconstructedData != null, 60000);
-
-                Assert.Same(_app.Run(() => MainApplication.ArrayFakeData), _app.Run(() => MainApplication.CurrentBscan.RawData));
-                _app.WaitFor(() => plot.Data != null && plot.Data != old && plot.Data.Max() > 0, 30000);
+                Shoot(() => MainApplication.CurrentBscan);
+                Assert.Equal(_app.Run(() => MainApplication.ArrayFakeData), _app.Run(() => MainApplication.CurrentBscan.RawData));
             }
             finally
             {
@@ -138,11 +125,7 @@ namespace Jalbetor.Tests
 
                     var slices = _app.Run(() => MainApplication.CurrentCrack.Config.MatrixSliceCount);
                     Assert.Equal(SaftConfig.ImageWidth * SaftConfig.ImageHeight * slices, _app.Run(() => MainApplication.CurrentCrack.ReconstructedData.Length));
-                    var (x, y) = _app.Run(() =>
-                    {
-                        var i = Array.IndexOf(plot.Data, plot.Data.Max());
-                        return (i % plot.DataSize.Width, i / plot.DataSize.Width);
-                    });
+                    var (x, y) = Brightest(plot);
                     _app.Run(() => plot.UpdateCursors(x, y));
                     Assert.InRange(Bar("_xBarItem"), Reflector.X - 10, Reflector.X + 10);
                     Assert.InRange(Bar("_zBarItem"), Reflector.Depth - 10, Reflector.Depth + 10);
@@ -156,7 +139,7 @@ namespace Jalbetor.Tests
                 }
             }
         }
-    
+
         [Fact]
         public void EmulatedMatrixShot_InCrackMode_GivesTheSlices_AndTheSeekbarPicksTheRange()
         {
@@ -166,7 +149,7 @@ namespace Jalbetor.Tests
             try
             {
                 var plot = Shoot(() => MainApplication.CurrentCrack);
-                Assert.Same(_app.Run(() => MainApplication.MatrixFakeData), _app.Run(() => MainApplication.CurrentCrack.RawData));
+                Assert.Equal(_app.Run(() => MainApplication.MatrixFakeData), _app.Run(() => MainApplication.CurrentCrack.RawData));
                 var slices = _app.Run(() => MainApplication.CurrentCrack.Config.MatrixSliceCount);
                 Assert.Equal(SaftConfig.ImageWidth * SaftConfig.ImageHeight * slices, _app.Run(() => MainApplication.CurrentCrack.ReconstructedData.Length));
 
@@ -392,14 +375,16 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => plot.Data != null && plot.Data != old && !plot.Data.SequenceEqual(old), 30000);
         }
 
-        // The settings of the live B-scan back to their defaults.
+        // The live settings at their defaults (other tests change the cursor type, the matrix quality, ...).
         private void Defaults() => _app.Run(() =>
         {
             MainApplication.GlobalConfig.Reset();
             MainApplication.CurrentBscan.Config.Reset();
+            MainApplication.CurrentCrack.Config.Reset();
         });
 
-        // A shot by the shot button (emulated data), waited for until the plot shows its image.
+        // A shot by the shot button (emulated data, once loaded; a second load may still replace the arrays with equal ones),
+        // waited for until the plot shows its image.
         private BscanView Shoot(Func<MeasureBscan> record)
         {
             var shot = _app.Run(() => Page.FindViewById<View>(Resource.Id.shotBtn));
