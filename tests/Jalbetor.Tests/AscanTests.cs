@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
 using Android.Views;
+using Android.Widget;
 using Device;
 using Jalbetor.UI.Controls;
 using Jalbetor.UI.Pages;
@@ -58,6 +63,28 @@ namespace Jalbetor.Tests
 
         private short[] Trace() => _app.Run(() => Plot.Data.ToArray());
 
+        private View Sidebar => _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.AscanConfig));
+
+        // A long press on the sensor map's row (receiver row + 1).
+        private void Pick(int row) => _app.Run(() =>
+        {
+            var chart = Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable).Plot;
+            var px = chart.GetTransformer(MikePhil.Charting.Components.YAxis.AxisDependency.Left).GetPixelForValues(300, row + 0.5f);
+            chart.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, (float)px.X, (float)px.Y, 0));
+            chart.DispatchTouchEvent(MotionEvent.Obtain(0, 600, MotionEventActions.Up, (float)px.X, (float)px.Y, 0));
+        });
+
+        // Taps the value of a sensor widget, then a key of the pad that opens; returns the pad.
+        private PopupWindow Pad(int widgetId, int keyId) => _app.Run(() =>
+        {
+            Sidebar.FindViewById<View>(widgetId).FindViewById<View>(Resource.Id.txt_value).PerformClick();
+            var pad = ((List<PopupWindow>)typeof(PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Last();
+            pad.ContentView.FindViewById<View>(keyId).PerformClick();
+            return pad;
+        });
+
+        private string Shown(int widgetId) => _app.Run(() => Sidebar.FindViewById<View>(widgetId).FindViewById<TextView>(Resource.Id.txt_value).Text);
+
         [Fact]
         public void LiveAscan_ShowsTheReceiversTrace_AndTheTopBarTheGatedEcho()
         {
@@ -80,7 +107,7 @@ namespace Jalbetor.Tests
         // Taps the plus (or minus) button of an A-scan settings widget.
         private void Step(int widgetId, bool plus = true) => _app.Run(() =>
         {
-            var widget = Main.SidebarContent.GetContent(SidebarContentType.AscanConfig).FindViewById<View>(widgetId);
+            var widget = Sidebar.FindViewById<View>(widgetId);
             (widget.FindViewById<View>(plus ? Resource.Id.btn_plus : Resource.Id.btn_minus) ?? widget.FindViewById<View>(plus ? Resource.Id.btnPlus : Resource.Id.btnMinus)).PerformClick();
         });
 
@@ -119,13 +146,6 @@ namespace Jalbetor.Tests
         public void SensorMap_PickingARowSetsTheReceiver_AndTheTracesFollowIt()
         {
             _app.WaitFor(() => _unit.MeasuringState == 2 && Plot.Data.Any(v => v != 0), 30000);
-            void Pick(int row) => _app.Run(() =>
-            {
-                var chart = Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable).Plot;
-                var px = chart.GetTransformer(MikePhil.Charting.Components.YAxis.AxisDependency.Left).GetPixelForValues(300, row + 0.5f);
-                chart.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, (float)px.X, (float)px.Y, 0));
-                chart.DispatchTouchEvent(MotionEvent.Obtain(0, 600, MotionEventActions.Up, (float)px.X, (float)px.Y, 0));
-            });
             Pick(12);
             try
             {
@@ -210,6 +230,203 @@ namespace Jalbetor.Tests
                     Step(Resource.Id.algorithm);
                 while (MainApplication.ConfigAscan.StrobeSelection != ConfigAscanStrobe.None)
                     Step(Resource.Id.strobe);
+            }
+        }
+
+        [Fact]
+        public void SensorPads_SetTheReceiverAndTheTransmitter_AndIgnoreTheCurrentSensorsKey()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2, 30000);
+            try
+            {
+                // Key 11 of the 32-sensor pad is column 3 of row 2; key 3 of the 8-column pad fires column 3.
+                Assert.False(Pad(Resource.Id.rc, Resource.Id.btnTxt11).IsShowing);
+                Assert.False(Pad(Resource.Id.tr_quadro, Resource.Id.btnTxt3).IsShowing);
+                Assert.Equal((11, "3.2"), (MainApplication.ConfigAscan.Receiver, Shown(Resource.Id.rc)));
+                _app.WaitFor(() => _unit.QuadroTransmitter == 2);
+
+                var pad = Pad(Resource.Id.rc, Resource.Id.btnTxt11);
+                Assert.True(pad.IsShowing);
+                _app.Run(pad.Dismiss);
+            }
+            finally
+            {
+                Pad(Resource.Id.rc, Resource.Id.btnTxt1);
+                Pad(Resource.Id.tr_quadro, Resource.Id.btnTxt1);
+            }
+        }
+
+        [Fact]
+        public void AbsRepresentation_GatesMeasureTheRectifiedTrace()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2 && Plot.Data.Any(v => v != 0), 30000);
+            var trace = Trace();
+            var peak = Array.IndexOf(trace, trace.Max());
+            try
+            {
+                Step(Resource.Id.algorithm);
+                Assert.Equal(ConfigAscanAlgorithm.Front, MainApplication.ConfigAscan.AmplitudeAlgorithm);
+                // Gate 2 selected by a double tap, then centred on the echo 5 % below the baseline.
+                Touch(600, -50, 0, 50);
+                Touch(600, -50, 100, 150);
+                Touch(peak, -5, 1000, 1600);
+                Step(Resource.Id.representation);
+                Assert.Equal(ConfigAscanRepresentation.Abs, MainApplication.ConfigAscan.Representation);
+                // Its front is the first sample whose magnitude reaches the gate's level: here on a negative half-wave.
+                var gate = Plot.Strobe2;
+                var front = Enumerable.Range((int)gate.X0, (int)gate.X1 - (int)gate.X0)
+                    .First(i => Math.Abs(trace[i]) >= MathHelper.PercentToRawAmplitude(Math.Abs(gate.Y)));
+                Assert.True(trace[front] < 0);
+                _app.WaitFor(() => TopBar()[3] == front);
+                Assert.Equal(MathHelper.AmplitudeToDecibel(trace[front]), TopBar()[2], 3);
+            }
+            finally
+            {
+                while (MainApplication.ConfigAscan.Representation != ConfigAscanRepresentation.Normal)
+                    Step(Resource.Id.representation);
+                while (MainApplication.ConfigAscan.AmplitudeAlgorithm != ConfigAscanAlgorithm.Peak)
+                    Step(Resource.Id.algorithm);
+                while (MainApplication.ConfigAscan.StrobeSelection != ConfigAscanStrobe.None)
+                    Step(Resource.Id.strobe);
+            }
+        }
+
+        [DllImport("libGLESv2.so.2")]
+        private static extern void glReadPixels(int x, int y, int width, int height, int format, int type, byte[] pixels);
+
+        // The brightest grey of the sensor map as its GL surface last drew it.
+        private int Brightest()
+        {
+            var surface = _app.Run(() => Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable).Surface);
+            var pixels = new byte[surface.Width * surface.Height * 4];
+            var done = new ManualResetEventSlim();
+            surface.QueueEvent(() =>
+            {
+                glReadPixels(0, 0, surface.Width, surface.Height, 0x1908, 0x1401, pixels);
+                done.Set();
+            });
+            Assert.True(done.Wait(10000));
+            return pixels.Where((_, i) => i % 4 == 0).Max();
+        }
+
+        [Fact]
+        public void SoftwareGain_BrightensTheSensorMap()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2 && Brightest() > 0, 30000);
+            var before = Brightest();
+            Step(Resource.Id.software_gain);
+            Step(Resource.Id.software_gain);
+            try
+            {
+                Assert.Equal(2, MainApplication.ConfigAscan.SoftwareGain);
+                _app.WaitFor(() => Math.Abs(Brightest() - before * Math.Pow(10, 2 / 20.0)) < 4);
+            }
+            finally
+            {
+                Step(Resource.Id.software_gain, false);
+                Step(Resource.Id.software_gain, false);
+            }
+        }
+
+        [Fact]
+        public void TgcSwitch_HidesAndShowsTheTgcCurve()
+        {
+            bool CurveShown() => _app.Run(() => Plot.Plot.AxisRight.Enabled && Plot.Plot.Data.GetDataSetByIndex(1).Visible);
+            Step(Resource.Id.tgc);
+            try
+            {
+                Assert.True(CurveShown());
+                Step(Resource.Id.tgc_enable);
+                Assert.False(MainApplication.ConfigAscan.TGCEnable);
+                Assert.False(CurveShown());
+                Step(Resource.Id.tgc_enable);
+                Assert.True(CurveShown());
+            }
+            finally
+            {
+                Step(Resource.Id.tgc, false);
+                if (!MainApplication.ConfigAscan.TGCEnable)
+                    Step(Resource.Id.tgc_enable);
+            }
+        }
+
+        [Fact]
+        public void SensorMapSwitch_HidesAndShowsTheMap()
+        {
+            var map = _app.Run(() => Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable));
+            Step(Resource.Id.arable_view);
+            try
+            {
+                Assert.Equal((false, ViewStates.Gone), (MainApplication.ConfigAscan.ArableView, _app.Run(() => map.Visibility)));
+            }
+            finally
+            {
+                Step(Resource.Id.arable_view);
+            }
+            Assert.Equal(ViewStates.Visible, _app.Run(() => map.Visibility));
+        }
+
+        [Fact]
+        public void ViewGate_InDeveloperMode_IsTheRangeADoubleTapZoomsBackTo()
+        {
+            var gate = _app.Run(() => Sidebar.FindViewById<View>(Resource.Id.view_gate));
+            _app.DeveloperMode(true);
+            try
+            {
+                Assert.Equal(ViewStates.Visible, _app.Run(() => gate.Visibility));
+                Step(Resource.Id.view_gate);
+                // A double tap on no gate, with none selected, zooms the trace and the sensor map back to the view gate.
+                Touch(500, 0, 0, 50);
+                Touch(500, 0, 100, 150);
+                Assert.Equal((0f, 1536f), _app.Run(() => (Plot.VisualArea.Left, Plot.VisualArea.Right)));
+                Assert.Equal(1536f, _app.Run(() => Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable).VisualArea.Right));
+            }
+            finally
+            {
+                Step(Resource.Id.view_gate, false);
+                _app.DeveloperMode(false);
+            }
+            Assert.Equal(ViewStates.Gone, _app.Run(() => gate.Visibility));
+        }
+
+        [Fact]
+        public void Pair16x4_PadsAndMapPickAcrossBothUnits()
+        {
+            using var slave = CommsTests.StartUnit("127.0.7.2");
+            var connection = _app.Run(() => Main.PageContent.GetContent(PageContentType.Connection));
+            _app.DeveloperMode(true);
+            try
+            {
+                _app.Run(() =>
+                {
+                    MainApplication.ConfigConnection.Slave = new Classes.Connection { IP = slave.Address };
+                    connection.FindViewById(Resource.Id.type_double_horizontal).PerformClick();
+                });
+                _app.WaitFor(() => Main.ConnectionManager.IsConnected && _unit.MainState == 2 && slave.MainState == 4 && slave.MeasuringState == 2, 30000);
+                // The 16-column pad: column 10 is the slave's column 2. The 64-sensor pad: key "11.2" is sensor 27, on the slave.
+                Pad(Resource.Id.tr_quadro, Resource.Id.key10);
+                Pad(Resource.Id.rc, Resource.Id.single_hor_keyboard_sensor_27);
+                Assert.Equal((27, "11.2"), (MainApplication.ConfigAscan.Receiver, Shown(Resource.Id.rc)));
+                _app.WaitFor(() => _unit.QuadroTransmitter == -1 && slave.QuadroTransmitter == 1);
+                var expected = new short[4096];
+                Reflector.Fill(expected, 0, 1, Reflector.Column(9, 16), Reflector.Element(26, 16), slave.VectorLength, slave.Frequency, slave.Periods);
+                _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
+
+                // The sensor map has a row per element of the pair: row 40 is the slave's first column, third row.
+                Pick(40);
+                Assert.Equal(41, MainApplication.ConfigAscan.Receiver);
+                Reflector.Fill(expected, 0, 1, Reflector.Column(9, 16), Reflector.Element(40, 16), slave.VectorLength, slave.Frequency, slave.Periods);
+                _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
+            }
+            finally
+            {
+                _app.Run(() =>
+                {
+                    MainApplication.ConfigConnection.Slave = null;
+                    connection.FindViewById(Resource.Id.type_single).PerformClick();
+                });
+                _app.DeveloperMode(false);
+                _app.WaitFor(() => Main.ConnectionManager.IsConnected && _unit.MainState == 1, 30000);
             }
         }
 
