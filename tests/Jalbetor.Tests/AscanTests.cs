@@ -34,6 +34,8 @@ namespace Jalbetor.Tests
                 AppSettings.Mode = ModeOption.Ascan;
                 MainApplication.ConfigConnection.Type = ConfigConnectionType.Single;
                 MainApplication.ConfigConnection.Master = new Classes.Connection { IP = _unit.Address };
+                // A pick on the sensor map selects gate 1 (cursor mode): each test starts with no gate selected.
+                MainApplication.ConfigAscan.StrobeSelection = ConfigAscanStrobe.None;
             });
             _app.Relaunch();
             _app.WaitFor(() => Main.ConnectionManager.IsConnected, 30000);
@@ -228,6 +230,45 @@ namespace Jalbetor.Tests
             {
                 while (MainApplication.ConfigAscan.AmplitudeAlgorithm != ConfigAscanAlgorithm.Peak)
                     Step(Resource.Id.algorithm);
+                while (MainApplication.ConfigAscan.StrobeSelection != ConfigAscanStrobe.None)
+                    Step(Resource.Id.strobe);
+            }
+        }
+
+        [Fact]
+        public void Gates_PinchOnTheSelectedGateResizesIt_AndItsReadOut()
+        {
+            _app.WaitFor(() => _unit.MeasuringState == 2 && Plot.Data.Any(v => v != 0), 30000);
+            var trace = Trace();
+            var peak = Array.IndexOf(trace, trace.Max());
+            try
+            {
+                // Gate 1 selected, then centred 125 µs before the echo: 150 µs wide, it ends short of it.
+                Touch(175, 75, 0, 50);
+                Touch(175, 75, 100, 150);
+                Touch(peak - 125, 20, 1000, 1600);
+                Assert.Equal(0, TopBar()[1]);
+                // Two fingers on it, spread to twice their distance: the gate doubles about its centre and reaches the echo.
+                _app.Run(() =>
+                {
+                    var chart = Plot.Plot;
+                    var centre = chart.GetTransformer(MikePhil.Charting.Components.YAxis.AxisDependency.Left).GetPixelForValues(peak - 125, 20);
+                    var (x, y) = ((float)centre.X, (float)centre.Y);
+                    MotionEvent Fingers(MotionEventActions action, long time, float half) => MotionEvent.Obtain(3000, time, action, 2,
+                        new[] { new MotionEvent.PointerProperties { Id = 0 }, new MotionEvent.PointerProperties { Id = 1 } },
+                        new[] { new MotionEvent.PointerCoords { X = x - half, Y = y }, new MotionEvent.PointerCoords { X = x + half, Y = y } }, 0, 0, 1, 1, 0, 0, 0, 0);
+                    chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3000, MotionEventActions.Down, x - 50, y, 0));
+                    chart.DispatchTouchEvent(Fingers(MotionEventActions.Pointer2Down, 3010, 50));
+                    chart.DispatchTouchEvent(Fingers(MotionEventActions.Move, 3050, 100));
+                    chart.DispatchTouchEvent(Fingers(MotionEventActions.Move, 3100, 200));
+                    chart.DispatchTouchEvent(Fingers(MotionEventActions.Pointer2Up, 3150, 200));
+                    chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3200, MotionEventActions.Up, x - 200, y, 0));
+                });
+                Assert.Equal(300, _app.Run(() => Plot.Strobe1.X1 - Plot.Strobe1.X0), 2);
+                _app.WaitFor(() => TopBar()[1] == peak);
+            }
+            finally
+            {
                 while (MainApplication.ConfigAscan.StrobeSelection != ConfigAscanStrobe.None)
                     Step(Resource.Id.strobe);
             }
