@@ -235,6 +235,30 @@ namespace Jalbetor.Tests
             }
         }
 
+        // Two fingers down about (x, y), 100 px apart, then spread to 200 and 400 px apart.
+        private static void Pinch(View chart, float x, float y)
+        {
+            MotionEvent Fingers(MotionEventActions action, long time, float half) => MotionEvent.Obtain(3000, time, action, 2,
+                new[] { new MotionEvent.PointerProperties { Id = 0 }, new MotionEvent.PointerProperties { Id = 1 } },
+                new[] { new MotionEvent.PointerCoords { X = x - half, Y = y }, new MotionEvent.PointerCoords { X = x + half, Y = y } }, 0, 0, 1, 1, 0, 0, 0, 0);
+            chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3000, MotionEventActions.Down, x - 50, y, 0));
+            chart.DispatchTouchEvent(Fingers(MotionEventActions.Pointer2Down, 3010, 50));
+            chart.DispatchTouchEvent(Fingers(MotionEventActions.Move, 3050, 100));
+            chart.DispatchTouchEvent(Fingers(MotionEventActions.Move, 3100, 200));
+            chart.DispatchTouchEvent(Fingers(MotionEventActions.Pointer2Up, 3150, 200));
+            chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3200, MotionEventActions.Up, x - 200, y, 0));
+        }
+
+        [Fact]
+        public void Zoom_PinchOnTheSensorMapZoomsTheTraceWithIt()
+        {
+            var map = _app.Run(() => Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable));
+            _app.Run(() => Pinch(map.Plot, map.Plot.Width / 2f, map.Plot.Height / 2f));
+            var area = _app.Run(() => map.VisualArea);
+            Assert.InRange(area.Width(), 502, 522);
+            Assert.Equal((area.Left, area.Right), _app.Run(() => (Plot.VisualArea.Left, Plot.VisualArea.Right)));
+        }
+
         [Fact]
         public void Gates_PinchOnTheSelectedGateResizesIt_AndItsReadOut()
         {
@@ -251,18 +275,8 @@ namespace Jalbetor.Tests
                 // Two fingers on it, spread to twice their distance: the gate doubles about its centre and reaches the echo.
                 _app.Run(() =>
                 {
-                    var chart = Plot.Plot;
-                    var centre = chart.GetTransformer(MikePhil.Charting.Components.YAxis.AxisDependency.Left).GetPixelForValues(peak - 125, 20);
-                    var (x, y) = ((float)centre.X, (float)centre.Y);
-                    MotionEvent Fingers(MotionEventActions action, long time, float half) => MotionEvent.Obtain(3000, time, action, 2,
-                        new[] { new MotionEvent.PointerProperties { Id = 0 }, new MotionEvent.PointerProperties { Id = 1 } },
-                        new[] { new MotionEvent.PointerCoords { X = x - half, Y = y }, new MotionEvent.PointerCoords { X = x + half, Y = y } }, 0, 0, 1, 1, 0, 0, 0, 0);
-                    chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3000, MotionEventActions.Down, x - 50, y, 0));
-                    chart.DispatchTouchEvent(Fingers(MotionEventActions.Pointer2Down, 3010, 50));
-                    chart.DispatchTouchEvent(Fingers(MotionEventActions.Move, 3050, 100));
-                    chart.DispatchTouchEvent(Fingers(MotionEventActions.Move, 3100, 200));
-                    chart.DispatchTouchEvent(Fingers(MotionEventActions.Pointer2Up, 3150, 200));
-                    chart.DispatchTouchEvent(MotionEvent.Obtain(3000, 3200, MotionEventActions.Up, x - 200, y, 0));
+                    var centre = Plot.Plot.GetTransformer(MikePhil.Charting.Components.YAxis.AxisDependency.Left).GetPixelForValues(peak - 125, 20);
+                    Pinch(Plot.Plot, (float)centre.X, (float)centre.Y);
                 });
                 Assert.Equal(300, _app.Run(() => Plot.Strobe1.X1 - Plot.Strobe1.X0), 2);
                 _app.WaitFor(() => TopBar()[1] == peak);
