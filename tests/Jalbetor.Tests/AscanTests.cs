@@ -445,7 +445,7 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
-        public void Pair16x4_PadsAndMapPickAcrossBothUnits()
+        public void Pair16x4_PadsAndMapPickTransmittersAndReceiversAcrossBothUnits()
         {
             using var slave = CommsTests.StartUnit("127.0.7.2");
             var connection = _app.Run(() => Main.PageContent.GetContent(PageContentType.Connection));
@@ -472,9 +472,17 @@ namespace Jalbetor.Tests
                 Assert.Equal(41, MainApplication.ConfigAscan.Receiver);
                 Reflector.Fill(expected, 0, 1, Reflector.Column(9, 16), Reflector.Element(40, 16), slave.VectorLength, slave.Frequency, slave.Periods);
                 _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
+
+                // Matrix mode: the 64-sensor pad picks the single transmitter, sensor 27 on the slave.
+                Step(Resource.Id.measurement_mode);
+                Pad(Resource.Id.tr_single, Resource.Id.single_hor_keyboard_sensor_27);
+                Reflector.Fill(expected, 0, 1, Reflector.Element(26, 16), Reflector.Element(40, 16), slave.VectorLength, slave.Frequency, slave.Periods);
+                _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
             }
             finally
             {
+                if (MainApplication.CurrentConfig.MeasurementMode == Ogl.Compute.ConfigMeasurementMode.Matrix)
+                    Step(Resource.Id.measurement_mode, false);
                 _app.Run(() =>
                 {
                     MainApplication.ConfigConnection.Slave = null;
