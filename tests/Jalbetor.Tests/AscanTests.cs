@@ -300,6 +300,7 @@ namespace Jalbetor.Tests
                 Assert.Equal((11, "3.2"), (MainApplication.ConfigAscan.Receiver, Shown(Resource.Id.rc)));
                 _app.WaitFor(() => _unit.QuadroTransmitter == 2);
 
+                // The current sensor's key is off: the pad stays open.
                 var pad = Pad(Resource.Id.rc, Resource.Id.btnTxt11);
                 Assert.True(pad.IsShowing);
                 _app.Run(pad.Dismiss);
