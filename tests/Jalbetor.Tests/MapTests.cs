@@ -8,6 +8,8 @@ using Android.Views;
 using Jalbetor.Classes;
 using Jalbetor.UI;
 using Jalbetor.UI.Controls;
+using Jalbetor.UI.Pages;
+using Jalbetor.UI.Plots;
 using Jalbetor.Utils;
 using Xunit;
 
@@ -126,6 +128,36 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => !Map.HasItem(2, 1));
             Assert.True(_app.Run(() => Map.HasItem(1, 1)));
             Assert.False(Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1")));
+        }
+
+        /// <summary>The B-scan page's plot.</summary>
+        private BscanView Plot => _app.Run(() => (BscanView)typeof(BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Main.PageContent.GetContent(PageContentType.Bscan)));
+
+        /// <summary>One finger on the map chart at a cell's place, down at one time and up at another (ms).</summary>
+        private void Touch(MapView view, int cellX, int cellY, long down, long up) => _app.Run(() =>
+        {
+            var point = view.Plot.GetPixelForValues(cellX, cellY, MikePhil.Charting.Components.YAxis.AxisDependency.Left);
+            view.Plot.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, (float)point.X, (float)point.Y, 0));
+            view.Plot.DispatchTouchEvent(MotionEvent.Obtain(down, up, MotionEventActions.Up, (float)point.X, (float)point.Y, 0));
+        });
+
+        [Fact]
+        public void MapViewTouchMovesTheCursor_AndThePageLoadsThatCell()
+        {
+            Shot();
+            Shot();
+            var plot = Plot;
+            _app.WaitFor(() => plot.Data == null);
+            var view = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map).FindViewById<MapView>(Resource.Id.map_widget));
+            // The map view sits under a layout weight, which the stand-in gives no size.
+            _app.Run(() => view.Layout(0, 0, 600, 600));
+
+            // A long press enters cursor mode, then a tap sets the cursor on the cell tapped.
+            Touch(view, 3, 1, 0, 600);
+            Touch(view, 1, 1, 5000, 5050);
+            _app.WaitFor(() => (Map.CursorX, Map.CursorY) == (1, 1));
+            _app.WaitFor(() => plot.Data != null && plot.Data.Max() > 0, 30000);
         }
 
         [Fact]
