@@ -28,6 +28,7 @@ namespace Jalbetor.Tests
             {
                 AppSettings.LicenseType = LicenseType.SW1;
                 AppSettings.Mode = ModeOption.Map;
+                CoreLibrary.AppSettings.Unit = CoreLibrary.MeasureUnit.Mm;
                 MainApplication.ConfigUI.EmulateData = true;
                 MainApplication.CurrentMap.Clear();
                 MainApplication.CurrentMap.Config.ProjectionType = ConfigProjectionView.BScan;
@@ -158,6 +159,53 @@ namespace Jalbetor.Tests
             Touch(view, 1, 1, 5000, 5050);
             _app.WaitFor(() => (Map.CursorX, Map.CursorY) == (1, 1));
             _app.WaitFor(() => plot.Data != null && plot.Data.Max() > 0, 30000);
+        }
+
+        /// <summary>Presses a button of a widget of the acquisition settings panel.</summary>
+        private void Press(int widget, int button, int times = 1) => _app.Run(() =>
+        {
+            for (var i = 0; i < times; i++)
+                Main.SidebarContent.GetContent(SidebarContentType.BscanConfig).FindViewById<View>(widget).FindViewById<View>(button).PerformClick();
+        });
+
+        [Fact]
+        public void MapSettings_SetStepsDirectionGridAndSize_AndThePanelShowsThem()
+        {
+            var panel = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map));
+            string Label(int id) => _app.Run(() => panel.FindViewById<TextView>(id).Text);
+            Press(Resource.Id.mapStepX, Resource.Id.btn_plus);
+            Press(Resource.Id.mapStepY, Resource.Id.btn_minus);
+            Press(Resource.Id.mapSizeX, Resource.Id.btn_plus, 3);
+            Press(Resource.Id.mapSizeY, Resource.Id.btn_plus);
+            Press(Resource.Id.mapDirection, Resource.Id.btnPlus);
+            Assert.Equal((105, 95, 3, 1, ConfigMapDirection.Down), _app.Run(() => (Map.Config.StepX, Map.Config.StepY, Map.Config.SizeX, Map.Config.SizeY, Map.Config.ShotDirection)));
+            Assert.Equal(("105", "95"), (Label(Resource.Id.step_x_label), Label(Resource.Id.step_y_label)));
+            Assert.Equal(ViewStates.Visible, _app.Run(() => panel.FindViewById(Resource.Id.dir_y_icon).Visibility));
+
+            // A horizontal grid takes only sideways shots: the direction turns to Right.
+            Press(Resource.Id.mapGrid, Resource.Id.btnPlus, 2);
+            Assert.Equal((ConfigMapGrid.Horizontal, ConfigMapDirection.Right), _app.Run(() => (Map.Config.GridType, Map.Config.ShotDirection)));
+            Assert.Equal(ViewStates.Visible, _app.Run(() => panel.FindViewById(Resource.Id.dir_x_icon).Visibility));
+        }
+
+        [Fact]
+        public void HardwareSetting_ClearsTheMap_WhileItHoldsOneShot()
+        {
+            var cell = Shot();
+            var view = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map).FindViewById<MapView>(Resource.Id.map_widget));
+            Assert.Equal(1, _app.Run(() => view.Plot.Data.GetDataSetByIndex(1).EntryCount));
+            _app.WaitFor(() => Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, cell)));
+
+            Press(Resource.Id.configAnalogGain, Resource.Id.btn_plus);
+            Assert.Equal((0, 1, 1), _app.Run(() => (Map.Items.Count, Map.CursorX, Map.CursorY)));
+            Assert.Equal(0, _app.Run(() => view.Plot.Data.GetDataSetByIndex(1).EntryCount));
+            Assert.False(Directory.Exists(MeasureMap.DEFAULT_PATH));
+            Press(Resource.Id.configAnalogGain, Resource.Id.btn_minus);
+
+            // With two shots the hardware settings are locked, so nothing clears the map.
+            Shot();
+            Shot();
+            Assert.False(_app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.BscanConfig).FindViewById(Resource.Id.configAnalogGain).Enabled));
         }
 
         [Fact]
