@@ -29,6 +29,7 @@ namespace Jalbetor.Tests
                 AppSettings.LicenseType = LicenseType.SW1;
                 AppSettings.Mode = ModeOption.Map;
                 CoreLibrary.AppSettings.Unit = CoreLibrary.MeasureUnit.Mm;
+                AppSettings.Layout = ConfigLayout.RightHanded;
                 MainApplication.ConfigUI.EmulateData = true;
                 MainApplication.CurrentMap.Clear();
                 MainApplication.CurrentMap.Config.ProjectionType = ConfigProjectionView.BScan;
@@ -86,6 +87,14 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => !Map.Config.OfflineMode && Map.IsDefault);
         }
 
+        /// <summary>Waits for the alert and answers it.</summary>
+        private void Answer(bool yes)
+        {
+            _app.WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) is Alert alert && alert.IsShowing && alert.View != null);
+            _app.Run(() => ((Alert)Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View
+                .FindViewById<View>(yes ? Resource.Id.dialog_positive : Resource.Id.dialog_negative).PerformClick());
+        }
+
         private void TapRow(string name) => _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
 
         private (string Name, string Cell) SaveAs(params int[] keys)
@@ -115,6 +124,49 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
+        public void SwipingARowAsks_AndYesDeletesTheSavedMap()
+        {
+            var (name, _) = SaveAs(Resource.Id.keyboard_s_btn, Resource.Id.keyboard_w_btn);
+            var row = Rows().ToList().IndexOf(name);
+            // The stand-in gives the list and its rows no size of their own (layout weight, wrap_content).
+            _app.Run(() =>
+            {
+                List.LayoutParameters = new ViewGroup.LayoutParams(600, 1000);
+                for (var i = 0; i < List.ChildCount; i++) List.GetChildAt(i).SetMinimumHeight(100);
+            });
+            void Swipe() => _app.Run(() =>
+            {
+                var y = (List.GetChildAt(row).Top + List.GetChildAt(row).Bottom) / 2f;
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 500, y, 0));
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Move, 20, y, 0));
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 60, MotionEventActions.Up, 20, y, 0));
+            });
+
+            Swipe();
+            Answer(false);
+            Assert.Contains(name, Rows());
+            Swipe();
+            Answer(true);
+            Assert.DoesNotContain(name, Rows());
+            Assert.False(Directory.Exists(Folder(name)));
+        }
+
+        [Fact]
+        public void UnsavedMapIsOfferedAtTheNextStart_AndYesSavesIt()
+        {
+            Shot();
+            Shot();
+            _app.WaitFor(() => File.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1", "raw_data.bin")));
+            _app.Run(() => MainApplication.FirstMainLaunch = true);
+            _app.Relaunch();
+            Answer(true);
+
+            _app.WaitFor(() => Rows().Any(r => r.StartsWith("auto-saved_")));
+            var name = Rows().First(r => r.StartsWith("auto-saved_"));
+            Assert.True(File.Exists(Path.Combine(Folder(name), "1_1", "raw_data.bin")) && File.Exists(Path.Combine(Folder(name), "2_1", "raw_data.bin")));
+        }
+
+        [Fact]
         public void MapPanelArrowMovesTheCursor_AndDeleteRemovesThatCell()
         {
             Shot();
@@ -124,8 +176,7 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => (Map.CursorX, Map.CursorY) == (2, 1));
 
             _app.Run(() => panel.FindViewById<View>(Resource.Id.delete_btn).PerformClick());
-            _app.WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) is Alert alert && alert.IsShowing && alert.View != null);
-            _app.Run(() => ((Alert)Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View.FindViewById<View>(Resource.Id.dialog_positive).PerformClick());
+            Answer(true);
             _app.WaitFor(() => !Map.HasItem(2, 1));
             Assert.True(_app.Run(() => Map.HasItem(1, 1)));
             Assert.False(Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1")));
