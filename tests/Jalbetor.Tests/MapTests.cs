@@ -8,6 +8,8 @@ using Android.Views;
 using Jalbetor.Classes;
 using Jalbetor.UI;
 using Jalbetor.UI.Controls;
+using Jalbetor.UI.Pages;
+using Jalbetor.UI.Plots;
 using Jalbetor.Utils;
 using Xunit;
 
@@ -26,6 +28,8 @@ namespace Jalbetor.Tests
             {
                 AppSettings.LicenseType = LicenseType.SW1;
                 AppSettings.Mode = ModeOption.Map;
+                CoreLibrary.AppSettings.Unit = CoreLibrary.MeasureUnit.Mm;
+                AppSettings.Layout = ConfigLayout.RightHanded;
                 MainApplication.ConfigUI.EmulateData = true;
                 MainApplication.CurrentMap.Clear();
                 MainApplication.CurrentMap.Config.ProjectionType = ConfigProjectionView.BScan;
@@ -83,6 +87,14 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => !Map.Config.OfflineMode && Map.IsDefault);
         }
 
+        /// <summary>Waits for the alert and answers it.</summary>
+        private void Answer(bool yes)
+        {
+            _app.WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) is Alert alert && alert.IsShowing && alert.View != null);
+            _app.Run(() => ((Alert)Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View
+                .FindViewById<View>(yes ? Resource.Id.dialog_positive : Resource.Id.dialog_negative).PerformClick());
+        }
+
         private void TapRow(string name) => _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
 
         private (string Name, string Cell) SaveAs(params int[] keys)
@@ -112,6 +124,49 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
+        public void SwipingARowAsks_AndYesDeletesTheSavedMap()
+        {
+            var (name, _) = SaveAs(Resource.Id.keyboard_s_btn, Resource.Id.keyboard_w_btn);
+            var row = Rows().ToList().IndexOf(name);
+            // The stand-in gives the list and its rows no size of their own (layout weight, wrap_content).
+            _app.Run(() =>
+            {
+                List.LayoutParameters = new ViewGroup.LayoutParams(600, 1000);
+                for (var i = 0; i < List.ChildCount; i++) List.GetChildAt(i).SetMinimumHeight(100);
+            });
+            void Swipe() => _app.Run(() =>
+            {
+                var y = (List.GetChildAt(row).Top + List.GetChildAt(row).Bottom) / 2f;
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 500, y, 0));
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Move, 20, y, 0));
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 60, MotionEventActions.Up, 20, y, 0));
+            });
+
+            Swipe();
+            Answer(false);
+            Assert.Contains(name, Rows());
+            Swipe();
+            Answer(true);
+            Assert.DoesNotContain(name, Rows());
+            Assert.False(Directory.Exists(Folder(name)));
+        }
+
+        [Fact]
+        public void UnsavedMapIsOfferedAtTheNextStart_AndYesSavesIt()
+        {
+            Shot();
+            Shot();
+            _app.WaitFor(() => File.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1", "raw_data.bin")));
+            _app.Run(() => MainApplication.FirstMainLaunch = true);
+            _app.Relaunch();
+            Answer(true);
+
+            _app.WaitFor(() => Rows().Any(r => r.StartsWith("auto-saved_")));
+            var name = Rows().First(r => r.StartsWith("auto-saved_"));
+            Assert.True(File.Exists(Path.Combine(Folder(name), "1_1", "raw_data.bin")) && File.Exists(Path.Combine(Folder(name), "2_1", "raw_data.bin")));
+        }
+
+        [Fact]
         public void MapPanelArrowMovesTheCursor_AndDeleteRemovesThatCell()
         {
             Shot();
@@ -121,11 +176,87 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => (Map.CursorX, Map.CursorY) == (2, 1));
 
             _app.Run(() => panel.FindViewById<View>(Resource.Id.delete_btn).PerformClick());
-            _app.WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) is Alert alert && alert.IsShowing && alert.View != null);
-            _app.Run(() => ((Alert)Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View.FindViewById<View>(Resource.Id.dialog_positive).PerformClick());
+            Answer(true);
             _app.WaitFor(() => !Map.HasItem(2, 1));
             Assert.True(_app.Run(() => Map.HasItem(1, 1)));
             Assert.False(Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1")));
+        }
+
+        /// <summary>The B-scan page's plot.</summary>
+        private BscanView Plot => _app.Run(() => (BscanView)typeof(BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Main.PageContent.GetContent(PageContentType.Bscan)));
+
+        /// <summary>One finger on the map chart at a cell's place, down at one time and up at another (ms).</summary>
+        private void Touch(MapView view, int cellX, int cellY, long down, long up) => _app.Run(() =>
+        {
+            var point = view.Plot.GetPixelForValues(cellX, cellY, MikePhil.Charting.Components.YAxis.AxisDependency.Left);
+            view.Plot.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, (float)point.X, (float)point.Y, 0));
+            view.Plot.DispatchTouchEvent(MotionEvent.Obtain(down, up, MotionEventActions.Up, (float)point.X, (float)point.Y, 0));
+        });
+
+        [Fact]
+        public void MapViewTouchMovesTheCursor_AndThePageLoadsThatCell()
+        {
+            Shot();
+            Shot();
+            var plot = Plot;
+            _app.WaitFor(() => plot.Data == null);
+            var view = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map).FindViewById<MapView>(Resource.Id.map_widget));
+            // The map view sits under a layout weight, which the stand-in gives no size.
+            _app.Run(() => view.Layout(0, 0, 600, 600));
+
+            // A long press enters cursor mode, then a tap sets the cursor on the cell tapped.
+            Touch(view, 3, 1, 0, 600);
+            Touch(view, 1, 1, 5000, 5050);
+            _app.WaitFor(() => (Map.CursorX, Map.CursorY) == (1, 1));
+            _app.WaitFor(() => plot.Data != null && plot.Data.Max() > 0, 30000);
+        }
+
+        /// <summary>Presses a button of a widget of the acquisition settings panel.</summary>
+        private void Press(int widget, int button, int times = 1) => _app.Run(() =>
+        {
+            for (var i = 0; i < times; i++)
+                Main.SidebarContent.GetContent(SidebarContentType.BscanConfig).FindViewById<View>(widget).FindViewById<View>(button).PerformClick();
+        });
+
+        [Fact]
+        public void MapSettings_SetStepsDirectionGridAndSize_AndThePanelShowsThem()
+        {
+            var panel = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map));
+            string Label(int id) => _app.Run(() => panel.FindViewById<TextView>(id).Text);
+            Press(Resource.Id.mapStepX, Resource.Id.btn_plus);
+            Press(Resource.Id.mapStepY, Resource.Id.btn_minus);
+            Press(Resource.Id.mapSizeX, Resource.Id.btn_plus, 3);
+            Press(Resource.Id.mapSizeY, Resource.Id.btn_plus);
+            Press(Resource.Id.mapDirection, Resource.Id.btnPlus);
+            Assert.Equal((105, 95, 3, 1, ConfigMapDirection.Down), _app.Run(() => (Map.Config.StepX, Map.Config.StepY, Map.Config.SizeX, Map.Config.SizeY, Map.Config.ShotDirection)));
+            Assert.Equal(("105", "95"), (Label(Resource.Id.step_x_label), Label(Resource.Id.step_y_label)));
+            Assert.Equal(ViewStates.Visible, _app.Run(() => panel.FindViewById(Resource.Id.dir_y_icon).Visibility));
+
+            // A horizontal grid takes only sideways shots: the direction turns to Right.
+            Press(Resource.Id.mapGrid, Resource.Id.btnPlus, 2);
+            Assert.Equal((ConfigMapGrid.Horizontal, ConfigMapDirection.Right), _app.Run(() => (Map.Config.GridType, Map.Config.ShotDirection)));
+            Assert.Equal(ViewStates.Visible, _app.Run(() => panel.FindViewById(Resource.Id.dir_x_icon).Visibility));
+        }
+
+        [Fact]
+        public void HardwareSetting_ClearsTheMap_WhileItHoldsOneShot()
+        {
+            var cell = Shot();
+            var view = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map).FindViewById<MapView>(Resource.Id.map_widget));
+            Assert.Equal(1, _app.Run(() => view.Plot.Data.GetDataSetByIndex(1).EntryCount));
+            _app.WaitFor(() => Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, cell)));
+
+            Press(Resource.Id.configAnalogGain, Resource.Id.btn_plus);
+            Assert.Equal((0, 1, 1), _app.Run(() => (Map.Items.Count, Map.CursorX, Map.CursorY)));
+            Assert.Equal(0, _app.Run(() => view.Plot.Data.GetDataSetByIndex(1).EntryCount));
+            Assert.False(Directory.Exists(MeasureMap.DEFAULT_PATH));
+            Press(Resource.Id.configAnalogGain, Resource.Id.btn_minus);
+
+            // With two shots the hardware settings are locked, so nothing clears the map.
+            Shot();
+            Shot();
+            Assert.False(_app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.BscanConfig).FindViewById(Resource.Id.configAnalogGain).Enabled));
         }
 
         [Fact]
