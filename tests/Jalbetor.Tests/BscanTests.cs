@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Android.Views;
 using Device;
 using Jalbetor.Classes;
 using Jalbetor.UI;
 using Jalbetor.UI.Pages;
 using Jalbetor.UI.Plots;
 using Jalbetor.Utils;
-using Android.Views;
 using MikePhil.Charting.Components;
 using Xunit;
 
