@@ -89,6 +89,9 @@ namespace Jalbetor.Tests
                 // The dumps load behind a loading indicator, with the shot button disabled until both are in.
                 Shoot(() => MainApplication.CurrentBscan);
                 Assert.Equal(_app.Run(() => MainApplication.ArrayFakeData), _app.Run(() => MainApplication.CurrentBscan.RawData));
+                // The array data is the measuring data too: the simulated velocity within 3 % and delay within 3 samples.
+                Assert.InRange(_app.Run(() => MainApplication.CurrentBscan.Velocity), Reflector.Velocity * 0.97f, Reflector.Velocity * 1.03f);
+                Assert.InRange(_app.Run(() => MainApplication.CurrentBscan.Delay), Reflector.Delay - 3, Reflector.Delay + 3);
             }
             finally
             {
