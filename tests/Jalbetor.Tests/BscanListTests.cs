@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.Support.V7.Widget;
+using Android.Views;
+using Android.Widget;
+using Jalbetor.Classes;
+using Jalbetor.UI;
+using Jalbetor.UI.Controls;
+using Jalbetor.UI.Pages;
+using Jalbetor.UI.Plots;
+using Jalbetor.Utils;
+using Xunit;
+
+namespace Jalbetor.Tests
+{
+    /// <summary>
+    /// The saved lists of B-scans and cracks from the start, behind the licence gate (SW1 stored); live shots come
+    /// from a stand-in unit on 127.0.11.x, and GL runs on Mesa.
+    /// </summary>
+    [Collection("App")]
+    public class BscanListTests
+    {
+        private readonly AppFixture _app;
+
+        public BscanListTests(AppFixture app)
+        {
+            _app = app;
+            _app.Run(() =>
+            {
+                AppSettings.LicenseType = LicenseType.SW1;
+                MainApplication.ConfigConnection.Type = ConfigConnectionType.Single;
+                MainApplication.CurrentBscan.Reset();
+                MainApplication.CurrentCrack.Reset();
+            });
+        }
+
+        private MainActivity Main => _app.Main;
+
+        private static MeasureBscan Record => AppSettings.Mode == ModeOption.Crack ? MainApplication.CurrentCrack : MainApplication.CurrentBscan;
+
+        /// <summary>Starts in the mode, then makes one live shot with a stand-in unit's button (as BscanTests does) and lets the unit go.</summary>
+        private void Shot(ModeOption mode, string address)
+        {
+            _app.Run(() =>
+            {
+                AppSettings.Mode = mode;
+                MainApplication.ConfigConnection.Master = new Connection { IP = address };
+            });
+            using (var unit = CommsTests.StartUnit(address))
+            {
+                _app.Relaunch();
+                try
+                {
+                    _app.WaitFor(() => Main.ConnectionManager.IsConnected && unit.MeasuringState != 0, 30000);
+                    _app.Run(() => Record.ReconstructedData = null);
+                    unit.Press(1);
+                    _app.WaitFor(() => Record.ReconstructedData != null, 60000);
+                }
+                finally
+                {
+                    _app.Run(() => MainApplication.ConfigConnection.Master = null);
+                    unit.Dispose();
+                    _app.WaitFor(() => !Main.ConnectionManager.IsConnected, 30000);
+                }
+            }
+        }
+
+        private View Sidebar => _app.Run(() => Main.SidebarContent.GetContent(AppSettings.Mode == ModeOption.Crack ? SidebarContentType.CrackList : SidebarContentType.BscanList));
+
+        private RecyclerView List => _app.Run(() => Sidebar.FindViewById<RecyclerView>(Resource.Id.list));
+
+        private void Click(int id) => _app.Run(() => Sidebar.FindViewById<View>(id).PerformClick());
+
+        private string[] Rows() => _app.Run(() => Enumerable.Range(0, List.GetAdapter().ItemCount)
+            .Select(i => List.FindViewHolderForAdapterPosition(i).ItemView.FindViewById<TextView>(Resource.Id.Text1).Text).ToArray());
+
+        /// <summary>The name keyboard showing, or null.</summary>
+        private static View Keyboard() =>
+            ((List<PopupWindow>) typeof(PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            .Select(p => p.ContentView).LastOrDefault(v => v.FindViewById(Resource.Id.keyboard_field) != null);
+
+        /// <summary>Puts the name in the name keyboard's field and presses Done.</summary>
+        private void Name(string name) => _app.Run(() =>
+        {
+            Keyboard().FindViewById<EditText>(Resource.Id.keyboard_field).Text = name;
+            Keyboard().FindViewById<View>(Resource.Id.keyboard_done_btn).PerformClick();
+        });
+
+        private static string Folder(string name) => Path.Combine(Path.GetDirectoryName(Record.FilePath), name);
+
+        /// <summary>Saves the live record under the name and waits for its row.</summary>
+        private void Save(string name)
+        {
+            Click(Resource.Id.saveBtn);
+            Name(name);
+            _app.WaitFor(() => Rows().Contains(name), 30000);
+        }
+
+        [Fact]
+        public void SaveWithAValidName_ListsTheBscan_AnEmptyOrInvalidNameIsRefused()
+        {
+            Shot(ModeOption.Bscan, "127.0.11.1");
+            Click(Resource.Id.saveBtn);
+            Name("   ");
+            Name("bad\0name");
+            Assert.NotNull(_app.Run(Keyboard));
+            Assert.Empty(Directory.GetDirectories(Path.GetDirectoryName(MeasureBscan.DEFAULT_PATH), "bad*"));
+
+            Name(" kept ");
+            _app.WaitFor(() => Rows().Contains("kept"), 30000);
+            Assert.Null(_app.Run(Keyboard));
+            foreach (var file in new[] { "config.json", "params.txt", "raw_data.bin", "vel_data.bin", "saft_data.bin" })
+                Assert.True(File.Exists(Path.Combine(Folder("kept"), file)), file);
+            // Saving a live record puts it back to live work, empty.
+            _app.WaitFor(() => Record.IsDefault && Record.RawData == null && !Record.Config.OfflineMode);
+        }
+    }
+}
