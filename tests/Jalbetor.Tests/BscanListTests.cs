@@ -117,5 +117,31 @@ namespace Jalbetor.Tests
             // Saving a live record puts it back to live work, empty.
             _app.WaitFor(() => Record.IsDefault && Record.RawData == null && !Record.Config.OfflineMode);
         }
+
+        private BscanView Plot => _app.Run(() => (BscanView) typeof(BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Main.PageContent.GetContent(PageContentType.Bscan)));
+
+        /// <summary>Where the image shown is brightest, or -1 while none is shown.</summary>
+        private int Brightest() => _app.Run(() => Plot.Data is float[] data ? Array.IndexOf(data, data.Max()) : -1);
+
+        private void TapRow(string name) => _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
+
+        [Fact]
+        public void OpenedCrack_IsShownOffline_FromItsFiles_AndNewGoesBackToLive()
+        {
+            Shot(ModeOption.Crack, "127.0.11.2");
+            _app.WaitFor(() => Brightest() >= 0, 30000);
+            var (live, raw) = (Brightest(), _app.Run(() => Record.RawData));
+            Save("crack one");
+            _app.WaitFor(() => Brightest() == -1);
+
+            TapRow("crack one");
+            _app.WaitFor(() => Record.Config.OfflineMode && Record.Name == "crack one" && Brightest() >= 0, 60000);
+            Assert.Equal(live, Brightest());
+            Assert.Equal(raw, _app.Run(() => Record.RawData));
+
+            Click(Resource.Id.newBtn);
+            _app.WaitFor(() => !Record.Config.OfflineMode && Record.IsDefault && Record.RawData == null);
+        }
     }
 }
