@@ -143,5 +143,23 @@ namespace Jalbetor.Tests
             Click(Resource.Id.newBtn);
             _app.WaitFor(() => !Record.Config.OfflineMode && Record.IsDefault && Record.RawData == null);
         }
+
+        [Fact]
+        public void RenameMovesTheOpenBscan_ItsFolderAndRow()
+        {
+            Shot(ModeOption.Bscan, "127.0.11.3");
+            Save("before");
+            TapRow("before");
+            _app.WaitFor(() => Record.Config.OfflineMode && Record.Name == "before", 60000);
+
+            Click(Resource.Id.renameBtn);
+            Assert.Equal("before", _app.Run(() => Keyboard().FindViewById<EditText>(Resource.Id.keyboard_field).Text));
+            Name("after");
+            Assert.Equal("after", _app.Run(() => Record.Name));
+            Assert.Contains("after", Rows());
+            Assert.DoesNotContain("before", Rows());
+            Assert.True(File.Exists(Path.Combine(Folder("after"), "raw_data.bin")) && !Directory.Exists(Folder("before")));
+            Assert.Equal(Path.Combine(Folder("after"), "reporting"), _app.Run(() => MainApplication.Report.BasePath));
+        }
     }
 }
