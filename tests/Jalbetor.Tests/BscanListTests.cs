@@ -21,7 +21,7 @@ namespace Jalbetor.Tests
     /// from a stand-in unit on 127.0.11.x, and GL runs on Mesa.
     /// </summary>
     [Collection("App")]
-    public class BscanListTests
+    public class BscanListTests : IDisposable
     {
         private readonly AppFixture _app;
 
@@ -36,6 +36,13 @@ namespace Jalbetor.Tests
                 MainApplication.CurrentCrack.Reset();
             });
         }
+
+        /// <summary>Both records back to live work, as the other test classes expect them.</summary>
+        public void Dispose() => _app.Run(() =>
+        {
+            MainApplication.CurrentBscan.Reset();
+            MainApplication.CurrentCrack.Reset();
+        });
 
         private MainActivity Main => _app.Main;
 
@@ -160,6 +167,47 @@ namespace Jalbetor.Tests
             Assert.DoesNotContain("before", Rows());
             Assert.True(File.Exists(Path.Combine(Folder("after"), "raw_data.bin")) && !Directory.Exists(Folder("before")));
             Assert.Equal(Path.Combine(Folder("after"), "reporting"), _app.Run(() => MainApplication.Report.BasePath));
+        }
+
+        /// <summary>A finger swipes the row toward the screen's edge (left, or right when left-handed); the list and rows get the sizes the stand-in leaves 0.</summary>
+        private void Swipe(string name)
+        {
+            _app.Run(() =>
+            {
+                List.LayoutParameters = new ViewGroup.LayoutParams(600, 1200);
+                for (var i = 0; i < List.ChildCount; i++) List.GetChildAt(i).SetMinimumHeight(100);
+            });
+            _app.Run(() =>
+            {
+                var row = List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView;
+                float x = List.Width / 2f, y = (row.Top + row.Bottom) / 2f, dx = List.Width * (AppSettings.Layout == ConfigLayout.LeftHanded ? 0.8f : -0.8f);
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Move, x + dx, y, 0));
+                List.DispatchTouchEvent(MotionEvent.Obtain(0, 60, MotionEventActions.Up, x + dx, y, 0));
+            });
+        }
+
+        /// <summary>Answers the alert showing: yes or no.</summary>
+        private void Answer(bool yes) => _app.Run(() => ((Alert) Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View
+            .FindViewById<View>(yes ? Resource.Id.dialog_positive : Resource.Id.dialog_negative).PerformClick());
+
+        [Fact]
+        public void SwipeDeletesTheCrack_OnlyAfterYes()
+        {
+            // What the record holds does not matter here: a few samples stand for a shot (a matrix shot takes long on Mesa).
+            _app.Run(() => AppSettings.Mode = ModeOption.Crack);
+            _app.Relaunch();
+            _app.Run(() => Record.RawData = Record.MeasureData = new float[16]);
+            Save("swiped");
+            Swipe("swiped");
+            Answer(false);
+            Assert.Contains("swiped", Rows());
+            Assert.True(Directory.Exists(Folder("swiped")));
+
+            Swipe("swiped");
+            Answer(true);
+            Assert.DoesNotContain("swiped", Rows());
+            Assert.False(Directory.Exists(Folder("swiped")));
         }
     }
 }
