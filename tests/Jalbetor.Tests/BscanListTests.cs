@@ -209,5 +209,22 @@ namespace Jalbetor.Tests
             Assert.DoesNotContain("swiped", Rows());
             Assert.False(Directory.Exists(Folder("swiped")));
         }
+
+        [Fact]
+        public void LeavingALiveBscanWithData_AutoSavesItOnYes()
+        {
+            Shot(ModeOption.Bscan, "127.0.11.5");
+            var bscans = Path.GetDirectoryName(MeasureBscan.DEFAULT_PATH);
+            var before = Directory.GetDirectories(bscans);
+            _app.Run(() => Main.FindViewById<View>(Resource.Id.statusBarModeCrack).PerformClick());
+            Answer(true);
+
+            var saved = Path.GetFileName(Directory.GetDirectories(bscans).Except(before).Single());
+            Assert.StartsWith("auto-saved_", saved);
+            Assert.True(File.Exists(Path.Combine(bscans, saved, "raw_data.bin")));
+            Assert.Null(_app.Run(() => MainApplication.CurrentBscan.RawData));
+            _app.Run(() => Main.FindViewById<View>(Resource.Id.statusBarModeBscan).PerformClick());
+            _app.WaitFor(() => Rows().Contains(saved));
+        }
     }
 }
