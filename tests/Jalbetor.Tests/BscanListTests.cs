@@ -84,16 +84,16 @@ namespace Jalbetor.Tests
         private string[] Rows() => _app.Run(() => Enumerable.Range(0, List.GetAdapter().ItemCount)
             .Select(i => List.FindViewHolderForAdapterPosition(i).ItemView.FindViewById<TextView>(Resource.Id.Text1).Text).ToArray());
 
-        /// <summary>The name keyboard showing, or null.</summary>
-        private static View Keyboard() =>
+        /// <summary>The name keyboard showing (the last of the stand-in's open popups that has one), or null.</summary>
+        internal static View NameKeyboard() =>
             ((List<PopupWindow>) typeof(PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
             .Select(p => p.ContentView).LastOrDefault(v => v.FindViewById(Resource.Id.keyboard_field) != null);
 
         /// <summary>Puts the name in the name keyboard's field and presses Done.</summary>
         private void Name(string name) => _app.Run(() =>
         {
-            Keyboard().FindViewById<EditText>(Resource.Id.keyboard_field).Text = name;
-            Keyboard().FindViewById<View>(Resource.Id.keyboard_done_btn).PerformClick();
+            NameKeyboard().FindViewById<EditText>(Resource.Id.keyboard_field).Text = name;
+            NameKeyboard().FindViewById<View>(Resource.Id.keyboard_done_btn).PerformClick();
         });
 
         private static string Folder(string name) => Path.Combine(Path.GetDirectoryName(Record.FilePath), name);
@@ -113,16 +113,20 @@ namespace Jalbetor.Tests
             Click(Resource.Id.saveBtn);
             Name("   ");
             Name("bad\0name");
-            Assert.NotNull(_app.Run(Keyboard));
+            Assert.NotNull(_app.Run(NameKeyboard));
             Assert.Empty(Directory.GetDirectories(Path.GetDirectoryName(MeasureBscan.DEFAULT_PATH), "bad*"));
 
             Name(" kept ");
             _app.WaitFor(() => Rows().Contains("kept"), 30000);
-            Assert.Null(_app.Run(Keyboard));
+            Assert.Null(_app.Run(NameKeyboard));
             foreach (var file in new[] { "config.json", "params.txt", "raw_data.bin", "vel_data.bin", "saft_data.bin" })
                 Assert.True(File.Exists(Path.Combine(Folder("kept"), file)), file);
             // Saving a live record puts it back to live work, empty.
             _app.WaitFor(() => Record.IsDefault && Record.RawData == null && !Record.Config.OfflineMode);
+            // A new start lists what storage holds, the working folder aside.
+            _app.Relaunch();
+            _app.WaitFor(() => Rows().Contains("kept"));
+            Assert.DoesNotContain("tmp", Rows());
         }
 
         private BscanView Plot => _app.Run(() => (BscanView) typeof(BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -160,7 +164,7 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => Record.Config.OfflineMode && Record.Name == "before", 60000);
 
             Click(Resource.Id.renameBtn);
-            Assert.Equal("before", _app.Run(() => Keyboard().FindViewById<EditText>(Resource.Id.keyboard_field).Text));
+            Assert.Equal("before", _app.Run(() => NameKeyboard().FindViewById<EditText>(Resource.Id.keyboard_field).Text));
             Name("after");
             Assert.Equal("after", _app.Run(() => Record.Name));
             Assert.Contains("after", Rows());
@@ -188,7 +192,7 @@ namespace Jalbetor.Tests
         }
 
         /// <summary>Answers the alert showing: yes or no.</summary>
-        private void Answer(bool yes) => _app.Run(() => ((Alert) Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View
+        internal static void Answer(AppFixture app, bool yes) => app.Run(() => ((Alert) app.Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View
             .FindViewById<View>(yes ? Resource.Id.dialog_positive : Resource.Id.dialog_negative).PerformClick());
 
         [Fact]
@@ -200,12 +204,12 @@ namespace Jalbetor.Tests
             _app.Run(() => Record.RawData = Record.MeasureData = new float[16]);
             Save("swiped");
             Swipe("swiped");
-            Answer(false);
+            Answer(_app, false);
             Assert.Contains("swiped", Rows());
             Assert.True(Directory.Exists(Folder("swiped")));
 
             Swipe("swiped");
-            Answer(true);
+            Answer(_app, true);
             Assert.DoesNotContain("swiped", Rows());
             Assert.False(Directory.Exists(Folder("swiped")));
         }
@@ -217,7 +221,7 @@ namespace Jalbetor.Tests
             var bscans = Path.GetDirectoryName(MeasureBscan.DEFAULT_PATH);
             var before = Directory.GetDirectories(bscans);
             _app.Run(() => Main.FindViewById<View>(Resource.Id.statusBarModeCrack).PerformClick());
-            Answer(true);
+            Answer(_app, true);
 
             var saved = Path.GetFileName(Directory.GetDirectories(bscans).Except(before).Single());
             Assert.StartsWith("auto-saved_", saved);
@@ -225,6 +229,21 @@ namespace Jalbetor.Tests
             Assert.Null(_app.Run(() => MainApplication.CurrentBscan.RawData));
             _app.Run(() => Main.FindViewById<View>(Resource.Id.statusBarModeBscan).PerformClick());
             _app.WaitFor(() => Rows().Contains(saved));
+        }
+
+        [Fact]
+        public void NewOnALiveBscanWithData_DiscardsItOnlyAfterYes()
+        {
+            _app.Run(() => AppSettings.Mode = ModeOption.Bscan);
+            _app.Relaunch();
+            _app.Run(() => Record.RawData = Record.MeasureData = new float[16]);
+            Click(Resource.Id.newBtn);
+            Answer(_app, false);
+            Assert.NotNull(_app.Run(() => Record.RawData));
+
+            Click(Resource.Id.newBtn);
+            Answer(_app, true);
+            _app.WaitFor(() => Record.RawData == null && Record.IsDefault && !Record.Config.OfflineMode);
         }
     }
 }
