@@ -155,9 +155,19 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => !Record.Config.OfflineMode && Record.IsDefault && Record.RawData == null);
         }
 
-        [Fact]
-        public void RenameMovesTheOpenBscan_ItsFolderAndRow()
+        /// <summary>Starts live in the mode, the record holding a few samples where what it holds does not matter (a shot takes long on Mesa).</summary>
+        private void Samples(ModeOption mode)
         {
+            _app.Run(() => AppSettings.Mode = mode);
+            _app.Relaunch();
+            _app.Run(() => Record.RawData = Record.MeasureData = new float[16]);
+        }
+
+        [Fact]
+        public void RenameMovesTheOpenBscan_ItsFolderAndRow_OverAListedName()
+        {
+            Samples(ModeOption.Bscan);
+            Save("after");
             Shot(ModeOption.Bscan, "127.0.11.3");
             Save("before");
             TapRow("before");
@@ -167,9 +177,9 @@ namespace Jalbetor.Tests
             Assert.Equal("before", _app.Run(() => NameKeyboard().FindViewById<EditText>(Resource.Id.keyboard_field).Text));
             Name("after");
             Assert.Equal("after", _app.Run(() => Record.Name));
-            Assert.Contains("after", Rows());
+            Assert.Equal(1, Rows().Count(r => r == "after"));
             Assert.DoesNotContain("before", Rows());
-            Assert.True(File.Exists(Path.Combine(Folder("after"), "raw_data.bin")) && !Directory.Exists(Folder("before")));
+            Assert.True(File.Exists(Path.Combine(Folder("after"), "saft_data.bin")) && !Directory.Exists(Folder("before")));
             Assert.Equal(Path.Combine(Folder("after"), "reporting"), _app.Run(() => MainApplication.Report.BasePath));
         }
 
@@ -198,10 +208,7 @@ namespace Jalbetor.Tests
         [Fact]
         public void SwipeDeletesTheCrack_OnlyAfterYes()
         {
-            // What the record holds does not matter here: a few samples stand for a shot (a matrix shot takes long on Mesa).
-            _app.Run(() => AppSettings.Mode = ModeOption.Crack);
-            _app.Relaunch();
-            _app.Run(() => Record.RawData = Record.MeasureData = new float[16]);
+            Samples(ModeOption.Crack);
             Save("swiped");
             Swipe("swiped");
             Answer(_app, false);
@@ -234,9 +241,7 @@ namespace Jalbetor.Tests
         [Fact]
         public void NewOnALiveBscanWithData_DiscardsItOnlyAfterYes()
         {
-            _app.Run(() => AppSettings.Mode = ModeOption.Bscan);
-            _app.Relaunch();
-            _app.Run(() => Record.RawData = Record.MeasureData = new float[16]);
+            Samples(ModeOption.Bscan);
             Click(Resource.Id.newBtn);
             Answer(_app, false);
             Assert.NotNull(_app.Run(() => Record.RawData));

@@ -360,8 +360,12 @@ namespace Jalbetor.UI.Sidebars
                 // Check if Bscans contain the new name and remove it
                 int otherPos = _listAdapter.GetItemPosition(text);
                 // A row already holding the target name is removed, so two rows never show the
-                // same name; a removed row above the renamed one would shift pos.
-                if (otherPos != -1) _listAdapter.RemoveItem(otherPos);
+                // same name; a removed row above the renamed one shifts pos.
+                if (otherPos != -1 && otherPos != pos)
+                {
+                    _listAdapter.RemoveItem(otherPos);
+                    if (otherPos < pos) pos--;
+                }
                 // Perform renaming
                 bscan.Rename(text);
                 item.Name = text;
