@@ -292,7 +292,7 @@ namespace Jalbetor.Tests
                 Assert.Equal(16, Bar("_colorGainBarItem"));
                 // Reconstruction settings and the zoom and pan: the image is computed again, and differs.
                 Changes(SidebarContentType.BscanConfig, Resource.Id.configFilterBandwidth, false);
-                // (the set velocity and delay, not those measured on this data, place the surface wave that compensation removes)
+                // (switched to the set velocity, so that the velocity value takes effect)
                 Press(SidebarContentType.BscanConfig, Resource.Id.configUsingVelocity);
                 Changes(SidebarContentType.BscanConfig, Resource.Id.configVelocity);
                 Changes(SidebarContentType.BscanConfig, Resource.Id.configSurfaceCompensation);
