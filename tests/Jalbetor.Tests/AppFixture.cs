@@ -103,6 +103,18 @@ namespace Jalbetor.Tests
                 Main.ConfigManager.ToggleDeveloperMode(Main);
         });
 
+        /// <summary>The popups showing, oldest first (the stand-in's own list).</summary>
+        public static List<Android.Widget.PopupWindow> Popups() =>
+            (List<Android.Widget.PopupWindow>) typeof(Android.Widget.PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        /// <summary>Waits for the alert and answers it: yes or no.</summary>
+        public void Answer(bool yes)
+        {
+            WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag(UI.Controls.Alert.TAG) is UI.Controls.Alert alert && alert.IsShowing && alert.View != null);
+            Run(() => ((UI.Controls.Alert) Main.SupportFragmentManager.FindFragmentByTag(UI.Controls.Alert.TAG)).View
+                .FindViewById(yes ? Resource.Id.dialog_positive : Resource.Id.dialog_negative).PerformClick());
+        }
+
         public void Dispose()
         {
         }

@@ -80,7 +80,7 @@ namespace Jalbetor.Tests
         private PopupWindow Pad(int widgetId, int keyId) => _app.Run(() =>
         {
             Sidebar.FindViewById<View>(widgetId).FindViewById<View>(Resource.Id.txt_value).PerformClick();
-            var pad = ((List<PopupWindow>)typeof(PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Last();
+            var pad = AppFixture.Popups().Last();
             pad.ContentView.FindViewById<View>(keyId).PerformClick();
             return pad;
         });

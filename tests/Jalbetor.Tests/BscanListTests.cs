@@ -86,7 +86,7 @@ namespace Jalbetor.Tests
 
         /// <summary>The name keyboard showing (the last of the stand-in's open popups that has one), or null.</summary>
         internal static View NameKeyboard() =>
-            ((List<PopupWindow>) typeof(PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            AppFixture.Popups()
             .Select(p => p.ContentView).LastOrDefault(v => v.FindViewById(Resource.Id.keyboard_field) != null);
 
         /// <summary>Puts the name in the name keyboard's field and presses Done.</summary>
@@ -201,22 +201,18 @@ namespace Jalbetor.Tests
             });
         }
 
-        /// <summary>Answers the alert showing: yes or no.</summary>
-        internal static void Answer(AppFixture app, bool yes) => app.Run(() => ((Alert) app.Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View
-            .FindViewById<View>(yes ? Resource.Id.dialog_positive : Resource.Id.dialog_negative).PerformClick());
-
         [Fact]
         public void SwipeDeletesTheCrack_OnlyAfterYes()
         {
             Samples(ModeOption.Crack);
             Save("swiped");
             Swipe("swiped");
-            Answer(_app, false);
+            _app.Answer(false);
             Assert.Contains("swiped", Rows());
             Assert.True(Directory.Exists(Folder("swiped")));
 
             Swipe("swiped");
-            Answer(_app, true);
+            _app.Answer(true);
             Assert.DoesNotContain("swiped", Rows());
             Assert.False(Directory.Exists(Folder("swiped")));
         }
@@ -228,7 +224,7 @@ namespace Jalbetor.Tests
             var bscans = Path.GetDirectoryName(MeasureBscan.DEFAULT_PATH);
             var before = Directory.GetDirectories(bscans);
             _app.Run(() => Main.FindViewById<View>(Resource.Id.statusBarModeCrack).PerformClick());
-            Answer(_app, true);
+            _app.Answer(true);
 
             var saved = Path.GetFileName(Directory.GetDirectories(bscans).Except(before).Single());
             Assert.StartsWith("auto-saved_", saved);
@@ -243,11 +239,11 @@ namespace Jalbetor.Tests
         {
             Samples(ModeOption.Bscan);
             Click(Resource.Id.newBtn);
-            Answer(_app, false);
+            _app.Answer(false);
             Assert.NotNull(_app.Run(() => Record.RawData));
 
             Click(Resource.Id.newBtn);
-            Answer(_app, true);
+            _app.Answer(true);
             _app.WaitFor(() => Record.RawData == null && Record.IsDefault && !Record.Config.OfflineMode);
         }
     }

@@ -62,7 +62,7 @@ namespace Jalbetor.Tests
         /// <summary>Types the letters on the name keyboard that the tap opened, then Done; returns the name typed.</summary>
         private string TypeName(params int[] keys) => _app.Run(() =>
         {
-            var shown = (List<PopupWindow>)typeof(PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var shown = AppFixture.Popups();
             var keyboard = shown.Last().ContentView;
             var field = keyboard.FindViewById<EditText>(Resource.Id.keyboard_field);
             field.Text = "";
@@ -85,14 +85,6 @@ namespace Jalbetor.Tests
 
             _app.Run(() => MapList.FindViewById<View>(Resource.Id.newBtn).PerformClick());
             _app.WaitFor(() => !Map.Config.OfflineMode && Map.IsDefault);
-        }
-
-        /// <summary>Waits for the alert and answers it.</summary>
-        private void Answer(bool yes)
-        {
-            _app.WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG) is Alert alert && alert.IsShowing && alert.View != null);
-            _app.Run(() => ((Alert)Main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View
-                .FindViewById<View>(yes ? Resource.Id.dialog_positive : Resource.Id.dialog_negative).PerformClick());
         }
 
         private void TapRow(string name) => _app.Run(() => List.FindViewHolderForAdapterPosition(Rows().ToList().IndexOf(name)).ItemView.PerformClick());
@@ -143,10 +135,10 @@ namespace Jalbetor.Tests
             });
 
             Swipe();
-            Answer(false);
+            _app.Answer(false);
             Assert.Contains(name, Rows());
             Swipe();
-            Answer(true);
+            _app.Answer(true);
             Assert.DoesNotContain(name, Rows());
             Assert.False(Directory.Exists(Folder(name)));
         }
@@ -159,7 +151,7 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => File.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1", "raw_data.bin")));
             _app.Run(() => MainApplication.FirstMainLaunch = true);
             _app.Relaunch();
-            Answer(true);
+            _app.Answer(true);
 
             _app.WaitFor(() => Rows().Any(r => r.StartsWith("auto-saved_")));
             var name = Rows().First(r => r.StartsWith("auto-saved_"));
@@ -176,7 +168,7 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => (Map.CursorX, Map.CursorY) == (2, 1));
 
             _app.Run(() => panel.FindViewById<View>(Resource.Id.delete_btn).PerformClick());
-            Answer(true);
+            _app.Answer(true);
             _app.WaitFor(() => !Map.HasItem(2, 1));
             Assert.True(_app.Run(() => Map.HasItem(1, 1)));
             Assert.False(Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1")));

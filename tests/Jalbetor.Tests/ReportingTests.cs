@@ -91,7 +91,7 @@ namespace Jalbetor.Tests
 
         /// <summary>The content of the report keyboard showing, or null.</summary>
         private static View Keyboard() =>
-            ((List<PopupWindow>) typeof(PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            AppFixture.Popups()
             .Select(p => p.ContentView).LastOrDefault(v => v.FindViewById(Resource.Id.field_title) != null);
 
         /// <summary>Fills the report keyboard showing and presses its enter key.</summary>
@@ -105,10 +105,6 @@ namespace Jalbetor.Tests
                 Click(Keyboard(), Resource.Id.btn_enter);
             });
         }
-
-        /// <summary>Answers the alert showing: yes or no.</summary>
-        private void Answer(bool yes) => _app.Run(() =>
-            Click(((Alert) _main.SupportFragmentManager.FindFragmentByTag(Alert.TAG)).View, yes ? Resource.Id.dialog_positive : Resource.Id.dialog_negative));
 
         private static string ImageFile(Bitmap.CompressFormat format, string name, int width, int height)
         {
@@ -208,10 +204,10 @@ namespace Jalbetor.Tests
             // The row goes away toward the screen's edge: left, or right when left-handed.
             var width = _app.Run(() => List.Width) * (AppSettings.Layout == ConfigLayout.LeftHanded ? -1 : 1);
             Touch(0, -0.8f * width, 0, 50);
-            Answer(false);
+            _app.Answer(false);
             Assert.Equal(new[] { "Alpha", "Beta" }, Titles());
             Touch(0, -0.8f * width, 0, 50);
-            Answer(true);
+            _app.Answer(true);
             Assert.Equal(new[] { "Beta" }, Titles());
             Assert.False(File.Exists(file));
             Assert.Equal(1, _app.Run(() => List.ChildCount));
@@ -223,10 +219,10 @@ namespace Jalbetor.Tests
             Seed("Alpha", "Beta");
             var folder = Report.BasePath;
             _app.Run(() => Click(Sidebar, Resource.Id.clearBtn));
-            Answer(false);
+            _app.Answer(false);
             Assert.Equal(2, Titles().Length);
             _app.Run(() => Click(Sidebar, Resource.Id.clearBtn));
-            Answer(true);
+            _app.Answer(true);
             Assert.Empty(Titles());
             Assert.False(Directory.Exists(folder));
             _app.WaitFor(() => List.ChildCount == 0);
