@@ -196,7 +196,7 @@ namespace Jalbetor.Tests
             var x = (peak % columns + 0.5f - area.Left) / (area.Right - area.Left) * image.Width;
             var y = image.Height - (peak / columns + 0.5f - area.Top) / (area.Bottom - area.Top) * image.Height;
 
-            // One frame drawn and read back on the view's GL thread (rows bottom first); its saturated (red) pixels.
+            // One frame drawn and read back on the view's GL thread (rows bottom first).
             var pixels = new byte[image.Width * image.Height * 4];
             var done = new ManualResetEventSlim();
             _app.Run(() => image.Render());
@@ -206,11 +206,15 @@ namespace Jalbetor.Tests
                 GL.ReadPixels(0, 0, image.Width, image.Height, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
             }, done.Set);
             Assert.True(done.Wait(30000));
-            var red = Enumerable.Range(0, pixels.Length / 4).Where(i => pixels[4 * i] > 220 && pixels[4 * i + 1] < 40 && pixels[4 * i + 2] < 40)
+            // The pixels of the peak's colour: table(clamp(value * gain, 0, 1)).
+            var colour = CoreLibrary.Classes.Spectrum.MakeColorSpectrum(256, SaftConfig.COLOR_TABLE)
+                .GetColor(data.Max() * CoreLibrary.Utils.MathHelper.GetCalculatedGain(_app.Run(() => MainApplication.CurrentConfig.ColorGain)));
+            var peaks = Enumerable.Range(0, pixels.Length / 4)
+                .Where(i => Math.Abs(pixels[4 * i] - colour.R) + Math.Abs(pixels[4 * i + 1] - colour.G) + Math.Abs(pixels[4 * i + 2] - colour.B) < 12)
                 .Select(i => (X: i % image.Width, Y: i / image.Width)).ToArray();
-            Assert.InRange(x, red.Min(p => p.X), red.Max(p => p.X));
-            Assert.InRange(y, red.Min(p => p.Y), red.Max(p => p.Y));
-            Assert.All(red, p => Assert.InRange(Math.Sqrt((p.X - x) * (p.X - x) + (p.Y - y) * (p.Y - y)), 0, 80));
+            Assert.InRange(x, peaks.Min(p => p.X), peaks.Max(p => p.X));
+            Assert.InRange(y, peaks.Min(p => p.Y), peaks.Max(p => p.Y));
+            Assert.All(peaks, p => Assert.InRange(Math.Sqrt((p.X - x) * (p.X - x) + (p.Y - y) * (p.Y - y)), 0, 80));
         }
 
         // Maps a GL buffer of 32-bit floats, or of integers.

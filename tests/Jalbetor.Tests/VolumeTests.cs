@@ -151,12 +151,9 @@ namespace Jalbetor.Tests
 
         /// <summary>Sends a touch to a view; several points give several fingers.</summary>
         private void Touch(View view, MotionEventActions action, long time, params (float X, float Y)[] fingers) => _app.Run(() =>
-        {
-            var e = MotionEvent.Obtain(0, time, action, fingers[0].X, fingers[0].Y, 0);
-            typeof(MotionEvent).GetField("_x", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(e, fingers.Select(f => f.X).ToArray());
-            typeof(MotionEvent).GetField("_y", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(e, fingers.Select(f => f.Y).ToArray());
-            view.DispatchTouchEvent(e);
-        });
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, time, action, fingers.Length,
+                fingers.Select((f, i) => new MotionEvent.PointerProperties { Id = i }).ToArray(),
+                fingers.Select(f => new MotionEvent.PointerCoords { X = f.X, Y = f.Y }).ToArray(), 0, 0, 1, 1, 0, 0, 0, 0)));
 
         private static bool Near(Matrix4 a, Matrix4 b) =>
             (a.Row0 - b.Row0).Length + (a.Row1 - b.Row1).Length + (a.Row2 - b.Row2).Length + (a.Row3 - b.Row3).Length < 1e-4;
