@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Android.Views;
-using Device;
 using Jalbetor.Classes;
 using Jalbetor.Ogl.Cameras;
 using Jalbetor.Ogl.Compute;
