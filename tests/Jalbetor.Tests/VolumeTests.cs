@@ -43,6 +43,9 @@ namespace Jalbetor.Tests
                 MainApplication.CurrentMap.Config.ShotDirection = ConfigMapDirection.None;
                 MainApplication.CurrentMap.Config.ProjectionType = ConfigProjectionView.BScan;
                 MainApplication.CurrentMap.Config.MeasurementMode = ConfigMeasurementMode.Matrix;
+                MainApplication.CurrentMap.Config.MatrixQuality = ConfigMatrixQualityMode.Normal;
+                // Each shot's reconstruction is saved with its record (RecordPeak reads it).
+                AppSettings.SaveReconstructedData = true;
                 MainApplication.Config3D.Reset();
                 MainApplication.Config3D.ShowMiniCube = false;
             });
