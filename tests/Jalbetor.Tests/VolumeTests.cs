@@ -111,8 +111,10 @@ namespace Jalbetor.Tests
         private Vector3 RecordPeak()
         {
             float[] data = null;
-            _app.WaitFor(() => MainApplication.CurrentMap.GetItem(1, 1, out data) != null, 30000);
-            var (i, w, h) = (Array.IndexOf(data, data.Max()), SaftConfig.ImageWidth, SaftConfig.ImageHeight);
+            var (w, h) = (SaftConfig.ImageWidth, SaftConfig.ImageHeight);
+            // Read once it is written in full (the save runs in the background).
+            _app.WaitFor(() => MainApplication.CurrentMap.GetItem(1, 1, out data) != null && data.Length == w * h * MainApplication.CurrentConfig.SliceCount, 30000);
+            var i = Array.IndexOf(data, data.Max());
             return new Vector3(i % w, i / w % h, i / w / h);
         }
 
