@@ -453,10 +453,13 @@ namespace Jalbetor.Tests
             _app.DeveloperMode(true);
             try
             {
+                // The type is chosen in Setup mode; back in A-scan mode the sensor map's surface is made again for the pair.
                 _app.Run(() =>
                 {
+                    Main.StatusBar.SelectMode(ModeOption.Setup);
                     MainApplication.ConfigConnection.Slave = new Classes.Connection { IP = slave.Address };
                     connection.FindViewById(Resource.Id.type_double_horizontal).PerformClick();
+                    Main.StatusBar.SelectMode(ModeOption.Ascan);
                 });
                 _app.WaitFor(() => Main.ConnectionManager.IsConnected && _unit.MainState == 2 && slave.MainState == 4 && slave.MeasuringState == 2, 30000);
                 // The 16-column pad: column 10 is the slave's column 2. The 64-sensor pad: key "11.2" is sensor 27, on the slave.
@@ -469,6 +472,9 @@ namespace Jalbetor.Tests
                 _app.WaitFor(() => Plot.Data.SequenceEqual(expected));
 
                 // The sensor map has a row per element of the pair: row 40 is the slave's first column, third row.
+                var image = _app.Run(() => Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable).Surface);
+                _app.WaitFor(() => (typeof(ArableImage).GetField("_dataBuffer", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(image) as Ogl.Buffers.StorageBufferObject)?.Size == 4096 * 64 * 4);
                 Pick(40);
                 Assert.Equal(41, MainApplication.ConfigAscan.Receiver);
                 Reflector.Fill(expected, 0, 1, Reflector.Column(9, 16), Reflector.Element(40, 16), slave.VectorLength, slave.Frequency, slave.Periods);
@@ -486,8 +492,10 @@ namespace Jalbetor.Tests
                     Step(Resource.Id.measurement_mode, false);
                 _app.Run(() =>
                 {
+                    Main.StatusBar.SelectMode(ModeOption.Setup);
                     MainApplication.ConfigConnection.Slave = null;
                     connection.FindViewById(Resource.Id.type_single).PerformClick();
+                    Main.StatusBar.SelectMode(ModeOption.Ascan);
                 });
                 _app.DeveloperMode(false);
                 _app.WaitFor(() => Main.ConnectionManager.IsConnected && _unit.MainState == 1, 30000);

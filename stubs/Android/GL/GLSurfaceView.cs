@@ -75,9 +75,12 @@ namespace Android.Opengl
             lock (_sync) { _events.Enqueue(action); Monitor.PulseAll(_sync); }
         }
 
+        /// <summary>
+        /// Pauses the GL thread and lets go of the surface: on resume the renderer gets OnSurfaceCreated again.
+        /// </summary>
         public virtual void OnPause()
         {
-            lock (_sync) { _paused = true; Monitor.PulseAll(_sync); }
+            lock (_sync) { _paused = true; _hasSurface = false; Monitor.PulseAll(_sync); }
         }
 
         public virtual void OnResume()
