@@ -216,6 +216,24 @@ namespace Jalbetor.Tests
         }
 
         [Fact]
+        public void Threshold_DropsTheFainterVoxels()
+        {
+            var plot = ShotOnVolume();
+            // Pixels not of the background (the first pixel's colour).
+            int Shown(byte[] frame) => Enumerable.Range(0, frame.Length / 4).Count(i => frame[4 * i] != frame[0] || frame[4 * i + 1] != frame[1] || frame[4 * i + 2] != frame[2]);
+            var before = Shown(Frame(plot));
+            try
+            {
+                _app.Run(() => ViewConfig.FindViewById<NumericUpDown>(Resource.Id.widget_config_view_threshold).Value = 50);
+                Assert.InRange(Shown(Frame(plot)), 1, before * 0.8);
+            }
+            finally
+            {
+                _app.Run(() => ViewConfig.FindViewById<NumericUpDown>(Resource.Id.widget_config_view_threshold).Value = 0);
+            }
+        }
+
+        [Fact]
         public void BoundingBoxAndMiniCubeSwitches_ShowAndHideThem()
         {
             var plot = ShotOnVolume();
