@@ -1,6 +1,5 @@
 // Stand-in for Java.Net.InetAddress: an IP address; names other than localhost are not looked up, and only loopback is ever reached.
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 
 namespace Java.Net
@@ -24,28 +23,22 @@ namespace Java.Net
             throw new UnknownHostException("Unable to resolve host \"" + host + "\"");
         }
 
-        /// <summary>Whether a loopback address answers in time: an ICMP echo, else (no ping allowed) a TCP probe of the echo port,
-        /// where a refusal also shows the host is up. Other addresses are never tried.</summary>
+        /// <summary>Whether a loopback address answers: a TCP probe of the echo port, where a refusal also shows the host is
+        /// up (what the platform does without the right to ping). On loopback the answer comes at once, well within the
+        /// timeout; other addresses are never tried.</summary>
         public bool IsReachable(int timeout)
         {
             if (!IsLoopback) return false;
-            timeout = System.Math.Max(1, timeout);
-            try
+            using (var socket = new Socket(_address.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
             {
-                using (var ping = new Ping()) return ping.Send(_address, timeout).Status == IPStatus.Success;
-            }
-            catch (PingException)
-            {
-                using (var socket = new Socket(_address.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
+                try
                 {
-                    try
-                    {
-                        return socket.ConnectAsync(_address, 7).Wait(timeout);
-                    }
-                    catch (System.AggregateException e) when (e.InnerException is SocketException se)
-                    {
-                        return se.SocketErrorCode == SocketError.ConnectionRefused;
-                    }
+                    socket.Connect(_address, 7);
+                    return true;
+                }
+                catch (SocketException e)
+                {
+                    return e.SocketErrorCode == SocketError.ConnectionRefused;
                 }
             }
         }
