@@ -103,6 +103,21 @@ namespace Jalbetor.Tests
                 Main.ConfigManager.ToggleDeveloperMode(Main);
         });
 
+        /// <summary>One frame of a GL view, read back on its GL thread (RGBA, bottom row first): drawn anew, or as it last drew it.</summary>
+        public static byte[] Frame<T>(T view, bool draw = true, int milliseconds = 30000) where T : Android.Opengl.GLSurfaceView, Android.Opengl.GLSurfaceView.IRenderer
+        {
+            var pixels = new byte[view.Width * view.Height * 4];
+            var done = new ManualResetEventSlim();
+            view.QueueEvent(() =>
+            {
+                if (draw) view.OnDrawFrame(null);
+                OpenTK.Graphics.ES31.GL.ReadPixels(0, 0, view.Width, view.Height, OpenTK.Graphics.ES31.PixelFormat.Rgba, OpenTK.Graphics.ES31.PixelType.UnsignedByte, pixels);
+                done.Set();
+            });
+            Assert.True(done.Wait(milliseconds));
+            return pixels;
+        }
+
         /// <summary>The popups showing, oldest first (the stand-in's own list).</summary>
         public static List<Android.Widget.PopupWindow> Popups() =>
             (List<Android.Widget.PopupWindow>) typeof(Android.Widget.PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

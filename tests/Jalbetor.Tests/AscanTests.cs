@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
-using System.Threading;
 using Android.Views;
 using Android.Widget;
 using Device;
@@ -347,21 +345,11 @@ namespace Jalbetor.Tests
             }
         }
 
-        [DllImport("libGLESv2.so.2")]
-        private static extern void glReadPixels(int x, int y, int width, int height, int format, int type, byte[] pixels);
-
         // The brightest grey of the sensor map as its GL surface last drew it.
         private int Brightest()
         {
             var surface = _app.Run(() => Page.FindViewById<ArableView>(Resource.Id.PageAscan_Arable).Surface);
-            var pixels = new byte[surface.Width * surface.Height * 4];
-            var done = new ManualResetEventSlim();
-            surface.QueueEvent(() =>
-            {
-                glReadPixels(0, 0, surface.Width, surface.Height, 0x1908, 0x1401, pixels);
-                done.Set();
-            });
-            Assert.True(done.Wait(10000));
+            var pixels = AppFixture.Frame(surface, draw: false, milliseconds: 10000);
             return pixels.Where((_, i) => i % 4 == 0).Max();
         }
 

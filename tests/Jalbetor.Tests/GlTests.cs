@@ -197,15 +197,8 @@ namespace Jalbetor.Tests
             var y = image.Height - (peak / columns + 0.5f - area.Top) / (area.Bottom - area.Top) * image.Height;
 
             // One frame drawn and read back on the view's GL thread (rows bottom first).
-            var pixels = new byte[image.Width * image.Height * 4];
-            var done = new ManualResetEventSlim();
             _app.Run(() => image.Render());
-            image.QueueEvent(() =>
-            {
-                image.OnDrawFrame(null);
-                GL.ReadPixels(0, 0, image.Width, image.Height, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
-            }, done.Set);
-            Assert.True(done.Wait(30000));
+            var pixels = AppFixture.Frame(image);
             // The pixels of the peak's colour: table(clamp(value * gain, 0, 1)).
             var colour = CoreLibrary.Classes.Spectrum.MakeColorSpectrum(256, SaftConfig.COLOR_TABLE)
                 .GetColor(data.Max() * CoreLibrary.Utils.MathHelper.GetCalculatedGain(_app.Run(() => MainApplication.CurrentConfig.ColorGain)));

@@ -87,16 +87,8 @@ namespace Jalbetor.Tests
         /// <summary>Draws one frame on the view's GL thread and reads it back (RGBA, bottom row first).</summary>
         private static byte[] Frame(VolumeImage plot)
         {
-            var pixels = new byte[plot.Width * plot.Height * 4];
-            var done = new ManualResetEventSlim();
             plot.Render();
-            plot.QueueEvent(() =>
-            {
-                plot.OnDrawFrame(null);
-                GL.ReadPixels(0, 0, plot.Width, plot.Height, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
-            }, done.Set);
-            Assert.True(done.Wait(30000));
-            return pixels;
+            return AppFixture.Frame(plot);
         }
 
         /// <summary>Pixels (x, y from the bottom) of the given colour within a tolerance.</summary>
