@@ -96,6 +96,10 @@ namespace Jalbetor.Tests
             return Main;
         }
 
+        /// <summary>The B-scan page's plot.</summary>
+        public UI.Plots.BscanView BscanPlot => Run(() => (UI.Plots.BscanView) typeof(UI.Pages.BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Main.PageContent.GetContent(PageContentType.Bscan)));
+
         /// <summary>Switches developer mode as the version widget's taps do, when it isn't so already.</summary>
         public void DeveloperMode(bool enabled) => Run(() =>
         {

@@ -129,8 +129,7 @@ namespace Jalbetor.Tests
             Assert.DoesNotContain("tmp", Rows());
         }
 
-        private BscanView Plot => _app.Run(() => (BscanView) typeof(BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance)
-            .GetValue(Main.PageContent.GetContent(PageContentType.Bscan)));
+        private BscanView Plot => _app.BscanPlot;
 
         /// <summary>Where the image shown is brightest, or -1 while none is shown.</summary>
         private int Brightest() => _app.Run(() => Plot.Data is float[] data ? Array.IndexOf(data, data.Max()) : -1);

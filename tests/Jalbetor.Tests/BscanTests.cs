@@ -39,7 +39,7 @@ namespace Jalbetor.Tests
 
         private BscanPage Page => _app.Run(() => (BscanPage)Main.PageContent.GetContent(PageContentType.Bscan));
 
-        private BscanView Plot => _app.Run(() => (BscanView)typeof(BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Page));
+        private BscanView Plot => _app.BscanPlot;
 
         // The value a top bar item of the B-scan page shows.
         private double Bar(string field) => _app.Run(() =>

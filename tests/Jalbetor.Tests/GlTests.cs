@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Android.Opengl;
@@ -183,7 +182,7 @@ namespace Jalbetor.Tests
             });
             _app.Relaunch();
             var page = _app.Run(() => _app.Main.PageContent.GetContent(PageContentType.Bscan));
-            var plot = (UI.Plots.BscanView)typeof(UI.Pages.BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            var plot = _app.BscanPlot;
             var shot = _app.Run(() => page.FindViewById<Android.Views.View>(Resource.Id.shotBtn));
             _app.WaitFor(() => MainApplication.MatrixFakeData != null && shot.Enabled, 60000);
             var old = _app.Run(() => plot.Data);

@@ -174,9 +174,7 @@ namespace Jalbetor.Tests
             Assert.False(Directory.Exists(Path.Combine(MeasureMap.DEFAULT_PATH, "2_1")));
         }
 
-        /// <summary>The B-scan page's plot.</summary>
-        private BscanView Plot => _app.Run(() => (BscanView)typeof(BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance)
-            .GetValue(Main.PageContent.GetContent(PageContentType.Bscan)));
+        private BscanView Plot => _app.BscanPlot;
 
         /// <summary>One finger on the map chart at a cell's place, down at one time and up at another (ms).</summary>
         private void Touch(MapView view, int cellX, int cellY, long down, long up) => _app.Run(() =>
