@@ -168,6 +168,15 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => Report.Items.Count == 1);
             var image = BitmapFactory.DecodeFile(System.IO.Path.Combine(Report.BasePath, Report.Items[0].FileName));
             Assert.Equal(_main.Window.DecorView.Width, image.Width);
+            // The picture shows what the app's views draw where they are: the B-scan chart's axes inside its rectangle.
+            var (x, y, w, h) = _app.Run(() =>
+            {
+                var chart = _app.BscanPlot.FindViewById(Resource.Id.bscan);
+                var at = new int[2];
+                chart.GetLocationOnScreen(at);
+                return (at[0], at[1], chart.Width, chart.Height);
+            });
+            Assert.Contains(Enumerable.Range(0, w * h), i => image.GetPixel(x + i % w, y + i / w) != 0);
         }
     
         [Fact]

@@ -140,7 +140,7 @@ namespace Android.Graphics
         public abstract void Image(Bitmap bitmap, Rect src, RectF dst, RectF clip);
     }
 
-    /// <summary>Draws filled rectangles and bitmaps into a bitmap's pixels (lines, paths and text are not rasterised).</summary>
+    /// <summary>Draws rectangles, lines, paths and bitmaps into a bitmap's pixels (text is not rasterised).</summary>
     internal sealed class BitmapTarget : CanvasTarget
     {
         private readonly Bitmap _bitmap;
@@ -155,12 +155,63 @@ namespace Android.Graphics
                     Blend(y * _bitmap.Width + x, color.ToArgb());
         }
 
+        /// <summary>Strokes each segment with squares of the stroke width (at least one pixel), one a pixel along its longer axis within the bitmap.</summary>
         public override void Polygon(List<PointF> points, bool closed, RectF clip, Paint paint)
         {
+            var pixels = new HashSet<int>();
+            var half = System.Math.Max(1f, paint.StrokeWidth) / 2;
+            var segments = closed && points.Count > 2 ? points.Count : points.Count - 1;
+            for (var i = 0; i < segments; i++)
+            {
+                PointF a = points[i], b = points[(i + 1) % points.Count];
+                var alongX = System.Math.Abs(b.X - a.X) >= System.Math.Abs(b.Y - a.Y);
+                float from = alongX ? a.X : a.Y, to = alongX ? b.X : b.Y, size = alongX ? _bitmap.Width : _bitmap.Height;
+                var lo = System.Math.Max(System.Math.Min(from, to), -half);
+                var hi = System.Math.Min(System.Math.Max(from, to), size + half);
+                for (var t = lo; t <= hi; t++)
+                {
+                    var across = from == to ? (alongX ? a.Y : a.X) : alongX ? a.Y + (t - from) * (b.Y - a.Y) / (to - from) : a.X + (t - from) * (b.X - a.X) / (to - from);
+                    float x = alongX ? t : across, y = alongX ? across : t;
+                    var (x0, y0, x1, y1) = Bounds(new RectF(x - half, y - half, x + half, y + half), clip);
+                    for (var py = y0; py < y1; py++)
+                        for (var px = x0; px < x1; px++)
+                            pixels.Add(py * _bitmap.Width + px);
+                }
+            }
+            foreach (var index in pixels) Blend(index, paint.Color.ToArgb());
         }
 
+        /// <summary>Fills the polygon row by row between pairs of edge crossings at the pixel centres (even-odd rule).</summary>
         public override void FillPolygon(List<PointF> points, RectF clip, Paint paint)
         {
+            if (points.Count < 3) return;
+            float left = float.MaxValue, top = float.MaxValue, right = float.MinValue, bottom = float.MinValue;
+            foreach (var p in points)
+            {
+                left = System.Math.Min(left, p.X);
+                top = System.Math.Min(top, p.Y);
+                right = System.Math.Max(right, p.X);
+                bottom = System.Math.Max(bottom, p.Y);
+            }
+            var (x0, y0, x1, y1) = Bounds(new RectF(left - 1, top - 1, right + 1, bottom + 1), clip);
+            var crossings = new List<float>();
+            for (var y = y0; y < y1; y++)
+            {
+                var cy = y + 0.5f;
+                crossings.Clear();
+                for (var i = 0; i < points.Count; i++)
+                {
+                    PointF a = points[i], b = points[(i + 1) % points.Count];
+                    if (a.Y <= cy != b.Y <= cy) crossings.Add(a.X + (cy - a.Y) * (b.X - a.X) / (b.Y - a.Y));
+                }
+                crossings.Sort();
+                for (var i = 0; i + 1 < crossings.Count; i += 2)
+                {
+                    var end = System.Math.Min(x1, (int) System.Math.Ceiling(crossings[i + 1] - 0.5f));
+                    for (var x = System.Math.Max(x0, (int) System.Math.Ceiling(crossings[i] - 0.5f)); x < end; x++)
+                        Blend(y * _bitmap.Width + x, paint.Color.ToArgb());
+                }
+            }
         }
 
         public override void Text(string text, float x, float baseline, RectF clip, Paint paint)

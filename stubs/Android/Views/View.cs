@@ -1,4 +1,4 @@
-// Stand-in for Android.Views.View: a node of the view tree with id, visibility, size, tags, click/long-click/touch handling, drawable state and saved state; nothing is drawn.
+// Stand-in for Android.Views.View: a node of the view tree with id, visibility, size, tags, click/long-click/touch handling, drawable state and saved state; Draw paints the background colour, OnDraw and the children.
 using System;
 using Android.App;
 using Android.Content;
@@ -510,8 +510,23 @@ namespace Android.Views
         /// <summary>Queues an action on the main thread after a delay in ms.</summary>
         public bool PostDelayed(Action action, long delayMillis) => new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
 
-        /// <summary>Draws the view on a canvas.</summary>
-        public virtual void Draw(Canvas canvas) => OnDraw(canvas);
+        /// <summary>Draws the view on a canvas: its background colour (set, or a ColorDrawable), its own drawing, then its children.</summary>
+        public virtual void Draw(Canvas canvas)
+        {
+            if (BackgroundColor is Color color) canvas.DrawRect(0, 0, Width, Height, new Paint { Color = color });
+            else if (Background is ColorDrawable drawable)
+            {
+                drawable.Bounds = new Rect(0, 0, Width, Height);
+                drawable.Draw(canvas);
+            }
+            OnDraw(canvas);
+            DispatchDraw(canvas);
+        }
+
+        /// <summary>Draws the children; a plain view has none.</summary>
+        protected virtual void DispatchDraw(Canvas canvas)
+        {
+        }
 
         protected virtual void OnDraw(Canvas canvas)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Android.Views.ViewGroup: a view holding child views with their layout params; touches go to the topmost child under the point.
+// Stand-in for Android.Views.ViewGroup: a view holding child views with their layout params; touches go to the topmost child under the point; children are drawn in order.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -157,6 +157,20 @@ namespace Android.Views
                 return target.DispatchTouchEvent(e.Offset(-target.Left, -target.Top));
             }
             return base.DispatchTouchEvent(e);
+        }
+
+        /// <summary>Draws each visible child in order, at its place and clipped to its size.</summary>
+        protected override void DispatchDraw(Android.Graphics.Canvas canvas)
+        {
+            foreach (var child in _children.ToArray())
+            {
+                if (child.Visibility != ViewStates.Visible) continue;
+                canvas.Save();
+                canvas.Translate(child.Left, child.Top);
+                canvas.ClipRect(0, 0, child.Width, child.Height);
+                child.Draw(canvas);
+                canvas.Restore();
+            }
         }
 
         public override View FindFocus()
