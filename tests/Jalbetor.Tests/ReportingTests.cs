@@ -263,7 +263,8 @@ namespace Jalbetor.Tests
             Seed("Alpha", "Beta", "Gamma");
             var path = Generate();
             var downloads = (List<string>) typeof(Android.App.DownloadManager).GetField("Completed", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Assert.Contains(path, _app.Run(() => downloads.ToList()));
+            // The download is listed once the file is written: wait for it.
+            _app.WaitFor(() => { lock (downloads) return downloads.Contains(path); });
             using (var pdf = UglyToad.PdfPig.PdfDocument.Open(path))
             {
                 Assert.Equal(2, pdf.NumberOfPages);
