@@ -34,10 +34,14 @@ namespace Jalbetor.Tests
             _app.Run(() =>
             {
                 Report.Clear();
+                // The new sidebar's list may still hold the items of before; it is loaded again the app's own way.
+                Sidebar.RefreshList();
                 // The tab toggles: it is pressed only when the panel is not open already.
                 if (Sidebar.FindViewById(Resource.Id.addBtn).IsShown != true) Click(_main.SidebarTabs, Resource.Id.sidebar_config_scheme);
             });
             _app.WaitFor(() => Sidebar.FindViewById(Resource.Id.addBtn).IsShown == true);
+            // The loading runs on the thread pool, which the app's own workers keep busy on a loaded machine.
+            _app.WaitFor(() => List.ChildCount == 0, 90000);
         }
 
         private static Reporting Report => MainApplication.Report;
