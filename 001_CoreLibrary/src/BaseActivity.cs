@@ -56,8 +56,9 @@ namespace CoreLibrary
                 return;
             }
 
-            // Each call builds a new dialog and drops the reference to the old one, so two calls
-            // in a row leave the first one showing.
+            // Each call dismisses any earlier dialog before building a new one, so two calls
+            // in a row leave only the latest one showing.
+            _loader?.Dismiss();
             _loader = new ProgressDialog(this) { Indeterminate = true };
             _loader.SetProgressStyle(ProgressDialogStyle.Spinner);
             _loader.SetCancelable(false);
