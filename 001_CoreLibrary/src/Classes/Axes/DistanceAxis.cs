@@ -72,8 +72,13 @@ namespace CoreLibrary.Classes.Axes {
             var maxCout   = 7;
             var dScale    = dsVals[index];
             var intervals = (int)(dRange / dScale);
+            var lastDir   = 0;
             while (intervals < minCount || intervals > maxCout) {
                 if (intervals > maxCout) {
+                    if (lastDir < 0) {
+                        return dScale;
+                    }
+                    lastDir = 1;
                     index++;
                     if (index >= dsVals.Length) {
                         // Stops at the end of the list even if the interval count is still outside
@@ -83,6 +88,10 @@ namespace CoreLibrary.Classes.Axes {
                     dScale = dsVals[index];
                 } else
                     if (intervals < minCount) {
+                        if (lastDir > 0) {
+                            return dScale;
+                        }
+                        lastDir = -1;
                         index--;
                         if (index < 0) {
                             return dScale;
