@@ -22,14 +22,22 @@ namespace CoreLibrary.Classes.Series {
         /// </summary>
         protected virtual IList<OxyRect> ActualBarRectangles        { get; set; }
 
+        /// <summary>
+        /// Item index of each entry in ActualBarRectangles.
+        /// </summary>
+        private List<int> _actualBarItemIndices = new List<int>();
+
         public override void Render(IRenderContext rc) {
             if (Items.Count == 0) {
+                ActualBarRectangles = new List<OxyRect>();
+                _actualBarItemIndices = new List<int>();
                 return;
             }
             var rect  = GetClippingRect();
             var start = 0;
             var xend  = double.MaxValue;
             ActualBarRectangles = new List<OxyRect>();
+            _actualBarItemIndices = new List<int>();
             // With monotonic X, drawing starts at the first item visible on the axis.
             if (IsXMonotonic) {
                 var xstart = XAxis.ActualMinimum;
@@ -51,6 +59,7 @@ namespace CoreLibrary.Classes.Series {
                 var isSelected = IsItemSelected(i);
                 var rb = OxyRect.Create(p1.X, p1.Y, p2.X, p2.Y);
                 ActualBarRectangles.Add(rb);
+                _actualBarItemIndices.Add(i);
                 rc.DrawClippedRectangleAsPolygon(rect, rb,
                     isSelected ? SelectedItemFillColor   : ri.Color.GetActualColor(ActualFillColor),
                     isSelected ? SelectedItemStrokeColor : StrokeColor, StrokeThickness);
@@ -75,19 +84,19 @@ namespace CoreLibrary.Classes.Series {
                 if (!rb.Contains(point)) {
                     continue;
                 }
-                // Uses the rectangle index as the item index, which matches only while no invalid
-                // item was skipped and drawing started at item 0.
-                var ri = Items[i];
+                // Maps the rectangle index to the item index recorded when it was drawn.
+                var index = _actualBarItemIndices[i];
+                var ri = Items[index];
                 // The tracker point uses the index as X and the vertical middle of the item as Y.
-                var dataPoint = new DataPoint(i, (ri.Y0 + ri.Y1) / 2);
+                var dataPoint = new DataPoint(index, (ri.Y0 + ri.Y1) / 2);
                 var screenPoint = point;
-                var item = GetItem(i);
+                var item = GetItem(index);
                 return new TrackerHitResult {
                     Series     = this,
                     DataPoint  = dataPoint,
                     Position   = screenPoint,
                     Item       = item,
-                    Index      = i,
+                    Index      = index,
                     Text       = StringHelper.Format(ActualCulture, TrackerFormatString,
                                                             item, Title,
                                                             XAxis.Title ?? "X",
