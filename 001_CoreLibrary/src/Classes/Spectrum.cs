@@ -74,7 +74,7 @@ namespace CoreLibrary.Classes {
                 if (x + 1 < keys.Count) {
                     x2 = (int)(keys[x + 1] / 100.0 * spectrum.Width);
                     // Blend weight within the current segment; it is 0 at x1 and reaches 1 at x2.
-                    var w = (double)(i - x1) / (x2 - x1);
+                    var w = x2 > x1 ? MathHelper.Clamp((double)(i - x1) / (x2 - x1), 0.0, 1.0) : 1.0;
                     pixels[i] = Color.Argb(
                         255, (byte)(colors[x].R * (1.0 - w) + colors[x + 1].R * w),
                         (byte)(colors[x].G * (1.0 - w) + colors[x + 1].G * w),
@@ -103,14 +103,13 @@ namespace CoreLibrary.Classes {
             return spectrum.Pixels[i];
         }
         public static double GetValueFromSpectrum(Color color,  Spectrum spectrum) {
-            var argb = color.ToArgb();
             var x = 0;
             var dx = int.MaxValue;
             for (var i = 0; i < spectrum.Width; i++) {
                 var c = spectrum.Pixels[i];
-                // Distance is the difference of packed ARGB ints, so closeness is decided mostly
-                // by alpha and red, not by perceived colour.
-                var d = System.Math.Abs(c.ToArgb() - argb);
+                // Distance is the sum of the per-channel differences, each channel weighted equally.
+                var d = System.Math.Abs(c.A - color.A) + System.Math.Abs(c.R - color.R) +
+                        System.Math.Abs(c.G - color.G) + System.Math.Abs(c.B - color.B);
                 if (d == 0) {
                     x = i;
                     break;
