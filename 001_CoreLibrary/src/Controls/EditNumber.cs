@@ -140,6 +140,12 @@ namespace CoreLibrary.Controls
                 Value = f;
                 // Decimals 2 turns 3.14159 into "3.14"; -1 uses the general format.
                 var t = f.ToString(Decimals >= 0 ? "F"+Decimals : "", CultureInfo.InvariantCulture).Replace(",", ".");
+                // Keep typed trailing fraction zeros that the general format dropped, so "1.0" stays "1.0".
+                var zeros = text.Length - text.TrimEnd('0').Length;
+                if (Decimals < 0 && text.Contains(".") && !t.Contains("E") && zeros > 0)
+                {
+                    t += (t.Contains(".") ? "" : ".") + new String('0', zeros);
+                }
                 // Keep a trailing dot that formatting dropped, so "3." stays "3." while typing.
                 SetTextInternal(t + (!t.Contains(".") && text[text.Length - 1] == '.' ? "." : ""));
             }
