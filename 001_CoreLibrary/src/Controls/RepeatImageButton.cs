@@ -20,7 +20,7 @@ namespace CoreLibrary.Controls
         {
         }
 
-        public RepeatImageButton(Context context) : base(context)
+        public RepeatImageButton(Context context) : this(context, null)
         {
         }
 
@@ -115,7 +115,7 @@ namespace CoreLibrary.Controls
             // Later repeats come faster: holding one second gives ticks at 500, 600, …, 1000 ms,
             // six clicks.
             _repeatTimer.Interval = _updateTime;
-            CallOnClick();
+            Post(() => CallOnClick());
         }
     }
 }
