@@ -126,6 +126,15 @@ namespace CoreLibrary.Controls
                 return;
             }
 
+            if (!senderButton.Checked)
+            {
+                if (senderButton.Id == CheckedId)
+                {
+                    SetCheckedId(-1);
+                }
+                return;
+            }
+
             // Unchecking the previous button raises its CheckedChanged. The flag stops that event
             // from re-entering this handler.
             _protectFromCheckedChanged = true;
