@@ -78,7 +78,7 @@ namespace CoreLibrary.RALNONO
                 return false;
             }
 
-            if (Free() < data.Length)
+            if (Free() <= data.Length)
             {
                 return false;
             }
@@ -181,16 +181,17 @@ namespace CoreLibrary.RALNONO
         {
             var canCount = from + count < Used();
             result = new T[count];
-            if ((from + _Begin + result.Length)*_SizeOf_T < _Data.Length*_SizeOf_T)
+            var start = (from + _Begin)%_Data.Length;
+            if ((start + result.Length)*_SizeOf_T < _Data.Length*_SizeOf_T)
             {
-                Buffer.BlockCopy(_Data, (from + _Begin)*_SizeOf_T, result, 0, result.Length*_SizeOf_T);
+                Buffer.BlockCopy(_Data, start*_SizeOf_T, result, 0, result.Length*_SizeOf_T);
             }
             else
             {
-                Buffer.BlockCopy(_Data, (from + _Begin)*_SizeOf_T, result, 0,
-                    (_Data.Length - from - _Begin)*_SizeOf_T);
-                Buffer.BlockCopy(_Data, 0, result, (_Data.Length - from - _Begin)*_SizeOf_T,
-                    (count - _Data.Length + from + _Begin)*_SizeOf_T);
+                Buffer.BlockCopy(_Data, start*_SizeOf_T, result, 0,
+                    (_Data.Length - start)*_SizeOf_T);
+                Buffer.BlockCopy(_Data, 0, result, (_Data.Length - start)*_SizeOf_T,
+                    (count - _Data.Length + start)*_SizeOf_T);
             }
 
             return canCount;
