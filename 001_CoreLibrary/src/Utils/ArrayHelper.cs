@@ -78,16 +78,16 @@ namespace CoreLibrary.Utils
         }
 
         /// <summary>
-        /// Needs at least one element. Math.Abs on short widens to int, so -32768 gives 32768 with
-        /// no overflow.
+        /// Needs at least one element. Values are widened to int before Math.Abs, so -32768 gives
+        /// 32768 with no overflow.
         /// </summary>
         public static void MaxAbs(short[] data, out int index, out int value)
         {
             index = 0;
-            value = Math.Abs(data[0]);
+            value = Math.Abs((int) data[0]);
             for (int i = 1, length = data.Length; i < length; i++)
             {
-                var a = Math.Abs(data[i]);
+                var a = Math.Abs((int) data[i]);
                 if (a > value)
                 {
                     value = a;
