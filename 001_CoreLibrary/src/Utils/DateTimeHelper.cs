@@ -19,9 +19,9 @@ namespace CoreLibrary.Utils
         /// </summary>
         public static long DatetimeToTimestamp(DateTime datetime)
         {
-            // ToLocalTime treats Unspecified kind as UTC, so a value with no kind is shifted
-            // before conversion.
-            var dto = new DateTimeOffset(datetime.ToLocalTime());
+            // DateTimeOffset treats Unspecified kind as local time, so a value with no kind
+            // is not shifted before conversion.
+            var dto = new DateTimeOffset(datetime);
             return dto.ToUnixTimeSeconds();
         }
     }
