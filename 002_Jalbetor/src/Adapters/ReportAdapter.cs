@@ -127,6 +127,7 @@ namespace Jalbetor.Adapters
             private readonly TextView _title;
             private readonly TextView _text;
             private readonly ImageView _picture;
+            private ReportItem _boundItem;
 
             #endregion
 
@@ -167,6 +168,7 @@ namespace Jalbetor.Adapters
             {
                 _title.Text = item.Title;
                 _text.Text = item.Text;
+                _boundItem = item;
                 
                 // The view's context is cast to Activity for RunOnUiThread, so this list has to be
                 // hosted in an Activity.
@@ -174,14 +176,15 @@ namespace Jalbetor.Adapters
 
                 // The image is read through the owner's RunMethod, and the bitmap is then set back
                 // on the UI thread. A recycled holder can get an image late, after it has been
-                // bound to another item.
+                // bound to another item; such an image is not shown.
                 item.Owner.RunMethod(() =>
                 {
                     var image = item.Image;
 
                     context.RunOnUiThread(()=> 
                     { 
-                        _picture.SetImageBitmap(image);
+                        if (_boundItem == item)
+                            _picture.SetImageBitmap(image);
                     });
                 });              
             }
@@ -290,12 +293,13 @@ namespace Jalbetor.Adapters
             }
 
             /// <summary>
-            /// Only the foreground is reset; after a drag the whole row was moved, not this layer.
+            /// Both the foreground and the whole row are reset; a swipe moves the foreground and a drag the row.
             /// </summary>
             public override void ClearView(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder)
             {
                 var view = ((ViewHolder)viewHolder).Foreground;
                 DefaultUIUtil.ClearView(view);
+                DefaultUIUtil.ClearView(viewHolder.ItemView);
             }
             #endregion
         }
