@@ -1076,10 +1076,13 @@ namespace Jalbetor.Classes
 		public static void DeleteByName(string name)
 		{
 			// Loading sets the Name, so Delete removes that map's folder. If the name does not
-			// exist, the default folder is deleted instead.
+			// exist, nothing is deleted.
 			var map = new MeasureMap();
 			map.Load(name);
-			map.Delete();
+			if (!map.IsDefault)
+			{
+				map.Delete();
+			}
 		}
 
 		public static MeasureMap Deserialize(string json)
