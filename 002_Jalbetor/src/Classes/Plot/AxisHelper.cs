@@ -41,19 +41,20 @@ namespace Jalbetor.Classes.Plot
       var maxTicks = 10;
       var step = steps[index];
       var stepsCount = (int)(range / step);
+      var visited = new HashSet<int> { index };
       while (stepsCount < minTicks || stepsCount > maxTicks)
       {
         if (stepsCount > maxTicks)
         {
           index += 1;
-          if (index >= steps.Length)
+          if (index >= steps.Length || !visited.Add(index))
             break;
           step = steps[index];
         }
         else if (stepsCount < minTicks)
         {
           index -= 1;
-          if (index < 0)
+          if (index < 0 || !visited.Add(index))
             break;
           step = steps[index];
         }
