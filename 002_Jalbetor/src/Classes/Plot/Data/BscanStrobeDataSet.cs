@@ -257,8 +257,12 @@ namespace Jalbetor.Classes.Plot.Data
         public override void Clear()
         {
             _values.Clear();
-            // The bounds are left unchanged on clear, because CalcMinMax returns early on an empty
-            // list.
+            // The bounds go back to their inverted initial values, so the next added entry sets
+            // both min and max.
+            _yMax = float.MinValue;
+            _yMin = float.MaxValue;
+            _xMax = float.MinValue;
+            _xMin = float.MaxValue;
             this.NotifyDataSetChanged();
         }
 
@@ -269,7 +273,7 @@ namespace Jalbetor.Classes.Plot.Data
 
             _values = _values ?? new List<StrobeEntry>();
             // Adding only widens the bounds; they never shrink until a removal calls the full
-            // recalculation.
+            // recalculation or a clear resets them.
             CalcMinMax(e);
             _values.Add((StrobeEntry)e);
 
