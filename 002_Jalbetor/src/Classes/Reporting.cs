@@ -59,24 +59,30 @@ namespace Jalbetor.Classes
 
         private string _basePath;
 
-        private Handler _handler;
+        private static Handler _handler;
+
+        private static int _looperStarted;
 
         #endregion
 
         #region Constructors
 
         /// <summary>
-        /// Starts a looper on a pool thread so RunMethod can post work to it. _handler stays null
-        /// until that thread runs, so RunMethod must not be called immediately after construction.
+        /// The first instance starts a looper on a pool thread, shared by all instances, so RunMethod
+        /// can post work to it. _handler stays null until that thread runs, so RunMethod must not be
+        /// called immediately after the first construction.
         /// </summary>
         public Reporting()
         {
-            ThreadPool.QueueUserWorkItem(delegate (object state)
+            if (Interlocked.Exchange(ref _looperStarted, 1) == 0)
             {
-                Looper.Prepare();
-                _handler = new Handler();
-                Looper.Loop();
-            });
+                ThreadPool.QueueUserWorkItem(delegate (object state)
+                {
+                    Looper.Prepare();
+                    _handler = new Handler();
+                    Looper.Loop();
+                });
+            }
         }
 
         #endregion
