@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using CommunicationShared.Constants;
@@ -299,9 +300,9 @@ namespace CommunicationShared
 		/// </summary>        
 		public void SetPeriods(float periods)
 		{
-			// One decimal place in the current culture's format. For example, 2.5 is sent as
-			// "2.5"; under a culture with a comma separator it would be sent as "2,5".
-			PerformSetCommand(CommandCommands.SET_ZONDER_PERIODS, periods.ToString("F1"));
+			// One decimal place with a point as the separator. For example, 2.5 is sent as
+			// "2.5" under any culture.
+			PerformSetCommand(CommandCommands.SET_ZONDER_PERIODS, periods.ToString("F1", CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>
