@@ -20,6 +20,7 @@ namespace CommunicationShared
         /// many queued messages because the loop drains the whole queue.
         /// </summary>
         private AutoResetEvent _waitHandle = new AutoResetEvent(false);
+        private readonly object _brickLock = new object();
         protected MessageQueue _messageQueue = new MessageQueue();        
         protected bool _isRunning = true;
 
@@ -174,6 +175,7 @@ namespace CommunicationShared
 
 
                     // Message types with no case here are taken off the queue and ignored.
+                    lock (_brickLock)
                     switch (msg.MessageType)
                     {
                         case MessageType.StartCommunication:
@@ -433,12 +435,21 @@ namespace CommunicationShared
 
         /// <summary>
         /// This is raised by the unit itself, possibly on its own thread. Tearing down on a
-        /// separate task avoids closing the unit from inside its own callback. It runs outside the
-        /// message loop, so it can overlap queued handlers that use the same fields.
+        /// separate task avoids closing the unit from inside its own callback. It takes the same
+        /// lock as the message loop, so it does not overlap queued handlers that use the same fields.
         /// </summary>
         private void Brick_ConnectionLostEvent()
         {
-            Task.Run(delegate { FinishCommunication(null); });            
+            var master = _brickMaster;
+            var slave = _brickSlave;
+            Task.Run(delegate
+            {
+                lock (_brickLock)
+                {
+                    if (_brickMaster == master && _brickSlave == slave)
+                        FinishCommunication(null);
+                }
+            });            
         }
 
 
@@ -498,7 +509,7 @@ namespace CommunicationShared
             // Any repeat cycle that is running is cancelled before the new state is sent.
             // Otherwise a pending timer could trigger a measurement in the old state.
             _bAutoRepeat = false;
-            _autorepeatTimer.Stop();
+            _autorepeatTimer?.Stop();
 
             var state = msg.State;
 
@@ -1016,8 +1027,8 @@ namespace CommunicationShared
 
 
         /// <summary>
-        /// Dispose calls this before the queued teardown, so later handlers that call
-        /// _autorepeatTimer.Stop would meet a null timer.
+        /// Dispose calls this before the queued teardown, so later handlers skip stopping the
+        /// timer once it is null.
         /// </summary>
         protected void DisposeTimer()
         {
@@ -1084,7 +1095,7 @@ namespace CommunicationShared
         protected void DoFlatwave(DoFlatwaveMessage msg)
         {
             _bAutoRepeat = false;
-            _autorepeatTimer.Stop();
+            _autorepeatTimer?.Stop();
 
             _brickMaster?.SetMeasuringState(13);
             _brickSlave?.SetMeasuringState(0);
@@ -1145,7 +1156,7 @@ namespace CommunicationShared
         protected void DoChirp(DoChirpMessage msg)
         {
             _bAutoRepeat = false;
-            _autorepeatTimer.Stop();
+            _autorepeatTimer?.Stop();
 
             _brickMaster?.SetMeasuringState(14);
             _brickSlave?.SetMeasuringState(0);
