@@ -725,19 +725,23 @@ namespace Jalbetor
         {
             ResetSliceBounds();
             
-            // The pages report completion through callbacks, and the event makes them run strictly
-            // one after another. If a page is absent, the ?. skips the call, Set is never called
-            // and WaitOne blocks for ever. The same happens when the callback needs this thread:
-            // these methods are invoked via RunOnUiThread, which would then deadlock.
-            var ev = new ManualResetEvent(false);
+            // The pages report completion through callbacks, and each page starts from the
+            // previous page's callback, so they run strictly one after another. An absent page is
+            // skipped, and every step is posted back to the UI thread.
             var page = _activity.PageContent;
             _activity.SidebarContent.OnBscanChanged();
-            (page.GetContent(PageContentType.Bscan) as BscanPage)?.OnBscanChanged(() => ev.Set());
-            ev.WaitOne(); ev.Reset();
-            (page.GetContent(PageContentType.Volume) as VolumePage)?.OnBscanChanged(() => ev.Set());
-            ev.WaitOne(); ev.Reset();
-            
-            if (onComplete != null) onComplete();
+            void Finish() => _activity.RunOnUiThread(() => onComplete?.Invoke());
+            void NextVolume() => _activity.RunOnUiThread(() =>
+            {
+                if (page.GetContent(PageContentType.Volume) is VolumePage volumePage)
+                    volumePage.OnBscanChanged(() => Finish());
+                else
+                    Finish();
+            });
+            if (page.GetContent(PageContentType.Bscan) is BscanPage bscanPage)
+                bscanPage.OnBscanChanged(() => NextVolume());
+            else
+                NextVolume();
         }
 
         /// <summary>
@@ -1033,15 +1037,20 @@ namespace Jalbetor
         {
             ResetSliceBounds();
 
-            var ev = new ManualResetEvent(false);
             var page = _activity.PageContent;
             _activity.SidebarContent.OnCrackChanged();
-            (page.GetContent(PageContentType.Bscan) as BscanPage)?.OnCrackChanged(() => ev.Set());
-            ev.WaitOne(); ev.Reset();
-            (page.GetContent(PageContentType.Volume) as VolumePage)?.OnCrackChanged(() => ev.Set());
-            ev.WaitOne(); ev.Reset();
-            
-            if (onComplete != null) onComplete();
+            void Finish() => _activity.RunOnUiThread(() => onComplete?.Invoke());
+            void NextVolume() => _activity.RunOnUiThread(() =>
+            {
+                if (page.GetContent(PageContentType.Volume) is VolumePage volumePage)
+                    volumePage.OnCrackChanged(() => Finish());
+                else
+                    Finish();
+            });
+            if (page.GetContent(PageContentType.Bscan) is BscanPage bscanPage)
+                bscanPage.OnCrackChanged(() => NextVolume());
+            else
+                NextVolume();
         }
         
         /// <summary>
@@ -1078,15 +1087,20 @@ namespace Jalbetor
         {
             ResetSliceBounds();
 
-            var ev = new ManualResetEvent(false);
             var page = _activity.PageContent;
             _activity.SidebarContent.OnMapChanged();
-            (page.GetContent(PageContentType.Bscan) as BscanPage)?.OnMapChanged(() => ev.Set());
-            ev.WaitOne(); ev.Reset();
-            (page.GetContent(PageContentType.Volume) as VolumePage)?.OnMapChanged(() => ev.Set());
-            ev.WaitOne(); ev.Reset();
-            
-            if (onComplete != null) onComplete();
+            void Finish() => _activity.RunOnUiThread(() => onComplete?.Invoke());
+            void NextVolume() => _activity.RunOnUiThread(() =>
+            {
+                if (page.GetContent(PageContentType.Volume) is VolumePage volumePage)
+                    volumePage.OnMapChanged(() => Finish());
+                else
+                    Finish();
+            });
+            if (page.GetContent(PageContentType.Bscan) is BscanPage bscanPage)
+                bscanPage.OnMapChanged(() => NextVolume());
+            else
+                NextVolume();
         }
 
         /// <summary>
@@ -1397,13 +1411,15 @@ namespace Jalbetor
         /// </summary>
         public void OnRenderModeChanged(ConfigRenderMode2D value)
         {
+            var prevMode = MainApplication.CurrentConfig.RenderMode;
             var oldValue = (ConfigRenderMode2D)SetConfigValue(nameof(BscanConfig.RenderMode), value);
             var config = MainApplication.CurrentConfig;
             
             // Range mode may have collapsed the range to one slice. Other render modes need a span
             // of two indices, so the start moves back by one, for example 5..5 becomes 4..5. At
             // index 0 the range becomes 0..1 instead.
-            if (oldValue == ConfigRenderMode2D.Range && config.SliceStartIndex == config.SliceEndIndex)
+            if (prevMode == ConfigRenderMode2D.Range && oldValue != ConfigRenderMode2D.Range &&
+                config.SliceStartIndex == config.SliceEndIndex)
             {
                 var sliceFrom = config.SliceStartIndex - 1;
                 var sliceTo = config.SliceEndIndex;
