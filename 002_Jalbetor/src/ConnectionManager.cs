@@ -118,7 +118,7 @@ namespace Jalbetor
         {
             // Persists the connection config before the map save thread is stopped.
             AppSettings.ConnectionConfig = MainApplication.ConfigConnection;
-            _mapHandler.Quit();
+            _mapHandler.QuitSafely();
         }
         
         /// <summary>
@@ -1243,8 +1243,8 @@ namespace Jalbetor
             public void AddSaveMessage(MapSaveItem item)
             {
                 // The first queued save disables the sidebar and registers an idle handler. That
-                // handler re-enables the sidebar whenever the save queue drains, and it stays
-                // registered because it returns true.
+                // handler re-enables the sidebar once the save queue drains, and it is then
+                // removed because it returns false.
                 if (!HasSaveMessages)
                 {
                     _activity.RunOnUiThread(() => { _activity.ActivateSidebar(false); });
@@ -1283,7 +1283,7 @@ namespace Jalbetor
             {
                 _activity.RunOnUiThread(() => { _activity.ActivateSidebar(true); });
 
-                return true;
+                return false;
             }
         }
 

@@ -60,5 +60,13 @@ namespace Android.OS
             looper?.Quit();
             return looper != null;
         }
+
+        /// <summary>Stops the loop once the messages already due have run.</summary>
+        public bool QuitSafely()
+        {
+            var looper = Looper;
+            looper?.QuitSafely();
+            return looper != null;
+        }
     }
 }
