@@ -75,9 +75,8 @@ namespace Jalbetor.Ogl.Cameras
             if (position == lookAt)
                 position += Vector3.One;
 
-            // This reads the stored Position, not the position argument, so the direction comes
-            // from the current eye.
-            Vector3 dir = Vector3.Normalize(lookAt - Position);
+            // The direction comes from the new eye position passed in.
+            Vector3 dir = Vector3.Normalize(lookAt - position);
             Vector3 up = Vector3.UnitZ;
 
             if (dir == Vector3.UnitZ)
@@ -148,7 +147,8 @@ namespace Jalbetor.Ogl.Cameras
         }
 
         /// <summary>
-        /// Each step is a Rodrigues rotation of the eye about the target. Y turns about the current
+        /// Each step is a Rodrigues rotation; X and Y move the eye about the target, and Z rolls the
+        /// up vector. Y turns about the current
         /// up, X about the camera's side axis, and Z about the view axis. Up is re-orthogonalized
         /// after the X and Z steps, so the order matters.
         /// </summary>
@@ -170,10 +170,9 @@ namespace Jalbetor.Ogl.Cameras
 
             _up = Vector3.Normalize(Vector3.Cross(_lookAt - _position, up));
 
-            p = _position - _lookAt;
             up = Vector3.Normalize(_lookAt - _position);
 
-            _position = p * (float)Math.Cos(thetaZrad) + Vector3.Cross(up, p) * (float)Math.Sin(thetaZrad) + up * (Vector3.Dot(up, p)) * (float)(1.0 - Math.Cos(thetaZrad)) + _lookAt;
+            _up = _up * (float)Math.Cos(thetaZrad) + Vector3.Cross(up, _up) * (float)Math.Sin(thetaZrad) + up * (Vector3.Dot(up, _up)) * (float)(1.0 - Math.Cos(thetaZrad));
 
             Vector3 vd = _lookAt - _position;
             Vector3 tr = Vector3.Cross(_up, vd);
