@@ -81,9 +81,8 @@ namespace Jalbetor.Ogl.Models
             // матрица поворота
 
             Vector3 v = Vector3.Cross(start, _direction);
-            // A zero cross product means the direction is parallel to +X, so the points are not
-            // rotated; since the direction is normalized, -X gives no rotation either, and that
-            // arrow still points along +X.
+            // A zero cross product means the direction is parallel to X; +X needs no rotation,
+            // and -X is handled by a half turn about Z.
             if (v.Length != 0)
             {
                 float c0 = Vector3.Dot(start, _direction);
@@ -102,7 +101,12 @@ namespace Jalbetor.Ogl.Models
 
                 // поворачиваем каждую точку
                 for (int i = 0; i < points.Count; i++)
-                    points[i] = -Vector3.TransformVector(points[i], rot);
+                    points[i] = Vector3.TransformVector(points[i], Matrix4.Transpose(rot));
+            }
+            else if (_direction.X < 0)
+            {
+                for (int i = 0; i < points.Count; i++)
+                    points[i] = new Vector3(-points[i].X, -points[i].Y, points[i].Z);
             }
 
             // Points 0-3 are the shaft base and 4-7 are the shaft end at x = b; 8-11 are the head
