@@ -104,6 +104,7 @@ namespace Jalbetor.Ogl.Renders
             }
             // Textures start empty, so UpdateModels must fill them; it only does so while
             // _sizeChanged is set.
+            _sizeChanged = true;
             UpdateModels();
         }
 
