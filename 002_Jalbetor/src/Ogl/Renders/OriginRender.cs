@@ -10,6 +10,7 @@ using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.ES31;
 using Color = System.Drawing.Color;
+using Camera = Jalbetor.Ogl.Cameras.Camera;
 
 namespace Jalbetor.Ogl.Renders
 {
