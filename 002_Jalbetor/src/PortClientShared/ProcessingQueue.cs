@@ -134,6 +134,7 @@ namespace PortClientShared
             if (WorkingThread == null)
             {
                 _IsThreadShouldBeStopped = false;
+                _BWCompletedWaitHandler.Reset();
                 WorkingThread = new Thread(DataProcessingLoop);
                 WorkingThread.Start();
             }
