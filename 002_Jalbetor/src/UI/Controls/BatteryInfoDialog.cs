@@ -105,6 +105,10 @@ namespace Jalbetor.UI.Controls
 		
 		#endregion
 		
+		public BatteryInfoDialog()
+		{
+		}
+
 		protected BatteryInfoDialog(FragmentManager manager)
 		{
 			_manager = manager;
