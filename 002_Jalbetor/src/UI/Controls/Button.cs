@@ -89,7 +89,7 @@ namespace Jalbetor.UI.Controls
 			{
 				_defaultBackground = value;
 				if (_defaultBackground) RefreshCheckedState();
-				else SetBackgroundResource(-1);
+				else SetBackgroundResource(0);
 			}
 		}
 
