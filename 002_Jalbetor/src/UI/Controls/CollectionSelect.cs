@@ -38,6 +38,7 @@ namespace Jalbetor.UI.Controls
         private SingleIconButton _btnMinus;
 
         private bool _displayIcons = false;
+        private ArrayAdapter _builtIconAdapter;
 
         /// <summary>
         /// Keys listed here are stepped over whenever a selection lands on them.
@@ -175,6 +176,11 @@ namespace Jalbetor.UI.Controls
             {
                 this._items = value;
                 _displayIcons = false;
+                if (Adapter != null && Adapter == _builtIconAdapter)
+                {
+                    Adapter = null;
+                }
+                _builtIconAdapter = null;
                 if (_items.Count > 0)
                 {
                     var firstValue = _items.Values.First();
@@ -206,7 +212,7 @@ namespace Jalbetor.UI.Controls
 
         /// <summary>
         /// A custom adapter takes priority in the dialog; when icons are shown and no adapter is
-        /// set, an icon adapter is built once and kept.
+        /// set, an icon adapter is built and kept until the collection changes.
         /// </summary>
         public ArrayAdapter Adapter { get; set; }
 
@@ -238,7 +244,8 @@ namespace Jalbetor.UI.Controls
         {
             // ApplySkipKey is a recursive method to quick detect if key is in skip list
             if (this.SkipKeys.Count > 0 && _items.Count > 0
-                    && this.SkipKeys.Contains(key))
+                    && this.SkipKeys.Contains(key)
+                    && !this._items.Keys.All(k => this.SkipKeys.Contains(k)))
             {
                 int current = this.IndexOfKey(key);
                 // A key that is not in the collection is returned unchanged.
@@ -415,7 +422,8 @@ namespace Jalbetor.UI.Controls
                     icons.Add(resorceId);
                 }
 
-                Adapter = new IconAdapter(Context, icons); 
+                _builtIconAdapter = new IconAdapter(Context, icons);
+                Adapter = _builtIconAdapter;
             }
 
             if (Adapter != null)
