@@ -208,7 +208,7 @@ namespace Jalbetor.UI.Controls
             // These offsets centre the popup over the page content. Example: a 1000-wide box and a
             // 600-wide keyboard give an x offset of 200.
             Popup.ShowAsDropDown(box, (box.Width  - Popup.ContentView.MeasuredWidth) / 2,
-                                      (box.Height - Popup.ContentView.MeasuredHeight) / 2,
+                                      (box.Height - Popup.ContentView.MeasuredHeight) / 2 - box.Height,
                                       GravityFlags.NoGravity);
 
             // Null becomes an empty string, and the cursor goes to the end of the preset text.
