@@ -1,11 +1,20 @@
-// Stand-in for Android.App.Dialog, AlertDialog and ProgressDialog: shown/dismissed state, nothing on screen.
+// Stand-in for Android.App.Dialog, AlertDialog, ProgressDialog and Android.Content.IDialogInterface: shown/dismissed state, nothing on screen.
 using Android.Content;
 using Android.Views;
+
+namespace Android.Content
+{
+    /// <summary>A dialog as its listeners see it.</summary>
+    public interface IDialogInterface
+    {
+        void Dismiss();
+    }
+}
 
 namespace Android.App
 {
     /// <summary>A dialog window.</summary>
-    public partial class Dialog : Java.Lang.Object
+    public partial class Dialog : Java.Lang.Object, IDialogInterface
     {
         private Window _window;
 

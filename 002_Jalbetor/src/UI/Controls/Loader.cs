@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -14,7 +15,7 @@ namespace Jalbetor.UI.Controls
 	/// </summary>
 	public class Loader : Android.Support.V4.App.DialogFragment
 	{
-		public override bool Cancelable { get; set; }
+		public override bool Cancelable { get => base.Cancelable; set => base.Cancelable = value; }
 
 		private TextView _text;
 		private string _message;
@@ -75,6 +76,12 @@ namespace Jalbetor.UI.Controls
 		{
 			if (!_showing) return;
 			Dismiss();
+			_showing = false;
+		}
+
+		public override void OnDismiss(IDialogInterface dialog)
+		{
+			base.OnDismiss(dialog);
 			_showing = false;
 		}
 

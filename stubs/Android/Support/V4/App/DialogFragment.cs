@@ -40,7 +40,13 @@ namespace Android.Support.V4.App
         public virtual void Dismiss()
         {
             Dialog?.Dismiss();
+            OnDismiss(Dialog);
             FragmentManager?.BeginTransaction().Remove(this).Commit();
+        }
+
+        /// <summary>Called when the dialog is dismissed.</summary>
+        public virtual void OnDismiss(Android.Content.IDialogInterface dialog)
+        {
         }
 
         public override void OnStart()
