@@ -42,7 +42,15 @@ namespace Jalbetor.UI.Controls
 
         public event Action<double> ValueChanged;
 
-        public NumericUpDown(Context context) : base(context) { InitWidget(); }
+        public NumericUpDown(Context context) : base(context)
+        {
+            Min = DEFAULT_MIN;
+            Max = DEFAULT_MAX;
+            Value = DEFAULT_VALUE;
+            Step = DEFAULT_STEP;
+            Decimals = DEFAULT_DECIMALS;
+            InitWidget();
+        }
 
         public NumericUpDown(Context context, IAttributeSet attrs) : base(context, attrs)
         {
