@@ -10,11 +10,13 @@ namespace Android.Views
         Left = 3,
         Right = 5,
         FillHorizontal = 7,
+        HorizontalGravityMask = 7,
         CenterVertical = 16,
         Center = 17,
         Top = 48,
         Bottom = 80,
         FillVertical = 112,
+        VerticalGravityMask = 112,
         Fill = 119,
         Start = 0x800003,
         End = 0x800005

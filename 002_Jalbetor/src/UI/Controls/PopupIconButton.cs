@@ -86,7 +86,7 @@ namespace Jalbetor.UI.Controls
             Context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>().DefaultDisplay.GetRealSize(loc);
             var wPos = new int[2];
             GetLocationOnScreen(wPos);
-            if (gravity.HasFlag(GravityFlags.Center) || gravity.HasFlag(GravityFlags.CenterVertical))
+            if ((gravity & GravityFlags.VerticalGravityMask) == GravityFlags.CenterVertical)
             {
                 // Align the windows towards the center as default
                 y = -(_popup.ContentView.MeasuredHeight + Height) / 2;
@@ -102,7 +102,7 @@ namespace Jalbetor.UI.Controls
             
             // X offset
             var x = 0;
-            if (gravity.HasFlag(GravityFlags.Center) || gravity.HasFlag(GravityFlags.CenterHorizontal))
+            if ((gravity & GravityFlags.HorizontalGravityMask) == GravityFlags.CenterHorizontal)
             {
                 // Align the windows towards the center as default
                 var shift = (_popup.ContentView.MeasuredWidth - Width) / 2;
