@@ -348,7 +348,7 @@ namespace Jalbetor.UI.Controls
 			
 			// The offsets centre the popup inside the container. For example, a 1200 container and
 			// 800 content give (1200 - 800) / 2 = 200.
-			Popup.ShowAsDropDown(container, (container.Width - Popup.ContentView.MeasuredWidth) / 2, (container.Height - Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
+			Popup.ShowAsDropDown(container, (container.Width - Popup.ContentView.MeasuredWidth) / 2, (container.Height - Popup.ContentView.MeasuredHeight) / 2 - container.Height, GravityFlags.NoGravity);
 			
 			// Null or empty becomes "", so Length is valid for SetSelection.
 			_fieldTitle.Text = !string.IsNullOrEmpty(title) ? title : "";
