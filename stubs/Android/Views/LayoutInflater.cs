@@ -270,7 +270,7 @@ namespace Android.Views
         public static GravityFlags Gravity(string value) =>
             value.Split('|').Aggregate(GravityFlags.NoGravity, (flags, part) => flags | (GravityFlags) Enum.Parse(typeof(GravityFlags), part.Trim().Replace("_", ""), true));
 
-        /// <summary>Sets the attributes every view reads: id, tag, visibility.</summary>
+        /// <summary>Sets the attributes every view reads: id, tag, visibility, a drawable or colour background.</summary>
         public static void ApplyView(View view, IAttributeSet attrs)
         {
             var id = Get(attrs, "id");
@@ -279,6 +279,9 @@ namespace Android.Views
             if (tag != null) view.Tag = new Java.Lang.String(Text(view.Context, tag));
             var visibility = Get(attrs, "visibility");
             if (visibility != null) view.Visibility = Visibility(visibility);
+            var background = Get(attrs, "background");
+            if (background != null && (background.StartsWith("@drawable/") || background.StartsWith("@color/")))
+                view.Background = view.Context.GetDrawable(ResourceTable.GetId(background.Substring(1, background.IndexOf('/') - 1), background.Substring(background.IndexOf('/') + 1)));
         }
     }
 }

@@ -98,7 +98,9 @@ namespace Jalbetor.UI.Controls
 			
 			// Wrapping before tinting applies the tint to the background drawable across
 			// support-library API levels.
-			DrawableCompat.SetTint(DrawableCompat.Wrap(_container.Background), color);
+			var background = DrawableCompat.Wrap(_container.Background).Mutate();
+			DrawableCompat.SetTint(background, color);
+			_container.Background = background;
 		}
 		
 		public void SetAmplitudeAndProbability(int amplitude, float probability)

@@ -17,6 +17,9 @@ namespace Android.Graphics.Drawables
 
         public abstract void Draw(Canvas canvas);
 
+        /// <summary>Each drawable here keeps its own state, so it is already safe to change.</summary>
+        public virtual Drawable Mutate() => this;
+
         public abstract void SetAlpha(int alpha);
 
         public abstract void SetColorFilter(ColorFilter colorFilter);
