@@ -81,7 +81,7 @@ namespace Jalbetor.UI.Controls
 
 			// Aligns the popup's right edge with the page's right edge and centres it vertically.
 			// This relies on the measured size above.
-			Popup.ShowAsDropDown(content, content.Width - Popup.ContentView.MeasuredWidth, (content.Height - Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
+			Popup.ShowAsDropDown(content, content.Width - Popup.ContentView.MeasuredWidth, -(content.Height + Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
 		}
 
 		private void TextBtnOnClick(object sender, EventArgs e)
