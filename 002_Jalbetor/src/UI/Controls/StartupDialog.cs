@@ -31,6 +31,9 @@ namespace Jalbetor.UI.Controls {
         /// </summary>
         protected event Action Ready;
 
+        public StartupDialog() {
+        }
+
         protected StartupDialog(FragmentManager manager) {
             _manager = manager;
         }
@@ -40,6 +43,12 @@ namespace Jalbetor.UI.Controls {
         public override void OnCreate(Bundle savedInstanceState) {
             SetStyle(StyleNormal, Resource.Style.AppTheme);
             base.OnCreate(savedInstanceState);
+            if (savedInstanceState != null) _showing = true;
+        }
+
+        public override void OnDismiss(IDialogInterface dialog) {
+            base.OnDismiss(dialog);
+            _showing = false;
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState) {
@@ -74,7 +83,7 @@ namespace Jalbetor.UI.Controls {
         /// </summary>
         public void Show() {
             if (_showing) return;
-            ((DialogFragment) this).Show(_manager, TAG);
+            ((DialogFragment) this).Show(_manager ?? FragmentManager, TAG);
             _showing = true;
             Shown?.Invoke();
         }
