@@ -307,7 +307,7 @@ namespace Jalbetor.UI.Pages
             {
                 var x = dat[i];
                 var y = fft[i];
-                data[ i ] = (short)Math.Sqrt(x * x + y * y);
+                data[ i ] = (short)Math.Min(Math.Sqrt(x * x + y * y), short.MaxValue);
             }
         }
 
