@@ -193,11 +193,8 @@ namespace Jalbetor.UI.Pages
 				// change instead of reloading at once.
 				_mapCursorSync.Reset();
 				// RunWorkerAsync throws while the worker is busy, so an already running loop is
-				// reused.
-				if (!_mapCursorWorker.IsBusy)
-				{
-					_mapCursorWorker.RunWorkerAsync();
-				}
+				// reused unless it is being cancelled.
+				StartMapCursorWorker();
 			}
 			else
 			{
@@ -219,11 +216,24 @@ namespace Jalbetor.UI.Pages
 				Activity.ShowLoading(Activity.GetString(Resource.String.label_changing_tab));
 
 				_mapCursorSync.Reset();
-				if (!_mapCursorWorker.IsBusy)
-				{
-					_mapCursorWorker.RunWorkerAsync();
-				}
+				StartMapCursorWorker();
 			}
+		}
+
+		private void StartMapCursorWorker()
+		{
+			if (_mapCursorWorker.IsBusy)
+			{
+				if (!_mapCursorWorker.CancellationPending)
+					return;
+				_mapCursorWorker = new BackgroundWorker
+				{
+					WorkerReportsProgress = false,
+					WorkerSupportsCancellation = true
+				};
+				_mapCursorWorker.DoWork += MapCursorWorkerOnDoWork;
+			}
+			_mapCursorWorker.RunWorkerAsync();
 		}
 
 		public override void OnActivityPause()
@@ -811,7 +821,8 @@ namespace Jalbetor.UI.Pages
 		private void MapCursorWorkerOnDoWork(object sender, DoWorkEventArgs e)
 		{
 			var context = Activity;
-			while (!_mapCursorWorker.CancellationPending)
+			var worker = (BackgroundWorker)sender;
+			while (!worker.CancellationPending)
 			{
 				if (_mapCursorSync.WaitOne(1000))
 				{
