@@ -48,6 +48,7 @@ namespace Jalbetor.UI.Pages
 
             _mapCursorWorker = new BackgroundWorker {WorkerReportsProgress = false, WorkerSupportsCancellation = true};
             _mapCursorWorker.DoWork += MapCursorWorkerOnDoWork;
+            _mapCursorWorker.RunWorkerCompleted += MapCursorWorkerOnRunWorkerCompleted;
             
             _plot = FindViewById<VolumeImage>(Resource.Id.volumePlot);
             _seekbar = FindViewById<RangeSeekbar>(Resource.Id.volumeSeekbar);
@@ -111,6 +112,7 @@ namespace Jalbetor.UI.Pages
             {
                 _plot.OnResume();
                 Activity.ShowLoading(Activity.GetString(Resource.String.da_shot));
+                _mapCursorRunRequested = true;
                 _mapCursorSync.Reset();
                 if (!_mapCursorWorker.IsBusy)
                     _mapCursorWorker.RunWorkerAsync();
@@ -118,6 +120,7 @@ namespace Jalbetor.UI.Pages
             else
             {
                 _plot.OnPause();
+                _mapCursorRunRequested = false;
                 if (_mapCursorWorker.IsBusy)
                     _mapCursorWorker.CancelAsync();
             }
@@ -134,6 +137,7 @@ namespace Jalbetor.UI.Pages
             _plot.OnResume();
             Activity.ShowLoading(Activity.GetString(Resource.String.da_shot));
             
+            _mapCursorRunRequested = true;
             _mapCursorSync.Reset();
             if (!_mapCursorWorker.IsBusy)
                 _mapCursorWorker.RunWorkerAsync();
@@ -142,6 +146,7 @@ namespace Jalbetor.UI.Pages
         public override void OnActivityPause()
         {
             _plot.OnPause();
+            _mapCursorRunRequested = false;
             if (_mapCursorWorker.IsBusy)
                 _mapCursorWorker.CancelAsync();
         }
@@ -408,6 +413,7 @@ namespace Jalbetor.UI.Pages
         #region Shot
 
         private bool _processing;
+        private readonly object _shotLock = new object();
         
         /// <summary>
         /// Takes a single shot for the current mode. A second call is ignored until the UI thread
@@ -435,7 +441,7 @@ namespace Jalbetor.UI.Pages
                         ShotOnBscan(ReloadVariant.PerShot, onComplete: onComplete);
                         break;
                     case ModeOption.Map:
-                        ShotOnMap(singleShot: true, onComplete: onComplete);
+                        lock (_shotLock) ShotOnMap(singleShot: true, onComplete: onComplete);
                         break;
                     default:
                         onComplete?.Invoke();
@@ -471,7 +477,7 @@ namespace Jalbetor.UI.Pages
                         ShotOnBscan(reload, updateSize, onComplete);
                         break;
                     case ModeOption.Map:
-                        ShotOnMap(reload, updateSize, onComplete: onComplete);
+                        lock (_shotLock) ShotOnMap(reload, updateSize, onComplete: onComplete);
                         break;
                     default:
                         onComplete?.Invoke();
@@ -644,7 +650,7 @@ namespace Jalbetor.UI.Pages
             
             // A full rebuild clears the store first, while a single shot keeps the earlier
             // columns.
-            if (!singleShot)
+            if (!singleShot && reload != ReloadVariant.Total)
             {
                 _plot.QueueEvent(() =>
                 {
@@ -895,6 +901,13 @@ namespace Jalbetor.UI.Pages
         }
 
         private BackgroundWorker _mapCursorWorker;
+        private bool _mapCursorRunRequested;
+
+        private void MapCursorWorkerOnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (_mapCursorRunRequested && !_mapCursorWorker.IsBusy)
+                _mapCursorWorker.RunWorkerAsync();
+        }
         
         private MapShot _mapCursorItem;
         /// <summary>
@@ -930,7 +943,7 @@ namespace Jalbetor.UI.Pages
                     activity.ShowLoading(activity.GetString(Resource.String.da_shot));
                 });
                     
-                ShotOnMap(ReloadVariant.PerShot);
+                lock (_shotLock) ShotOnMap(ReloadVariant.PerShot);
 
                 activity.RunOnUiThread(() =>
                 {
