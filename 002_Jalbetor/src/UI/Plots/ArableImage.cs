@@ -134,10 +134,13 @@ namespace Jalbetor.UI.Plots
 			_loaded = false;
 			_dataLoaded = false;
 
-			_dataModel?.Dispose();
-			_dataBuffer?.Dispose();
-			_program?.Dispose();
-			_spectrum?.Dispose();
+			QueueEvent(() =>
+			{
+				_dataModel?.Dispose();
+				_dataBuffer?.Dispose();
+				_program?.Dispose();
+				_spectrum?.Dispose();
+			});
 
 			base.SurfaceDestroyed(holder);
 
