@@ -310,6 +310,8 @@ namespace Jalbetor.UI.Plots
 
             // InitPlot reads Colors, the strobes and both rectangles, so it must come last.
             this.InitPlot();
+
+            this._initiated = true;
         }
 
         /// <summary>
@@ -988,14 +990,14 @@ namespace Jalbetor.UI.Plots
             float xMax = max.Right;
             // The line is extended to the right limit; for example tgc 0.01, gain 10 and right
             // limit 4096 give 50.96, above the right axis maximum of 36.
-            float yMax = tgc * xMax + gain;
+            float yMax = tgc * (xMax - delay) + gain;
 
             // When clipped, a knee is inserted where the line reaches the axis maximum: (36 - 10)
-            // / 0.01 = 2600. The line is computed from x = 0, not from the delay.
+            // / 0.01 = 2600. The line is computed from the delay.
             if (yMax > this.Plot.AxisRight.AxisMaximum)
             {
                 yMax = this.Plot.AxisRight.AxisMaximum;
-                xy.Add((yMax - gain) / tgc);
+                xy.Add((yMax - gain) / tgc + delay);
                 xy.Add(yMax);
             }
 
