@@ -333,6 +333,7 @@ namespace Jalbetor.UI.Plots
             InitPlot();
 
             LayoutChange += OnLayoutChange;
+            _initiated = true;
 
         }
 
