@@ -908,7 +908,6 @@ namespace Jalbetor.UI.Plots
                 }
 
                 _view.Render();
-                _view.IsRequiredLowerQuality = false;
 
                 return base.OnScroll(e1, e2, distanceX, distanceY);
             }
