@@ -112,8 +112,11 @@ namespace Jalbetor.UI.Sidebars
 			_arableViewWidget.CheckedChanged += ArableViewSwitchOnCheckedChanged;
 			_tgcEnableWidget.CheckedChanged += TGCEnableSwitchOnCheckedChanged;
 			_viewGateWidget.ValueChanged += ViewGateWidgetOnValueChanged;
+			_trQuadroWidget.ValueChanged -= TransmitterQuadroWidgetOnValueChanged;
 			_trQuadroWidget.ValueChanged += TransmitterQuadroWidgetOnValueChanged;
+			_trSingleWidget.ValueChanged -= TransmitterSingleWidgetOnValueChanged;
 			_trSingleWidget.ValueChanged += TransmitterSingleWidgetOnValueChanged;
+			_rcWidget.ValueChanged -= ReceiverWidgetOnValueChanged;
 			_rcWidget.ValueChanged += ReceiverWidgetOnValueChanged;
 		}
 
