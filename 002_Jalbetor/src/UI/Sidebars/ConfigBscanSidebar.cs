@@ -135,6 +135,8 @@ namespace Jalbetor.UI.Sidebars
 
         public override void OnMeasureUnitChanged(CoreLibrary.MeasureUnit unit)
         {
+            var wasAttached = _listenersAttached;
+            RemoveWidgetsEventListener();
             var strSmall = Context.GetText(Resource.String.unit_mms);
             var strBig = Context.GetText(Resource.String.unit_mms_enlarged);
             // Millimetre labels are the default, and only Inches swaps them.
@@ -167,6 +169,8 @@ namespace Jalbetor.UI.Sidebars
             // Re-converts the current velocity and step values, because the old widget values are
             // still in the previous unit.
             SetUnitDependentWidgets(unit);
+            if (wasAttached)
+                AddWidgetsEventListener();
         }
         #endregion
 
