@@ -485,6 +485,8 @@ namespace Jalbetor.UI.Sidebars
             _typeWidget.SelectedChanged -= TypeWidgetOnSelectedChanged;
             _levelWidget.ValueChanged -= LevelWidgetOnValueChanged;
             _qualityWidget.SelectedChanged -= QualityWidgetOnSelectedChanged;
+            _projectionWidget.SelectedChanged -= ProjectionWidgetOnSelectedChanged;
+            _fitModeWidget.SelectedChanged -= FitModeWidgetOnSelectedChanged;
             // Seekbar handlers are also removed and re-added by themselves in the seekbar-only
             // refresh paths. The -= calls there do nothing when a handler is not subscribed.
             RemoveSeekbarEventListener();
