@@ -474,7 +474,7 @@ namespace Jalbetor.UI.Sidebars
                     // refers to a different row.
                     bool deleteCurrentBscan = !bscan.IsDefault && _listAdapter.GetItem(position).Name == bscan.Name;
                     _listAdapter.RemoveItem(position);
-                    _index = ClampIndex(_index);
+                    _index = ClampIndex(position < _index ? _index - 1 : _index);
 
                     // Deleting the loaded crack leaves offline mode.
                     if (deleteCurrentBscan)
