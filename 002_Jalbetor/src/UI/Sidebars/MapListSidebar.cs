@@ -263,9 +263,8 @@ namespace Jalbetor.UI.Sidebars
                     Toast.MakeText(Context, Resource.String.Name_InvalidName, ToastLength.Long).Show();
                     return;
                 }
-                // Unlike the B-scan prompt, any name already listed is rejected, including the
-                // map's own current name.
-                if (_listAdapter.GetItemPosition(text) >= 0)    // Name taken
+                // Any name already listed is rejected, except the name the prompt opened with.
+                if (text != initialName && _listAdapter.GetItemPosition(text) >= 0)    // Name taken
                 {
                     Toast.MakeText(Context, Resource.String.Toast_NameTaken, ToastLength.Long).Show();
                     return;
@@ -311,7 +310,7 @@ namespace Jalbetor.UI.Sidebars
                     bool needTODisableOffline = !map.IsDefault && _listAdapter.GetItem(position).Name == map.Name;
 
                     _listAdapter.RemoveItem(position);
-                    _index = ClampIndex(_index);
+                    _index = ClampIndex(position < _index ? _index - 1 : _index);
                     if (needTODisableOffline) context.ConfigManager.OnDisableOffline();
                     Activity.SidebarTabs.OnMapListCountChanged(_listAdapter.ItemCount);
                     d.Hide();
@@ -332,6 +331,7 @@ namespace Jalbetor.UI.Sidebars
             int pos = _listAdapter.GetItemPosition(map.Name);
             var item = _listAdapter.GetItem(pos);
             ShowDialog(map.Name, delegate (string text) {
+                if (text == map.Name) return;
                 // Check if Maps contain the new name and remove it
                 int otherPos = _listAdapter.GetItemPosition(text);
                 // The name prompt already rejects listed names, so normally this finds no other
