@@ -333,7 +333,7 @@ namespace Jalbetor.UI.Sidebars
                     bool needTODisableOffline = !bscan.IsDefault && _listAdapter.GetItem(position).Name == bscan.Name;
                     // Remove the item and select another
                     _listAdapter.RemoveItem(position);
-                    _index = ClampIndex(_index);
+                    _index = ClampIndex(position < _index ? _index - 1 : _index);
                     if (needTODisableOffline) context.ConfigManager.OnDisableOffline();
                     Activity.SidebarTabs.OnBscanListCountChanged(_listAdapter.ItemCount);
                     d.Hide();
