@@ -33,6 +33,9 @@ namespace Jalbetor.UI.Controls {
         /// </summary>
         protected event Action Ready;
 
+        public Alert() {
+        }
+
         protected Alert(FragmentManager manager) {
             _manager = manager;
         }
