@@ -26,6 +26,9 @@ namespace Jalbetor.UI.Controls {
         /// </summary>
         protected event Action Ready;
 
+        public SensorTestDialog() {
+        }
+
         protected SensorTestDialog(FragmentManager manager) {
             _manager = manager;
         }
