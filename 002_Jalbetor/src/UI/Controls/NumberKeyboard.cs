@@ -66,7 +66,7 @@ namespace Jalbetor.UI.Controls
 			// Нужно для правильных размеров попапа
 			Popup.ContentView.Measure(View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 
-			Popup.ShowAsDropDown(content, content.Width - Popup.ContentView.MeasuredWidth, (content.Height - Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
+			Popup.ShowAsDropDown(content, content.Width - Popup.ContentView.MeasuredWidth, -(content.Height + Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
 
 			// После вызова ShowAsDropDown иначе сломается позиционирование
 			_field.Text = !String.IsNullOrEmpty(text) ? text : "";
