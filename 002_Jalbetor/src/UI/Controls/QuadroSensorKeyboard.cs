@@ -58,7 +58,7 @@ namespace Jalbetor.UI.Controls
 				}
 			}
 
-			Popup.ShowAsDropDown(content, content.Width - Popup.ContentView.MeasuredWidth, (content.Height - Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
+			Popup.ShowAsDropDown(content, content.Width - Popup.ContentView.MeasuredWidth, -(content.Height + Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
 		}
 
 		private void GroupBtnOnClick(object sender, EventArgs e)
