@@ -78,7 +78,7 @@ namespace Jalbetor.UI.Controls
             // offset of 200.
             Popup.ShowAsDropDown(parent,
                 (parent.Width - Popup.ContentView.MeasuredWidth) / 2,
-                groupBtnMargin + (((MainActivity) Context).PageContent.Height - Popup.ContentView.MeasuredHeight) / 2,
+                groupBtnMargin + (((MainActivity) Context).PageContent.Height - Popup.ContentView.MeasuredHeight) / 2 - parent.Height,
                 GravityFlags.NoGravity);
         }
 
