@@ -114,7 +114,7 @@ namespace Jalbetor.UI.Controls {
             // Both offsets are measured from the decor view anchor. x centres the keyboard across
             // the decor view, e.g. (1080 - 800) / 2 = 140. y centres it over the page content and
             // then shifts it down by the darken dimension.
-            Popup.ShowAsDropDown(decorView, (decorView.Width - Popup.ContentView.MeasuredWidth) / 2, darken + (((MainActivity) Context).PageContent.Height - Popup.ContentView.MeasuredHeight) / 2, GravityFlags.NoGravity);
+            Popup.ShowAsDropDown(decorView, (decorView.Width - Popup.ContentView.MeasuredWidth) / 2, darken + (((MainActivity) Context).PageContent.Height - Popup.ContentView.MeasuredHeight) / 2 - decorView.Height, GravityFlags.NoGravity);
         }
 
         /// <summary>
