@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.Views;
 using CoreLibrary;
 using Jalbetor.Classes.Plot;
@@ -39,6 +40,14 @@ namespace Jalbetor.Tests
             chart.NotifyDataSetChanged();
             AppSettings.Unit = MeasureUnit.Mm;
             Assert.Equal(new[] { 0f, 0.2f, 0.4f, 0.6f, 0.8f, 1f, 1.2f, 1.4f }, Ticks(chart.XAxis));
+
+            // 0.3 in gives too many ticks at the finest inch step and too few at the next: the search ends.
+            AppSettings.Unit = MeasureUnit.Inch;
+            chart.XAxis.AxisMaximum = 0.3f;
+            var done = Task.Run(() => chart.NotifyDataSetChanged()).Wait(10000);
+            AppSettings.Unit = MeasureUnit.Mm;
+            Assert.True(done);
+            Assert.Equal(0.02f, Ticks(chart.XAxis)[1]);
         }
 
         [Fact]
