@@ -83,6 +83,12 @@ namespace Jalbetor.Tests
             _app.WaitFor(() => Map.Config.OfflineMode && Map.Name == name);
             Assert.True(_app.Run(() => Map.Items.Count == 1));
 
+            // Saving the open map again under its own name is taken.
+            _app.Run(() => MapList.FindViewById<View>(Resource.Id.saveBtn).PerformClick());
+            TypeName(Resource.Id.keyboard_m_btn, Resource.Id.keyboard_a_btn, Resource.Id.keyboard_p_btn);
+            Assert.Empty(_app.Run(AppFixture.Popups));
+            _app.WaitFor(() => Main.SupportFragmentManager.FindFragmentByTag("loader") == null);
+
             _app.Run(() => MapList.FindViewById<View>(Resource.Id.newBtn).PerformClick());
             _app.WaitFor(() => !Map.Config.OfflineMode && Map.IsDefault);
         }
@@ -141,6 +147,16 @@ namespace Jalbetor.Tests
             _app.Answer(true);
             Assert.DoesNotContain(name, Rows());
             Assert.False(Directory.Exists(Folder(name)));
+        }
+
+        [Fact]
+        public void DeletingAMapWhoseFolderIsGone_KeepsTheUnsavedShots()
+        {
+            var cell = Shot();
+            var file = Path.Combine(MeasureMap.DEFAULT_PATH, cell, "raw_data.bin");
+            _app.WaitFor(() => File.Exists(file));
+            _app.Run(() => MeasureMap.DeleteByName("gone"));
+            Assert.True(File.Exists(file));
         }
 
         [Fact]
