@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
+using System.Threading;
 using Android.Views;
 using CoreLibrary;
 using Jalbetor.Classes.Plot;
@@ -44,7 +44,9 @@ namespace Jalbetor.Tests
             // 0.3 in gives too many ticks at the finest inch step and too few at the next: the search ends.
             AppSettings.Unit = MeasureUnit.Inch;
             chart.XAxis.AxisMaximum = 0.3f;
-            var done = Task.Run(() => chart.NotifyDataSetChanged()).Wait(10000);
+            var layout = new Thread(() => chart.NotifyDataSetChanged()) { IsBackground = true };
+            layout.Start();
+            var done = layout.Join(10000);
             AppSettings.Unit = MeasureUnit.Mm;
             Assert.True(done);
             Assert.Equal(0.02f, Ticks(chart.XAxis)[1]);
