@@ -126,6 +126,15 @@ namespace Jalbetor.Tests
         public static List<Android.Widget.PopupWindow> Popups() =>
             (List<Android.Widget.PopupWindow>) typeof(Android.Widget.PopupWindow).GetField("Showing", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
+        /// <summary>Waits until the map shots that the activity in front queued for saving are written: its save thread runs them in order.</summary>
+        public void WaitForMapSaves()
+        {
+            var saver = Run(() => Main == null ? null : (HandlerThread) typeof(ConnectionManager)
+                .GetField("_mapHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main.ConnectionManager));
+            var saved = new ManualResetEventSlim();
+            if (saver != null && saver.IsAlive && new Handler(saver.Looper).Post(saved.Set)) saved.Wait(60000);
+        }
+
         /// <summary>Waits for the alert and answers it: yes or no.</summary>
         public void Answer(bool yes)
         {

@@ -24,6 +24,8 @@ namespace Jalbetor.Tests
         public MapTests(AppFixture app)
         {
             _app = app;
+            // Shots that an earlier test queued for saving are written before the map is cleared (the stop saves them).
+            _app.WaitForMapSaves();
             _app.Run(() =>
             {
                 AppSettings.LicenseType = LicenseType.SW1;
@@ -205,6 +207,8 @@ namespace Jalbetor.Tests
         {
             Shot();
             Shot();
+            // The page loads a cell from its saved files.
+            _app.WaitForMapSaves();
             var plot = Plot;
             _app.WaitFor(() => plot.Data == null);
             var view = _app.Run(() => Main.SidebarContent.GetContent(SidebarContentType.Map).FindViewById<MapView>(Resource.Id.map_widget));

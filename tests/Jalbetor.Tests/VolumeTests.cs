@@ -32,6 +32,8 @@ namespace Jalbetor.Tests
         public VolumeTests(AppFixture app)
         {
             _app = app;
+            // Shots that an earlier test queued for saving are written before the map is cleared (the stop saves them).
+            _app.WaitForMapSaves();
             _app.Run(() =>
             {
                 AppSettings.LicenseType = LicenseType.SW1;
