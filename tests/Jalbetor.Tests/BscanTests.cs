@@ -304,8 +304,12 @@ namespace Jalbetor.Tests
                 Press(SidebarContentType.ViewConfig, Resource.Id.widget_config_view_fit);
                 Assert.NotEqual((area.Left, area.Right), _app.Run(() => (plot.VisualArea.Left, plot.VisualArea.Right)));
                 // Measurement mode clears the image; a matrix shot then has a C-scan projection.
-                Press(SidebarContentType.BscanConfig, Resource.Id.configMeasurementMode);
-                _app.WaitFor(() => plot.Data == null);
+                // (checked in the press's own turn of the main thread: a reconstruction still running may show its image later)
+                Assert.Null(_app.Run(() =>
+                {
+                    Press(SidebarContentType.BscanConfig, Resource.Id.configMeasurementMode);
+                    return plot.Data;
+                }));
                 Shoot(() => MainApplication.CurrentBscan);
                 Changes(SidebarContentType.ViewConfig, Resource.Id.widget_config_view_view);
                 Assert.Equal(plot.DataSize.Width * plot.DataSize.Height, _app.Run(() => plot.Data.Length));
