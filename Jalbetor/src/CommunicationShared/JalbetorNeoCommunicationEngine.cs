@@ -20,7 +20,6 @@ namespace CommunicationShared
         /// many queued messages because the loop drains the whole queue.
         /// </summary>
         private AutoResetEvent _waitHandle = new AutoResetEvent(false);
-        private readonly object _brickLock = new object();
         protected MessageQueue _messageQueue = new MessageQueue();        
         protected bool _isRunning = true;
 
@@ -175,7 +174,6 @@ namespace CommunicationShared
 
 
                     // Message types with no case here are taken off the queue and ignored.
-                    lock (_brickLock)
                     switch (msg.MessageType)
                     {
                         case MessageType.StartCommunication:
@@ -435,21 +433,13 @@ namespace CommunicationShared
 
         /// <summary>
         /// This is raised by the unit itself, possibly on its own thread. Tearing down on a
-        /// separate task avoids closing the unit from inside its own callback. It takes the same
-        /// lock as the message loop, so it does not overlap queued handlers that use the same fields.
+        /// queued message avoids closing the unit from inside its own callback, and the message
+        /// loop runs it after the handler in progress, so it does not overlap handlers that use the
+        /// same fields.
         /// </summary>
         private void Brick_ConnectionLostEvent()
         {
-            var master = _brickMaster;
-            var slave = _brickSlave;
-            Task.Run(delegate
-            {
-                lock (_brickLock)
-                {
-                    if (_brickMaster == master && _brickSlave == slave)
-                        FinishCommunication(null);
-                }
-            });            
+            PushMessage(new FinishCommunicationMessage());
         }
 
 
