@@ -2538,6 +2538,18 @@ namespace Jalbetor.UI.Plots
 
         private void SurfaceOnLoaded()
         {
+            // A loop still winding down from an unload is not reused: a new worker takes over.
+            if (_plotTask.IsBusy && _plotTask.CancellationPending)
+            {
+                _plotTask = new BackgroundWorker {WorkerReportsProgress = false, WorkerSupportsCancellation = true};
+                _plotTask.DoWork += PlotTaskOnDoWork;
+            }
+            if (_sliceUpdateTask.IsBusy && _sliceUpdateTask.CancellationPending)
+            {
+                _sliceUpdateTask = new BackgroundWorker {WorkerReportsProgress = false, WorkerSupportsCancellation = true};
+                _sliceUpdateTask.DoWork += SliceUpdateTaskOnDoWork;
+            }
+
             // limits saver loop
             if (!_plotTask.IsBusy) _plotTask.RunWorkerAsync();
 
@@ -2563,7 +2575,8 @@ namespace Jalbetor.UI.Plots
         /// </summary>
         private void PlotTaskOnDoWork(object sender, DoWorkEventArgs e)
         {
-            while (!_plotTask.CancellationPending)
+            var worker = (BackgroundWorker) sender;
+            while (!worker.CancellationPending)
             {
                 var rect = Plot.ContentRect;
                 var plotParams =
@@ -2666,7 +2679,8 @@ namespace Jalbetor.UI.Plots
             // hand-off made on another thread.
             var sync = new ManualResetEvent(false);
             var context = (MainActivity) Context;
-            while (!_sliceUpdateTask.CancellationPending)
+            var worker = (BackgroundWorker) sender;
+            while (!worker.CancellationPending)
             {
                 // The one-second wait limits how long cancellation goes unnoticed when no slice
                 // request arrives.
