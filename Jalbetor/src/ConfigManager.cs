@@ -724,22 +724,28 @@ namespace Jalbetor
         public void OnBscanChanged(Action onComplete = null)
         {
             ResetSliceBounds();
-            
-            // The pages report completion through callbacks, and each page starts from the
-            // previous page's callback, so they run strictly one after another. An absent page is
-            // skipped, and every step is posted back to the UI thread.
-            var page = _activity.PageContent;
+
             _activity.SidebarContent.OnBscanChanged();
+            ChangePagesInTurn((bscanPage, done) => bscanPage.OnBscanChanged(done), (volumePage, done) => volumePage.OnBscanChanged(done), onComplete);
+        }
+
+        /// <summary>
+        /// Runs the B-scan page's step, then the volume page's from its callback, then onComplete:
+        /// strictly one after another, each posted back to the UI thread. An absent page is skipped.
+        /// </summary>
+        private void ChangePagesInTurn(Action<BscanPage, Action> bscanStep, Action<VolumePage, Action> volumeStep, Action onComplete)
+        {
+            var page = _activity.PageContent;
             void Finish() => _activity.RunOnUiThread(() => onComplete?.Invoke());
             void NextVolume() => _activity.RunOnUiThread(() =>
             {
                 if (page.GetContent(PageContentType.Volume) is VolumePage volumePage)
-                    volumePage.OnBscanChanged(() => Finish());
+                    volumeStep(volumePage, Finish);
                 else
                     Finish();
             });
             if (page.GetContent(PageContentType.Bscan) is BscanPage bscanPage)
-                bscanPage.OnBscanChanged(() => NextVolume());
+                bscanStep(bscanPage, NextVolume);
             else
                 NextVolume();
         }
@@ -1037,20 +1043,8 @@ namespace Jalbetor
         {
             ResetSliceBounds();
 
-            var page = _activity.PageContent;
             _activity.SidebarContent.OnCrackChanged();
-            void Finish() => _activity.RunOnUiThread(() => onComplete?.Invoke());
-            void NextVolume() => _activity.RunOnUiThread(() =>
-            {
-                if (page.GetContent(PageContentType.Volume) is VolumePage volumePage)
-                    volumePage.OnCrackChanged(() => Finish());
-                else
-                    Finish();
-            });
-            if (page.GetContent(PageContentType.Bscan) is BscanPage bscanPage)
-                bscanPage.OnCrackChanged(() => NextVolume());
-            else
-                NextVolume();
+            ChangePagesInTurn((bscanPage, done) => bscanPage.OnCrackChanged(done), (volumePage, done) => volumePage.OnCrackChanged(done), onComplete);
         }
         
         /// <summary>
@@ -1087,20 +1081,8 @@ namespace Jalbetor
         {
             ResetSliceBounds();
 
-            var page = _activity.PageContent;
             _activity.SidebarContent.OnMapChanged();
-            void Finish() => _activity.RunOnUiThread(() => onComplete?.Invoke());
-            void NextVolume() => _activity.RunOnUiThread(() =>
-            {
-                if (page.GetContent(PageContentType.Volume) is VolumePage volumePage)
-                    volumePage.OnMapChanged(() => Finish());
-                else
-                    Finish();
-            });
-            if (page.GetContent(PageContentType.Bscan) is BscanPage bscanPage)
-                bscanPage.OnMapChanged(() => NextVolume());
-            else
-                NextVolume();
+            ChangePagesInTurn((bscanPage, done) => bscanPage.OnMapChanged(done), (volumePage, done) => volumePage.OnMapChanged(done), onComplete);
         }
 
         /// <summary>
