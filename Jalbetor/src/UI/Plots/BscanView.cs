@@ -2538,17 +2538,8 @@ namespace Jalbetor.UI.Plots
 
         private void SurfaceOnLoaded()
         {
-            // A loop still winding down from an unload is not reused: a new worker takes over.
-            if (_plotTask.IsBusy && _plotTask.CancellationPending)
-            {
-                _plotTask = new BackgroundWorker {WorkerReportsProgress = false, WorkerSupportsCancellation = true};
-                _plotTask.DoWork += PlotTaskOnDoWork;
-            }
-            if (_sliceUpdateTask.IsBusy && _sliceUpdateTask.CancellationPending)
-            {
-                _sliceUpdateTask = new BackgroundWorker {WorkerReportsProgress = false, WorkerSupportsCancellation = true};
-                _sliceUpdateTask.DoWork += SliceUpdateTaskOnDoWork;
-            }
+            _plotTask = Renewed(_plotTask, PlotTaskOnDoWork);
+            _sliceUpdateTask = Renewed(_sliceUpdateTask, SliceUpdateTaskOnDoWork);
 
             // limits saver loop
             if (!_plotTask.IsBusy) _plotTask.RunWorkerAsync();
@@ -2558,6 +2549,17 @@ namespace Jalbetor.UI.Plots
 
             _initiated = true;
             Loaded?.Invoke();
+        }
+
+        /// <summary>
+        /// A loop still winding down from an unload is not reused: a new worker takes over.
+        /// </summary>
+        private static BackgroundWorker Renewed(BackgroundWorker worker, DoWorkEventHandler work)
+        {
+            if (!worker.IsBusy || !worker.CancellationPending) return worker;
+            worker = new BackgroundWorker {WorkerReportsProgress = false, WorkerSupportsCancellation = true};
+            worker.DoWork += work;
+            return worker;
         }
 
         private void SurfaceOnUnloaded()
