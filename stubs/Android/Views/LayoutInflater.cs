@@ -229,6 +229,13 @@ namespace Android.Views
             return id != 0 ? id : throw new Resources.NotFoundException("No id resource named " + name);
         }
 
+        /// <summary>"@type/name" → the id of that resource (0 if none).</summary>
+        public static int Reference(string value)
+        {
+            var slash = value.IndexOf('/');
+            return ResourceTable.GetId(value.Substring(1, slash - 1), value.Substring(slash + 1));
+        }
+
         /// <summary>A text: "@string/x" read as a string resource, other text as it is.</summary>
         public static string Text(Context context, string value)
         {
@@ -281,7 +288,7 @@ namespace Android.Views
             if (visibility != null) view.Visibility = Visibility(visibility);
             var background = Get(attrs, "background");
             if (background != null && (background.StartsWith("@drawable/") || background.StartsWith("@color/")))
-                view.Background = view.Context.GetDrawable(ResourceTable.GetId(background.Substring(1, background.IndexOf('/') - 1), background.Substring(background.IndexOf('/') + 1)));
+                view.Background = view.Context.GetDrawable(Reference(background));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Android.Widget
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
             var src = AttributeValues.Get(attrs, "src");
-            if (src != null && src.StartsWith("@")) SetImageResource(context.Resources.GetIdentifier(src.Substring(src.IndexOf('/') + 1), src.Substring(1, src.IndexOf('/') - 1), null));
+            if (src != null && src.StartsWith("@")) SetImageResource(AttributeValues.Reference(src));
         }
 
         protected ImageView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
