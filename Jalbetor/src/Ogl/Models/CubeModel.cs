@@ -65,8 +65,8 @@ namespace Jalbetor.Ogl.Models
         };
 
         public Vector3 Size => new Vector3(_width, _height, _depth);
-        public Vector3 Min  => -Size * .5f;
-        public Vector3 Max  =>  Size * .5f;
+        public virtual Vector3 Min => -Size * .5f;
+        public virtual Vector3 Max =>  Size * .5f;
 
         public void SetSize(float width, float height, float depth)
         {

@@ -1,3 +1,5 @@
+using OpenTK;
+
 namespace Jalbetor.Ogl.Models
 {
     /// <summary>
@@ -22,6 +24,9 @@ namespace Jalbetor.Ogl.Models
         {
 
         }
+
+        public override Vector3 Min => Vector3.Zero;
+        public override Vector3 Max => Size;
 
         /// <returns>
         /// [x, y, z, s, t, r, ...]			// vertices + corner of unit cube

@@ -272,11 +272,11 @@ namespace Jalbetor.UI.Controls
 				}
 			}
 			
-			// Slave faults and cards appear only for the checked connection type.
+			// Slave faults and cards appear only for the paired connection types.
 			if (config.Slave != null)
 			{
 				if (config.Type == ConfigConnectionType.Horizontal
-					|| config.Type == ConfigConnectionType.Horizontal)
+					|| config.Type == ConfigConnectionType.Vertical)
 				{
 					if (info.ErrorSlaveLeft != BatteryParser.ErrorEnum.None)
 					{
@@ -315,7 +315,7 @@ namespace Jalbetor.UI.Controls
 			if (config.Slave != null)
 			{
 				if (config.Type == ConfigConnectionType.Horizontal
-					|| config.Type == ConfigConnectionType.Horizontal)
+					|| config.Type == ConfigConnectionType.Vertical)
 				{
 					_itemsContainer.AddView(new BatteryInfoItem(Context, config.Slave.Serial, DeviceConnectionState.Slave, info.LevelSlave, !waiting
 						? info.ChargingSlave
