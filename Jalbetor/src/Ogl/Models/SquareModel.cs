@@ -45,12 +45,11 @@ namespace Jalbetor.Ogl.Models
         };
 
         /// <summary>
-        /// The quad spans 0..width, so Min and Max describe a centred box of the same size rather
-        /// than the vertex positions.
+        /// The quad spans 0..width, so Min is the origin and Max is Size.
         /// </summary>
         public Vector3 Size => new Vector3(_width, _height, 0);
-        public Vector3 Min  => -Size * .5f;
-        public Vector3 Max  =>  Size * .5f;
+        public virtual Vector3 Min => Vector3.Zero;
+        public virtual Vector3 Max => Size;
 
         public void SetSize(float width, float height)
         {

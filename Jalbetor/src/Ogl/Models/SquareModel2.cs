@@ -1,4 +1,5 @@
 using Android.Content;
+using OpenTK;
 
 namespace Jalbetor.Ogl.Models
 {
@@ -7,6 +8,9 @@ namespace Jalbetor.Ogl.Models
         public SquareModel2() {}
 
         public SquareModel2(float width, float height) : base(width, height) { }
+
+        public override Vector3 Min => -Size * .5f;
+        public override Vector3 Max =>  Size * .5f;
         
         /// <summary>
         /// Five floats per corner, clockwise from top left; v runs 0 at top to 1 at bottom.
