@@ -148,7 +148,11 @@ namespace Device
                     }
                     catch (Exception) { return; }
                     lock (_clients)
+                    {
+                        // A connection accepted as the unit goes away is closed with the rest.
+                        if (_shots.IsAddingCompleted) { client.Close(); return; }
                         _clients.Add(client);
+                    }
                     // A connection closed by Stop ends its thread quietly.
                     new Thread(() => { try { serve(stream); } catch (Exception) { } }) { IsBackground = true }.Start();
                 }
