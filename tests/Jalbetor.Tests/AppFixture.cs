@@ -100,8 +100,10 @@ namespace Jalbetor.Tests
         public UI.Plots.BscanView BscanPlot => Run(() => (UI.Plots.BscanView) typeof(UI.Pages.BscanPage).GetField("_plot", BindingFlags.NonPublic | BindingFlags.Instance)
             .GetValue(Main.PageContent.GetContent(PageContentType.Bscan)));
 
-        /// <summary>Whether the B-scan page's GL surface is up: a shot before it is kept without its image.</summary>
-        public bool BscanSurfaceLoaded => (bool) typeof(UI.Plots.BscanView).GetField("_initiated", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BscanPlot);
+        /// <summary>Whether the shot button takes a shot that shows: the emulated data loaded, the button enabled and the
+        /// B-scan page's GL surface up (a shot before it is kept without its image).</summary>
+        public bool CanShoot(Android.Views.View shot) => MainApplication.MatrixFakeData != null && shot.Enabled
+            && (bool) typeof(UI.Plots.BscanView).GetField("_initiated", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BscanPlot);
 
         /// <summary>Switches developer mode as the version widget's taps do, when it isn't so already.</summary>
         public void DeveloperMode(bool enabled) => Run(() =>

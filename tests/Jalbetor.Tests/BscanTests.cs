@@ -395,7 +395,7 @@ namespace Jalbetor.Tests
         private BscanView Shoot(Func<MeasureBscan> record)
         {
             var shot = _app.Run(() => Page.FindViewById<View>(Resource.Id.shotBtn));
-            _app.WaitFor(() => MainApplication.MatrixFakeData != null && shot.Visibility == ViewStates.Visible && shot.Enabled && _app.BscanSurfaceLoaded, 60000);
+            _app.WaitFor(() => shot.Visibility == ViewStates.Visible && _app.CanShoot(shot), 60000);
             var plot = Plot;
             var old = _app.Run(() => plot.Data);
             _app.Run(() => record().ReconstructedData = null);

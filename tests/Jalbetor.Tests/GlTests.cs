@@ -184,7 +184,7 @@ namespace Jalbetor.Tests
             var page = _app.Run(() => _app.Main.PageContent.GetContent(PageContentType.Bscan));
             var plot = _app.BscanPlot;
             var shot = _app.Run(() => page.FindViewById<Android.Views.View>(Resource.Id.shotBtn));
-            _app.WaitFor(() => MainApplication.MatrixFakeData != null && shot.Enabled && _app.BscanSurfaceLoaded, 60000);
+            _app.WaitFor(() => _app.CanShoot(shot), 60000);
             var old = _app.Run(() => plot.Data);
             _app.Run(() => shot.PerformClick());
             _app.WaitFor(() => plot.Data != null && plot.Data != old, 60000);

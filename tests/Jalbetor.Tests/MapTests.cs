@@ -48,7 +48,7 @@ namespace Jalbetor.Tests
         {
             var (x, y) = _app.Run(() => (Map.CursorX, Map.CursorY));
             var button = _app.Run(() => Main.PageContent.GetContent(PageContentType.Bscan).FindViewById<View>(Resource.Id.shotBtn));
-            _app.WaitFor(() => MainApplication.MatrixFakeData != null && button.Enabled && _app.BscanSurfaceLoaded, 60000);
+            _app.WaitFor(() => _app.CanShoot(button), 60000);
             _app.Run(() => button.PerformClick());
             _app.WaitFor(() => (Map.CursorX, Map.CursorY) != (x, y), 30000);
             return x + "_" + y;

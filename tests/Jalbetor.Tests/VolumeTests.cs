@@ -137,7 +137,7 @@ namespace Jalbetor.Tests
         public void VolumeProjection_RebuildsTheMapRecord_AndDrawsTheReflectorByMip()
         {
             var shot = _app.Run(() => Main.PageContent.GetContent(PageContentType.Bscan).FindViewById<View>(Resource.Id.shotBtn));
-            _app.WaitFor(() => MainApplication.MatrixFakeData != null && shot.Enabled && _app.BscanSurfaceLoaded, 60000);
+            _app.WaitFor(() => _app.CanShoot(shot), 60000);
             _app.Run(() => shot.PerformClick());
             var peak = RecordPeak();
 
